@@ -1,0 +1,3 @@
+namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
+{
+}

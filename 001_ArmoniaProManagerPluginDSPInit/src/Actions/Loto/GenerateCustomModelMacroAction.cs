@@ -1,0 +1,46 @@
+using ArmoniaProManager.Plugin.DSPInit.Device;
+using PowersoftSDK.Macroing;
+using PowersoftSDK.ArmoniaProMan.Common;
+
+namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
+{
+    public class GenerateCustomModelMacroAction : DeviceMacroAction
+    {
+        #region Fields
+
+        private readonly string m_basedOn;
+
+        private readonly string m_category;
+
+        private readonly int m_analogSources;
+
+        private readonly string m_uniqueId;
+
+        private readonly bool m_hasAES3;
+
+        #endregion
+
+        #region Constructors
+
+        public GenerateCustomModelMacroAction(DeviceViewModel device, string uniqueId, string basedOn, string category = "LotoPx Series") : base(device, default (uint), null, null)
+        {
+            m_Description = m_Name = "Generate Armonia+ Model";
+            m_basedOn = basedOn;
+            m_category = category;
+            m_uniqueId = uniqueId;
+            var tmp = Utils.ParseLotoConfiguration(uniqueId);
+            m_analogSources = (int)tmp["AnalogSourceCount"];
+            m_hasAES3 = (bool) tmp["HasAES3"];
+        }
+
+        #endregion
+
+        #region Public methods
+
+        public override MacroActionToken CreateToken(Macro macro)
+        {
+            return new GenerateCustomModelMacroActionToken(this, macro, m_basedOn, m_category, m_uniqueId, m_analogSources, m_hasAES3);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,102 @@
+using System;
+using ArmoniaProManager.Plugin.DSPInit.Device;
+using GarsalinSDK.Audio.Common.Adau.Commands;
+using GarsalinSDK.Audio.Common.DSP4.Commands;
+using IPALProtocol.Commands;
+using GarsalinSDK.ArmoniaProMan.Common.Enum;
+using GarsalinSDK.Entities;
+using GarsalinSDK.Macroing;
+using GarsalinSDK.Network;
+
+namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
+{
+    public class SetVendorStringMacroAction : DeviceMacroAction
+    {
+        public string DiscoveryString { get; private set; }
+
+        public SetVendorStringMacroAction(DeviceViewModel device, uint moduleId, string manufacturer, string family, string model, string serial,
+            MacroActionIsSupportedByCallback isSupportedBy = null, MacroActionCanExecuteCallback canExecute = null) :
+            this(device, moduleId, string.Format("|{1}|{2}|{3}", manufacturer, family, model, serial), isSupportedBy, canExecute)
+        { }
+
+        public SetVendorStringMacroAction(DeviceViewModel device, uint moduleId, string discoveryString,
+            MacroActionIsSupportedByCallback isSupportedBy = null, MacroActionCanExecuteCallback canExecute = null)
+            : base(device, moduleId, isSupportedBy, canExecute)
+        {
+            string desc = "Setting vendor string";
+
+            m_Name = desc;
+            m_Description = desc;
+            DiscoveryString = PadToLength(discoveryString);
+            m_FaultStep = (FaultStep) 16;
+        }
+
+        private string PadToLength(string discoveryString)
+        {
+            return discoveryString.PadRight(50, '\0');
+        }
+        
+        public override MacroActionToken CreateToken(Macro macro)
+        {
+            switch (Device.DspType)
+            {
+                case DspType.Dsp4:
+                    return new SetVendorStringMacroActionToken<GarsalinSDK.Audio.Common.DSP4.Commands.SetVendorString>(this, macro);
+                case DspType.Armonia:
+                case DspType.XpowerInside:
+                case DspType.NetWiz:
+                case DspType.XpowerL1200:
+                case DspType.XpowerML1000:
+                    return new SetVendorStringMacroActionToken<GarsalinSDK.Audio.Common.Adau.Commands.SetVendorString>(this, macro);
+                case DspType.MezzoAmp:
+                case DspType.MezzoProcessor:
+                    return new SetVendorStringMacroActionToken<SetVendorStringCommand>(this, macro);
+                default:
+                    throw new ArgumentOutOfRangeException();
+            }
+        }
+    }
+
+    public class SetVendorStringMacroActionToken<T>: CommandMacroActionToken<T> where T: Command
+    {
+        public uint ModuleId { get; private set; }
+        public string DiscoveryString { get; private set; }
+        private readonly DspType m_dspType;
+
+        public SetVendorStringMacroActionToken(DeviceMacroAction action, Macro macro) : base(action, macro)
+        {
+            SetVendorStringMacroAction discoveryStringMacroAction = action as SetVendorStringMacroAction;
+            ModuleId = discoveryStringMacroAction.ModuleId;
+            DiscoveryString = discoveryStringMacroAction.DiscoveryString;
+            m_dspType = action.Device.DspType;
+        }
+
+        protected override void ExecuteCommand(MacroActionArgs actionArgs)
+        {
+            base.ExecuteCommand(actionArgs);
+            RemoteEntity remoteEntity = actionArgs.Target as RemoteEntity;
+
+            switch (m_dspType)
+            {
+                case DspType.Dsp4:
+                    m_command = (T) Convert.ChangeType(new GarsalinSDK.Audio.Common.DSP4.Commands.SetVendorString(DiscoveryString), typeof(T));
+                    break;
+                case DspType.Armonia:
+                case DspType.XpowerInside:
+                case DspType.NetWiz:
+                case DspType.XpowerL1200:
+                case DspType.XpowerML1000:
+                    m_command = (T) Convert.ChangeType(new GarsalinSDK.Audio.Common.Adau.Commands.SetVendorString(ModuleId, DiscoveryString), typeof(T));
+                    break;
+                case DspType.MezzoAmp:
+                case DspType.MezzoProcessor:
+                    m_command = (T) Convert.ChangeType(new SetVendorStringCommand(DiscoveryString), typeof(T));
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException();
+            }
+
+            remoteEntity.Execute(m_command);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ArmoniaProManager.Plugin.DSPInit.Converter
+{
+    public enum NumberToListMode
+    {
+        SAME,
+        PROGRESSIVE,
+        REGRESSIVE
+    }
+}

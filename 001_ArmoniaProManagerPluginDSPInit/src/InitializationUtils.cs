@@ -1,0 +1,41 @@
+using Microsoft.Win32;
+using GarsalinSDK.Entities;
+using GarsalinSDK.Globalization;
+
+namespace ArmoniaProManager.Plugin.DSPInit
+{
+    public class InitializationUtils
+    {
+        public static bool ImportNewFirmware(string filter, DspType dspType, out string firmwarePath)
+        {
+            firmwarePath = null;
+            var openFileDialog = new OpenFileDialog();
+            openFileDialog.Filter = filter;
+            openFileDialog.CheckFileExists = true;
+            openFileDialog.CheckPathExists = true;
+            openFileDialog.Multiselect = false;
+            openFileDialog.Title = LocalizationManager.GetResource<string>(Localization.Helper.LocalizationSource, "OEM_InitializationSelectionImportFirmwareFileTitle");
+            openFileDialog.ValidateNames = true;
+            var v = openFileDialog.ShowDialog();
+
+            if (v != true)
+            {
+                return false;
+            }
+
+
+            var outFileName = System.IO.Path.Combine(GarsalinSDK.ArmoniaProMan.Common.Settings.SettingsManager.Istance.GetFirmwarePath(dspType), System.IO.Path.GetFileName(openFileDialog.FileName));
+            if (System.IO.File.Exists(outFileName))
+            {
+                System.IO.File.Delete(outFileName);
+            }
+
+            System.IO.File.Copy(openFileDialog.FileName, outFileName);
+
+            firmwarePath = outFileName;
+            return true;
+
+        }
+    }
+
+}
