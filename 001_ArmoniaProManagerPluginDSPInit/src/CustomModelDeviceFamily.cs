@@ -1,4 +1,4 @@
-using GarsalinSDK.Entities;
+using PowersoftSDK.Entities;
 
 namespace ArmoniaProManager.Plugin.DSPInit
 {
@@ -18,27 +18,27 @@ namespace ArmoniaProManager.Plugin.DSPInit
         {
             switch(this.m_DspType)
             {
-                case GarsalinSDK.Entities.DspType.V2:
+                case PowersoftSDK.Entities.DspType.V2:
                     return new DeviceFamilyMemorySlot[]
                     {
-                        new DeviceFamilyMemorySlot(){ Description="ListFile",MemoryAccess= GarsalinSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= GarsalinSDK.Entities.MemoryTypeEnum.ListFile, NumberOfPresets= 10},
-                        new DeviceFamilyMemorySlot(){ Description="EEPROM",MemoryAccess= GarsalinSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= GarsalinSDK.Entities.MemoryTypeEnum.EEProm, NumberOfPresets= 10},
+                        new DeviceFamilyMemorySlot(){ Description="ListFile",MemoryAccess= PowersoftSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= PowersoftSDK.Entities.MemoryTypeEnum.ListFile, NumberOfPresets= 10},
+                        new DeviceFamilyMemorySlot(){ Description="EEPROM",MemoryAccess= PowersoftSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= PowersoftSDK.Entities.MemoryTypeEnum.EEProm, NumberOfPresets= 10},
                     };
 
-                case GarsalinSDK.Entities.DspType.Evo:
-                case GarsalinSDK.Entities.DspType.EvoSE:
+                case PowersoftSDK.Entities.DspType.Evo:
+                case PowersoftSDK.Entities.DspType.EvoSE:
                     return new DeviceFamilyMemorySlot[]
                     {
-                        new DeviceFamilyMemorySlot(){ Description="ListFile",MemoryAccess= GarsalinSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= GarsalinSDK.Entities.MemoryTypeEnum.ListFile, NumberOfPresets= 0},
-                        new DeviceFamilyMemorySlot(){ Description="EEPROM",MemoryAccess= GarsalinSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= GarsalinSDK.Entities.MemoryTypeEnum.EEProm, NumberOfPresets= 0},
+                        new DeviceFamilyMemorySlot(){ Description="ListFile",MemoryAccess= PowersoftSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= PowersoftSDK.Entities.MemoryTypeEnum.ListFile, NumberOfPresets= 0},
+                        new DeviceFamilyMemorySlot(){ Description="EEPROM",MemoryAccess= PowersoftSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= PowersoftSDK.Entities.MemoryTypeEnum.EEProm, NumberOfPresets= 0},
                     };
 
                 default:
-                case GarsalinSDK.Entities.DspType.DCellV1:
+                case PowersoftSDK.Entities.DspType.DCellV1:
                     return new DeviceFamilyMemorySlot[]
                     {
-                        new DeviceFamilyMemorySlot(){ Description="ListFile",MemoryAccess= GarsalinSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= GarsalinSDK.Entities.MemoryTypeEnum.ListFile, NumberOfPresets= 4},
-                        new DeviceFamilyMemorySlot(){ Description="EEPROM",MemoryAccess= GarsalinSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= GarsalinSDK.Entities.MemoryTypeEnum.EEProm, NumberOfPresets= 4},
+                        new DeviceFamilyMemorySlot(){ Description="ListFile",MemoryAccess= PowersoftSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= PowersoftSDK.Entities.MemoryTypeEnum.ListFile, NumberOfPresets= 4},
+                        new DeviceFamilyMemorySlot(){ Description="EEPROM",MemoryAccess= PowersoftSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= PowersoftSDK.Entities.MemoryTypeEnum.EEProm, NumberOfPresets= 4},
                     };
             }
         }
@@ -47,11 +47,11 @@ namespace ArmoniaProManager.Plugin.DSPInit
         {
             get
             {
-                if (this.m_DspType == GarsalinSDK.Entities.DspType.V3 || this.m_DspType == GarsalinSDK.Entities.DspType.V3SE)
+                if (this.m_DspType == PowersoftSDK.Entities.DspType.V3 || this.m_DspType == PowersoftSDK.Entities.DspType.V3SE)
                 {
                     return "DIGIMOD-SERIES";
                 }
-                else if (m_DspType == GarsalinSDK.Entities.DspType.DCellV1)
+                else if (m_DspType == PowersoftSDK.Entities.DspType.DCellV1)
                 {
                     return "D-Cell-Series";
                 }

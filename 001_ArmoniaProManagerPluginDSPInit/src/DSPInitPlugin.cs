@@ -1,12 +1,12 @@
 using Caliburn.Micro;
 using System;
 using System.Collections.Generic;
-using GarsalinSDK.Plugins;
-using GarsalinSDK.Audio.Entities;
-using GarsalinSDK.Windows.Plugins;
+using PowersoftSDK.Plugins;
+using PowersoftSDK.Audio.Entities;
+using PowersoftSDK.Windows.Plugins;
 using ArmoniaProManager.Plugin.DSPInit.RootShell;
-using GarsalinSDK.UI.ViewModels.Shell;
-using GarsalinSDK.ArmoniaProMan.Common.Settings;
+using PowersoftSDK.UI.ViewModels.Shell;
+using PowersoftSDK.ArmoniaProMan.Common.Settings;
 
 namespace ArmoniaProManager.Plugin.DSPInit
 {
@@ -16,7 +16,7 @@ namespace ArmoniaProManager.Plugin.DSPInit
         #region members
         private RootShellPaneViewModel m_Shell;
         private IAudioPluginHost m_host;
-        private GarsalinSDK.ArmoniaProMan.Common.Interfaces.IArmoniaRelatedApplication m_ArmoniaInformation;
+        private PowersoftSDK.ArmoniaProMan.Common.Interfaces.IArmoniaRelatedApplication m_ArmoniaInformation;
         #endregion
 
         #region properties
@@ -35,7 +35,7 @@ namespace ArmoniaProManager.Plugin.DSPInit
                 throw new ArgumentNullException("host");
             }
             m_host = host;
-            m_ArmoniaInformation = (GarsalinSDK.ArmoniaProMan.Common.Interfaces.IArmoniaRelatedApplication)host;
+            m_ArmoniaInformation = (PowersoftSDK.ArmoniaProMan.Common.Interfaces.IArmoniaRelatedApplication)host;
         }
 
         #region Configuration is loaded
@@ -56,7 +56,7 @@ namespace ArmoniaProManager.Plugin.DSPInit
             base.OnActivate();
 
             //Let's add the right panel
-            IoC.Get<GarsalinSDK.UI.ViewModels.Shell.Shell>().Browser.Roots.Add(m_Shell = new RootShellPaneViewModel(m_host,this));
+            IoC.Get<PowersoftSDK.UI.ViewModels.Shell.Shell>().Browser.Roots.Add(m_Shell = new RootShellPaneViewModel(m_host,this));
 
             //let's set the root path
             SettingsManager.Istance.PresetRootPath = m_ArmoniaInformation.ArmoniaPath;
@@ -71,7 +71,7 @@ namespace ArmoniaProManager.Plugin.DSPInit
             // Carry on
             base.OnDeactivate();
             //Remove our control sets
-            IoC.Get<GarsalinSDK.UI.ViewModels.Shell.Shell>().Browser.Roots.Remove(m_Shell);
+            IoC.Get<PowersoftSDK.UI.ViewModels.Shell.Shell>().Browser.Roots.Remove(m_Shell);
             //Remove us as an assembly source (logic proxies)
             AssemblySource.Instance.Remove(this.GetType().Assembly);
 

@@ -1,5 +1,5 @@
-using GarsalinSDK.Audio.Models.DSP4;
-using GarsalinSDK.Entities;
+using PowersoftSDK.Audio.Models.DSP4;
+using PowersoftSDK.Entities;
 
 namespace ArmoniaProManager.Plugin.DSPInit
 {

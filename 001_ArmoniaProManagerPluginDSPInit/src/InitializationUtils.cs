@@ -1,6 +1,6 @@
 using Microsoft.Win32;
-using GarsalinSDK.Entities;
-using GarsalinSDK.Globalization;
+using PowersoftSDK.Entities;
+using PowersoftSDK.Globalization;
 
 namespace ArmoniaProManager.Plugin.DSPInit
 {
@@ -24,7 +24,7 @@ namespace ArmoniaProManager.Plugin.DSPInit
             }
 
 
-            var outFileName = System.IO.Path.Combine(GarsalinSDK.ArmoniaProMan.Common.Settings.SettingsManager.Istance.GetFirmwarePath(dspType), System.IO.Path.GetFileName(openFileDialog.FileName));
+            var outFileName = System.IO.Path.Combine(PowersoftSDK.ArmoniaProMan.Common.Settings.SettingsManager.Istance.GetFirmwarePath(dspType), System.IO.Path.GetFileName(openFileDialog.FileName));
             if (System.IO.File.Exists(outFileName))
             {
                 System.IO.File.Delete(outFileName);

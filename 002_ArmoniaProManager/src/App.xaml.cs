@@ -11,5 +11,6 @@ public partial class App : InstanceAwareApplication
     {
         // Applies App.xaml, whose x:Class must stay ArmoniaProManager.App.
         InitializeComponent();
+        new Framework.Bootstrapper().Initialize();
     }
 }

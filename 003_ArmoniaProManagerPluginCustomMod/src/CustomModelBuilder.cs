@@ -2,15 +2,10 @@ using System;
 using System.Collections.Generic;
 using Caliburn.Micro;
 
-using PowersoftSDK.Audio.Models.Flexa;
-using PowersoftSDK.Entities;
 using PowersoftSDK.Plugins;
-using PowersoftSDK.UI.ViewModels.Shell;
-using PowersoftSDK.Windows;
 using PowersoftSDK.Windows.Plugins;
 
 using ArmoniaProManager.Plugin.CustomModelBuilder.RootShell;
-using PowersoftSDK.Audio;
 using PowersoftSDK.Audio.Entities;
 
 namespace ArmoniaProManager.Plugin.CustomModelBuilder

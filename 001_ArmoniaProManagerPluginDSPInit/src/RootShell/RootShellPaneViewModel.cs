@@ -3,22 +3,22 @@ using ArmoniaProManager.Plugin.DSPInit.Model;
 using ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels;
 using Caliburn.Micro;
 using Newtonsoft.Json;
-using GarsalinSDK.Audio.Entities;
-using GarsalinSDK.ArmoniaProMan.Common.Interfaces;
-using GarsalinSDK.ArmoniaProMan.Common.Model;
-using GarsalinSDK.ArmoniaProMan.Common.Remote;
-using GarsalinSDK.ArmoniaProMan.Common.Settings;
-using GarsalinSDK.Diagnostics.Logging;
-using GarsalinSDK.Events;
-using GarsalinSDK.Extensions;
-using GarsalinSDK.Globalization;
-using GarsalinSDK.MVVM.Windows.Extensions;
-using GarsalinSDK.UI.Shell;
-using GarsalinSDK.UI.ViewModels.Shell;
-using GarsalinSDK.UI.ViewModels.WizardShell;
-using GarsalinSDK.UI.WizardShell;
-using GarsalinSDK.WebSDK.OEM.Interfaces;
-using GarsalinSDK.WebSDK.OEM.Models.CompaniesAggregations;
+using PowersoftSDK.Audio.Entities;
+using PowersoftSDK.ArmoniaProMan.Common.Interfaces;
+using PowersoftSDK.ArmoniaProMan.Common.Model;
+using PowersoftSDK.ArmoniaProMan.Common.Remote;
+using PowersoftSDK.ArmoniaProMan.Common.Settings;
+using PowersoftSDK.Diagnostics.Logging;
+using PowersoftSDK.Events;
+using PowersoftSDK.Extensions;
+using PowersoftSDK.Globalization;
+using PowersoftSDK.MVVM.Windows.Extensions;
+using PowersoftSDK.UI.Shell;
+using PowersoftSDK.UI.ViewModels.Shell;
+using PowersoftSDK.UI.ViewModels.WizardShell;
+using PowersoftSDK.UI.WizardShell;
+using PowersoftSDK.WebSDK.OEM.Interfaces;
+using PowersoftSDK.WebSDK.OEM.Models.CompaniesAggregations;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -135,7 +135,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.RootShell
         protected override void OnActivate()
         {
             base.OnActivate();
-            var shell = IoC.Get<GarsalinSDK.UI.ViewModels.Shell.Shell>();
+            var shell = IoC.Get<PowersoftSDK.UI.ViewModels.Shell.Shell>();
             SettingsManager.Istance.EnsureSettingsPath();
 
             KnownModels = SettingsManager.Istance.GetKnownModels(loadModels: true);
@@ -192,7 +192,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.RootShell
         {
             m_CurrentPanel = 0;
 
-            var p = this.FindParents<GarsalinSDK.UI.ViewModels.Shell.LocalizableConductor<GarsalinSDK.UI.WizardShell.IWizardShellPane>.Collection.TwoWaySequential>().FirstOrDefault();
+            var p = this.FindParents<PowersoftSDK.UI.ViewModels.Shell.LocalizableConductor<PowersoftSDK.UI.WizardShell.IWizardShellPane>.Collection.TwoWaySequential>().FirstOrDefault();
             if (p != null)
             {
                 p.MoveToPreviousItem();

@@ -7,59 +7,45 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Threading;
 using ArmoniaProManager.DataManager;
-using ArmoniaProManager.Extensions;
-using ArmoniaProManager.Images;
 using ArmoniaProManager.Localization;
 using ArmoniaProManager.Model;
 using ArmoniaProManager.RemoteController;
-using ArmoniaProManager.RemoteController.Presets;
-using ArmoniaProManager.RemoteController.Xsignal;
-using ArmoniaProManager.Scripting;
 using ArmoniaProManager.Shell;
-using Armonia.UI;
-using Armonia.UI.Shell;
 using Caliburn.Micro;
-using GarsalinSDK;
-using GarsalinSDK.Audio.Common.Equalizers.Interfaces;
-using GarsalinSDK.Audio.Entities;
-using GarsalinSDK.Audio.Entities.Interfaces;
-using GarsalinSDK.Audio.Extensions.SpeakersLibrary;
-using GarsalinSDK.Controls;
-using GarsalinSDK.Controls.DragDrop;
-using GarsalinSDK.Diagnostics.Exceptions;
-using GarsalinSDK.Diagnostics.Logging;
-using GarsalinSDK.Entities;
-using GarsalinSDK.Entities.Interfaces;
-using GarsalinSDK.Events;
-using GarsalinSDK.Events.Manager;
-using GarsalinSDK.ArmoniaProMan.Common.Interfaces;
-using GarsalinSDK.Extensions;
-using GarsalinSDK.Globalization;
-using GarsalinSDK.Globalization.Interfaces;
-using GarsalinSDK.Interfaces;
-using GarsalinSDK.IO;
-using GarsalinSDK.MVVM;
-using GarsalinSDK.MVVM.Interfaces;
-using GarsalinSDK.MVVM.SelectPathDialog;
-using GarsalinSDK.MVVM.Windows;
-using GarsalinSDK.MVVM.Windows.Extensions;
-using GarsalinSDK.MVVM.Windows.Interfaces;
-using GarsalinSDK.MVVM.Windows.MessageBoxes;
-using GarsalinSDK.Network;
-using GarsalinSDK.Plugins;
-using GarsalinSDK.UI;
-using GarsalinSDK.UI.Shell;
-using GarsalinSDK.UI.SplashScreen;
-using GarsalinSDK.UI.Views.Shell;
-using GarsalinSDK.Windows.Dialogs;
+using PowersoftSDK.Audio.Entities;
+using PowersoftSDK.Audio.Entities.Interfaces;
+using PowersoftSDK.Audio.Extensions.SpeakersLibrary;
+using PowersoftSDK.Controls.DragDrop;
+using PowersoftSDK.Diagnostics.Exceptions;
+using PowersoftSDK.Diagnostics.Logging;
+using LogManager = PowersoftSDK.Diagnostics.Logging.LogManager;
+using PowersoftSDK.Entities;
+using PowersoftSDK.Entities.Interfaces;
+using PowersoftSDK.Events.Manager;
+using EventManager = PowersoftSDK.Events.Manager.EventManager;
+using PowersoftSDK.ArmoniaProMan.Common.Interfaces;
+using PowersoftSDK.Extensions;
+using PowersoftSDK.Globalization;
+using PowersoftSDK.Globalization.Interfaces;
+using PowersoftSDK.Interfaces;
+using PowersoftSDK.IO;
+using PowersoftSDK.MVVM;
+using PowersoftSDK.MVVM.SelectPathDialog;
+using PowersoftSDK.MVVM.Windows;
+using PowersoftSDK.MVVM.Windows.Extensions;
+using PowersoftSDK.MVVM.Windows.Interfaces;
+using PowersoftSDK.MVVM.Windows.MessageBoxes;
+using PowersoftSDK.Network;
+using PowersoftSDK.Plugins;
+using PowersoftSDK.UI.SplashScreen;
+using PowersoftSDK.Windows.Dialogs;
 using Shell=ArmoniaProManager.Shell;
-using GarsalinSDK.UI.ViewModels.Shell;
-using GarsalinSDK.WebSDK.OAuth.Interfaces;
-using GarsalinSDK.WebSDK.OEM.Interfaces;
+using PowersoftSDK.WebSDK.OAuth.Interfaces;
+using PowersoftSDK.WebSDK.OEM.Interfaces;
 
 namespace ArmoniaProManager.Framework
 {
-    public class Bootstrapper : Bootstrapper<GarsalinSDK.UI.Shell.IShell, Host>.WithPlugins.WithSplashScreen<ISplashScreen>
+    public class Bootstrapper : Bootstrapper<PowersoftSDK.UI.Shell.IShell, Host>.WithPlugins.WithSplashScreen<ISplashScreen>
     {
         static Bootstrapper m_Bootstrapper;
         static bool m_UnhandledDispatcherExceptionSignaled;
@@ -93,8 +79,8 @@ namespace ArmoniaProManager.Framework
                 yield return assembly;
             }
 
-            yield return typeof(GarsalinSDK.UI.ViewModels.Shell.Shell).Assembly;
-            yield return typeof(GarsalinSDK.UI.Views.Shell.Shell).Assembly;
+            yield return typeof(PowersoftSDK.UI.ViewModels.Shell.Shell).Assembly;
+            yield return typeof(PowersoftSDK.UI.Views.Shell.Shell).Assembly;
             yield return typeof(Armonia.UI.ViewModels.Shell.Shell).Assembly;
             yield return typeof(Armonia.UI.Views.Shell.Shell).Assembly;
         }
@@ -163,7 +149,7 @@ namespace ArmoniaProManager.Framework
         }
 
         [Export(typeof(ShowAdvancedMessageBox))]
-        static AdvancedMessageBoxResult ShowAdvancedMessageBox(string message, string title = null, AdvancedMessageBoxButton buttons = AdvancedMessageBoxButton.Ok, MessageBoxImage image = MessageBoxImage.Asterisk, AdvancedMessageBoxResult defaultResult = AdvancedMessageBoxResult.Ok)
+        static AdvancedMessageBoxResult ShowAdvancedMessageBox(string message, string title = null, AdvancedMessageBoxButton buttons = AdvancedMessageBoxButton.OK, MessageBoxImage image = MessageBoxImage.Asterisk, AdvancedMessageBoxResult defaultResult = AdvancedMessageBoxResult.OK)
         {
             AdvancedMessageBoxResult result = AdvancedMessageBoxResult.None;
             Execute.OnUIThread(() =>

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows;
-using Armonia.UI;
-using Armonia.UI.Converters;
 using Armonia.UI.Menu;
 using Armonia.UI.ViewModels.Menu;
 using Caliburn.Micro;
 using PowersoftSDK.Extensions;
-using PowersoftSDK.MVVM.Windows.Extensions;
 using PowersoftSDK.MVVM.Windows.Interfaces;
 using PowersoftSDK.UI.ContextMenu;
 

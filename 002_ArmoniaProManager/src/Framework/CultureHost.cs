@@ -11,7 +11,6 @@ using PowersoftSDK.Diagnostics.Logging;
 using PowersoftSDK.Extensions;
 using PowersoftSDK.Globalization;
 using PowersoftSDK.Globalization.Interfaces;
-using PowersoftSDK.Windows;
 
 namespace ArmoniaProManager.Framework;
 

@@ -1,9 +1,10 @@
 using Caliburn.Micro;
 using PowersoftSDK.Extensions;
 using PowersoftSDK.MVVM;
+using PowersoftSDK.MVVM.Windows.Interfaces;
+using PowersoftSDK.MVVM.Windows.MessageBoxes;
 using PowersoftSDK.Controls.Converters;
 using PowersoftSDK.Windows;
-using PowersoftSDK.Windows.AttachedBehaviours;
 using PowersoftSDK.Windows.Dialogs;
 using PowersoftSDK.Windows.Extensions;
 using PowersoftSDK.Windows.Input;
@@ -19,10 +20,11 @@ using Action = System.Action;
 
 namespace ArmoniaProManager.Framework
 {
+	using Localization = PowersoftSDK.Windows.AttachedBehaviours.Localization;
+
 	/// <summary>
 	/// Implementa un <see cref="IWindowManager"/> con il pieno supporto alla localizzazione e di base per l'applicazione <see cref="Application.Current"/>.
 	/// </summary>
-	[Export( typeof( IWindowManagerEx ) ), Export( typeof( IWindowManager ) )]
 	public class CustomWindowManager : WindowManager, IWindowManagerEx
 	{
 		/// <summary>
@@ -258,9 +260,11 @@ namespace ArmoniaProManager.Framework
 			ShowWindowFromViewModel( null, viewModel, null, null );
 		}
 
-		public void ShowMessageBox( Object rootViewModel, String message, String title = null, MessageBoxButton buttons = MessageBoxButton.OK, MessageBoxImage image = MessageBoxImage.Asterisk, MessageBoxResult defaultResult = MessageBoxResult.OK, Action<IMessageBox> callback = null, Object context = null )
+		public MessageBoxResult ShowMessageBox( Object rootViewModel, String message, String title = null, MessageBoxButton buttons = MessageBoxButton.OK, MessageBoxImage image = MessageBoxImage.Asterisk, MessageBoxResult defaultResult = MessageBoxResult.OK, Action<IMessageBox> callback = null, Object context = null )
 		{
-			ShowMessageBox( rootViewModel, IoC.Get<CreateMessageBox>()( message, title, buttons, image, defaultResult ), callback, context );
+			var viewModel = IoC.Get<CreateMessageBox>()( message, title, buttons, image, defaultResult );
+			ShowMessageBox( rootViewModel, viewModel, callback, context );
+			return viewModel.GetResult();
 		}
 
 		public MessageBoxResult ShowMessageBox( Object rootViewModel, String message, String title = null, MessageBoxButton buttons = MessageBoxButton.OK, MessageBoxImage image = MessageBoxImage.Asterisk, MessageBoxResult defaultResult = MessageBoxResult.OK, Object context = null )
@@ -508,9 +512,9 @@ namespace ArmoniaProManager.Framework
         /// <param name="viewModel"></param>
         /// <param name="context"></param>
         /// <returns></returns>
-        public override Page CreatePage( Object viewModel, Object context )
+        public override Page CreatePage( Object viewModel, Object context, IDictionary<string, object> settings )
 		{
-			Page page = base.CreatePage( viewModel, context );
+			Page page = base.CreatePage( viewModel, context, settings );
 
 			ILocalized localized = viewModel as ILocalized;
 			if( localized != null && !ConventionManager.HasBinding( page, Localization.CultureProperty ) )
@@ -529,9 +533,9 @@ namespace ArmoniaProManager.Framework
 		/// <param name="isDialog"></param>
 		/// <param name="context"></param>
 		/// <returns></returns>
-		protected override System.Windows.Window CreateWindow( object viewModel, Boolean isDialog, Object context )
+		protected override System.Windows.Window CreateWindow( object viewModel, Boolean isDialog, Object context, IDictionary<string, object> settings = null )
 		{
-			Window window = base.CreateWindow( viewModel, isDialog, context );
+			Window window = base.CreateWindow( viewModel, isDialog, context, settings );
 
 			ILocalized localized = viewModel as ILocalized;
 			if( localized != null )
@@ -552,7 +556,7 @@ namespace ArmoniaProManager.Framework
 			return window;
 		}
 		
-		public AdvancedMessageBoxResult ShowAdvancedMessageBox( Object rootViewModel, String message, String title = null, AdvancedMessageBoxButton buttons = AdvancedMessageBoxButton.Ok, MessageBoxImage image = MessageBoxImage.Asterisk, AdvancedMessageBoxResult defaultResult = AdvancedMessageBoxResult.OK, Object context = null )
+		public AdvancedMessageBoxResult ShowAdvancedMessageBox( Object rootViewModel, String message, String title = null, AdvancedMessageBoxButton buttons = AdvancedMessageBoxButton.OK, MessageBoxImage image = MessageBoxImage.Asterisk, AdvancedMessageBoxResult defaultResult = AdvancedMessageBoxResult.OK, Object context = null )
 		{
 			var viewModel = IoC.Get<CreateAdvancedMessageBox>()( message, title, buttons, image, defaultResult );
 
@@ -614,7 +618,7 @@ namespace ArmoniaProManager.Framework
 			} );
 		}
 
-		public void ShowAdvancedMessageBox( Object rootViewModel, String message, String title = null, AdvancedMessageBoxButton buttons = AdvancedMessageBoxButton.Ok, MessageBoxImage image = MessageBoxImage.Asterisk, AdvancedMessageBoxResult defaultResult = AdvancedMessageBoxResult.OK, Action<IAdvancedMessageBox> callback = null, Object context = null )
+		public void ShowAdvancedMessageBox( Object rootViewModel, String message, String title = null, AdvancedMessageBoxButton buttons = AdvancedMessageBoxButton.OK, MessageBoxImage image = MessageBoxImage.Asterisk, AdvancedMessageBoxResult defaultResult = AdvancedMessageBoxResult.OK, Action<IAdvancedMessageBox> callback = null, Object context = null )
 		{
 			ShowAdvancedMessageBox( rootViewModel, IoC.Get<CreateAdvancedMessageBox>()( message, title, buttons, image, defaultResult ), callback, context );
 		}
@@ -655,7 +659,7 @@ namespace ArmoniaProManager.Framework
 			return new SelectedPathDialogResult( viewModel.Filter, viewModel.FilterIndex, paths );
 		}
 		
-		public AdvancedMessageBoxResult ShowDesyncMessageBox( Object rootViewModel, String message, String title = null, AdvancedMessageBoxButton buttons = AdvancedMessageBoxButton.Ok, MessageBoxImage image = MessageBoxImage.Asterisk, AdvancedMessageBoxResult defaultResult = AdvancedMessageBoxResult.OK, Object context = null )
+		public AdvancedMessageBoxResult ShowDesyncMessageBox( Object rootViewModel, String message, String title = null, AdvancedMessageBoxButton buttons = AdvancedMessageBoxButton.OK, MessageBoxImage image = MessageBoxImage.Asterisk, AdvancedMessageBoxResult defaultResult = AdvancedMessageBoxResult.OK, Object context = null )
 		{
 			throw new NotImplementedException();
 		}

@@ -1,7 +1,6 @@
 using PowersoftSDK.Diagnostics.Logging;
 using System;
 using ArmoniaProManager.Properties;
-using PowersoftSDK;
 using System.IO;
 
 namespace ArmoniaProManager.Framework

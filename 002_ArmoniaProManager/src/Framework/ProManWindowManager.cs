@@ -13,9 +13,7 @@ using Caliburn.Micro;
 using PowersoftSDK.AutoUpdate.Interfaces;
 using PowersoftSDK.MVVM.Windows;
 using PowersoftSDK.MVVM.Windows.Interfaces;
-using PowersoftSDK.MVVM.Windows.MessageBoxes;
 using PowersoftSDK.UI;
-using PowersoftSDK.UI.Interface;
 
 namespace ArmoniaProManager.Framework;
 

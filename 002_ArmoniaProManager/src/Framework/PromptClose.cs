@@ -9,7 +9,7 @@ public class PromptClose : IResult
 {
 	public event EventHandler<ResultCompletionEventArgs> Completed;
 
-	public void Execute(ActionExecutionContext context)
+	public void Execute(CoroutineExecutionContext context)
 	{
 		if (context.Target is IViewAware)
 		{

@@ -1,22 +1,16 @@
 using Armonia.Common;
-using Armonia.UI;
 using ArmoniaProManager.Localization;
-using static ArmoniaProManager.Localization.Helper;
 using ArmoniaProManager.Properties;
 using ArmoniaProManager.RemoteController;
 using Caliburn.Micro;
 using Newtonsoft.Json;
-using PowersoftSDK;
 using PowersoftSDK.ArmoniaProMan.Common.Interfaces;
 using PowersoftSDK.ArmoniaProMan.Common.Remote;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
-using PowersoftSDK.Audio.Common.Helper;
 using PowersoftSDK.Audio.Entities;
-using PowersoftSDK.Audio.Entities.RoutingLayout;
-using PowersoftSDK.Audio.Entities.Status;
-using PowersoftSDK.Audio.Windows;
 using PowersoftSDK.Audio.Windows.InstallActions;
 using PowersoftSDK.Diagnostics.Logging;
+using LogManager = PowersoftSDK.Diagnostics.Logging.LogManager;
 using PowersoftSDK.Entities;
 using PowersoftSDK.Entities.Interfaces;
 using PowersoftSDK.Events;
@@ -27,7 +21,6 @@ using PowersoftSDK.Interfaces;
 using PowersoftSDK.IO;
 using PowersoftSDK.MVVM;
 using PowersoftSDK.MVVM.BaseHostApplication;
-using PowersoftSDK.MVVM.Interfaces;
 using PowersoftSDK.MVVM.Windows;
 using PowersoftSDK.Network;
 using PowersoftSDK.Network.Abstraction;
@@ -39,21 +32,17 @@ using PowersoftSDK.Network.Extensions;
 using PowersoftSDK.PackageManager;
 using PowersoftSDK.Plugins;
 using PowersoftSDK.SpeakerPreset;
-using PowersoftSDK.UI;
 using PowersoftSDK.UI.Shell;
-using PowersoftSDK.UI.ViewModels.Shell;
-using PowersoftSDK.Utilities;
 using PowersoftSDK.Windows.Plugins;
 using PowersoftSDK.Windows.Skinning;
-using PowersoftSDK.WebSDK.OAuth;
 using PowersoftSDK.WebSDK.OAuth.Interfaces;
-using PowersoftSDK.WebSDK.OEM;
 using PowersoftSDK.WebSDK.OEM.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using Path = System.IO.Path;
 using System.IO.Ports;
 using System.Linq;
 using System.Net;
@@ -212,7 +201,7 @@ namespace ArmoniaProManager.Model
 
         private void RemoteController_MessageReceived(EventArgsWrapper<string> e)
         {
-            var shell = IoC.Get<Shell>();
+            var shell = IoC.Get<PowersoftSDK.UI.ViewModels.Shell.Shell>();
 
             if (shell?.LoggedUserProvider is null || !shell.LoggedUserProvider.IsLoggedIn)
                 return;
@@ -509,13 +498,13 @@ namespace ArmoniaProManager.Model
 
             var details = string.Empty;
 
-            var format = LocalizationManager.GetResource<string>(LocalizationSource,
+            var format = LocalizationManager.GetResource<string>(Helper.LocalizationSource,
                 TextKeys.RequestActionAfterDesynchronizationFormat)!;
 
             var message = string.Format(format, entity.Name, args.Entries.Count(), details);
             var shouldRealign = IoC.Get<ShowMessageBox>();
             if (!args.Handled && shouldRealign(message,
-                    LocalizationManager.GetResource<string>(LocalizationSource,
+                    LocalizationManager.GetResource<string>(Helper.LocalizationSource,
                         TextKeys.RealignCurrentStateUsingExpectedQuestion)!,
                     MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes) == MessageBoxResult.Yes)
             {
@@ -663,8 +652,8 @@ namespace ArmoniaProManager.Model
 
         private void OnDesync(object sender, object e)
         {
-            var showDesynchWindow = IoC.Get<ShowDesynchWindow>();
-            showDesynchWindow(e, LocalizationManager.GetResource<string>(LocalizationSource,
+            var showDesynchWindow = IoC.Get<ShowDesyncCloudWindow>();
+            showDesynchWindow(e, LocalizationManager.GetResource<string>(Helper.LocalizationSource,
                 TextKeys.RealignCurrentStateUsingExpectedQuestion)!);
         }
 
@@ -708,7 +697,7 @@ namespace ArmoniaProManager.Model
         /// <returns>Returns <paramref name="culture"/> is translation is available; otherwise, returns the default host culture.</returns>
         private CultureInfo EnsureCulture(ICultureHost cultureHost, CultureInfo culture)
         {
-            var assembly = typeof(App).Assembly;
+            var assembly = typeof(Host).Assembly;
 
             var availableCultures = assembly.GetAvailableLocalizationCultures(SearchOption.AllDirectories);
 

@@ -1,29 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using Armonia.Common.Dispatching;
-using Armonia.UI;
 using Armonia.UI.Menu;
 using Armonia.UI.Options;
-using Armonia.UI.Project;
 using Armonia.UI.Shell;
 using Armonia.UI.StatusBar;
 using Caliburn.Micro;
-using Armonia.UI.Managers;
-using PowersoftSDK.Audio.Common;
-using PowersoftSDK.Audio.Common.Fir;
 using PowersoftSDK.Audio.Entities;
-using PowersoftSDK.Audio.Helpers;
-using PowersoftSDK.Audio.Interop;
-using PowersoftSDK.Audio.Windows;
-using PowersoftSDK.Audio.Windows.Interfaces;
 using PowersoftSDK.ComponentModel;
-using PowersoftSDK.Entities;
 using PowersoftSDK.Events;
-using PowersoftSDK.MVVM.Enums;
-using PowersoftSDK.MVVM.Interfaces;
 using PowersoftSDK.MVVM.Windows.Interfaces;
-using PowersoftSDK.UI;
 
 namespace ArmoniaProManager.Shell {
   public partial class ArmoniaShell : IShell {

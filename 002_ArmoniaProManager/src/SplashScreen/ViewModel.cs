@@ -1,12 +1,7 @@
 using Caliburn.Micro;
-using PowersoftSDK.Audio.Windows.Skinning;
-using PowersoftSDK.Entities;
 using PowersoftSDK.MVVM.Windows.Extensions;
-using PowersoftSDK.Network;
 using PowersoftSDK.Plugins;
 using PowersoftSDK.UI.SplashScreen;
-using PowersoftSDK.UI.ViewModels.SplashScreen;
-using PowersoftSDK.Windows;
 using PowersoftSDK.Windows.Extensions;
 using PowersoftSDK.Windows.Plugins;
 using PowersoftSDK.Windows.Skinning;

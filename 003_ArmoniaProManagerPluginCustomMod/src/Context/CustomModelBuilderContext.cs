@@ -1,5 +1,4 @@
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
-using PowersoftSDK.Entities;
 
 namespace ArmoniaProManager.Plugin.CustomModelBuilder.Context
 {

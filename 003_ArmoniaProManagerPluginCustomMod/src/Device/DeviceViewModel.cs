@@ -1,7 +1,6 @@
 using Caliburn.Micro;
 using System.Collections;
 using System.Collections.Generic;
-using PowersoftSDK.Entities;
 using PowersoftSDK.Network;
 using PowersoftSDK.MVVM.Windows;
 using PowersoftSDK.Audio.Common.Adau.Commands;

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using PowersoftSDK.MVVM.Windows.Extensions;
 
 namespace ArmoniaProManager.Plugin.CustomModelBuilder.RootShell
 {

@@ -7,10 +7,8 @@ using Caliburn.Micro;
 
 using PowersoftSDK.Audio.Entities;
 using ArmoniaProManager.Plugin.CustomModelBuilder.Localization;
-using PowersoftSDK.Graphics;
 using PowersoftSDK.UI.ViewModels.Shell;
 using PowersoftSDK.UI.ViewModels.WizardShell;
-using PowersoftSDK.Windows;
 using PowersoftSDK.MVVM.Windows.Extensions;
 using PowersoftSDK.Globalization;
 using PowersoftSDK.UI.WizardShell;

@@ -2,11 +2,11 @@ using ArmoniaProManager.Plugin.DSPInit.Context;
 using ArmoniaProManager.Plugin.DSPInit.Device;
 using Caliburn.Micro;
 using Newtonsoft.Json;
-using GarsalinSDK.ArmoniaProMan.Common;
-using GarsalinSDK.ArmoniaProMan.Common.Converters;
-using GarsalinSDK.ArmoniaProMan.Common.Model;
-using GarsalinSDK.Macroing;
-using GarsalinSDK.Network;
+using PowersoftSDK.ArmoniaProMan.Common;
+using PowersoftSDK.ArmoniaProMan.Common.Converters;
+using PowersoftSDK.ArmoniaProMan.Common.Model;
+using PowersoftSDK.Macroing;
+using PowersoftSDK.Network;
 using System;
 using System.IO;
 using System.Reflection;
@@ -184,13 +184,13 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
             m_configurationFilePath = configurationFilePath;
         }
 
-        private void m_connection_ScpUploadCompleted(GarsalinSDK.ArmoniaProMan.Security.SecureConnection obj, GarsalinSDK.ArmoniaProMan.Security.ScpUploadCompletedEventArgs e)
+        private void m_connection_ScpUploadCompleted(PowersoftSDK.ArmoniaProMan.Security.SecureConnection obj, PowersoftSDK.ArmoniaProMan.Security.ScpUploadCompletedEventArgs e)
         {
             detachHandlers();
             base.SignalSuccess();
         }
 
-        private void m_connection_ScpErrorOccurred(GarsalinSDK.ArmoniaProMan.Security.SecureConnection obj, Renci.SshNet.Common.ExceptionEventArgs e)
+        private void m_connection_ScpErrorOccurred(PowersoftSDK.ArmoniaProMan.Security.SecureConnection obj, Renci.SshNet.Common.ExceptionEventArgs e)
         {
             SignalFailure();
             detachHandlers();

@@ -1,6 +1,6 @@
 using ArmoniaProManager.Plugin.DSPInit.Device;
-using GarsalinSDK.Macroing;
-using GarsalinSDK.Network;
+using PowersoftSDK.Macroing;
+using PowersoftSDK.Network;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
 {

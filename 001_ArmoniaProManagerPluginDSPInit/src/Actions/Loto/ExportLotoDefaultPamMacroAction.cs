@@ -1,10 +1,10 @@
-using GarsalinSDK.ArmoniaProMan.Common;
-using GarsalinSDK.ArmoniaProMan.Common.Model;
+using PowersoftSDK.ArmoniaProMan.Common;
+using PowersoftSDK.ArmoniaProMan.Common.Model;
 using System.Collections.Generic;
 
 using ArmoniaProManager.Plugin.DSPInit.Device;
-using GarsalinSDK.Macroing;
-using GarsalinSDK.Network;
+using PowersoftSDK.Macroing;
+using PowersoftSDK.Network;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
 {

@@ -1,13 +1,13 @@
 using System;
 using ArmoniaProManager.Plugin.DSPInit.Device;
-using GarsalinSDK.Audio.Common.Adau.Commands;
-using GarsalinSDK.Audio.Common.DSP4.Commands;
-using GarsalinSDK.ArmoniaProMan.Common.Enum;
+using PowersoftSDK.Audio.Common.Adau.Commands;
+using PowersoftSDK.Audio.Common.DSP4.Commands;
+using PowersoftSDK.ArmoniaProMan.Common.Enum;
 using IPALProtocol.Commands;
-using GarsalinSDK.Entities;
-using GarsalinSDK.Audio.Entities;
-using GarsalinSDK.Macroing;
-using GarsalinSDK.Network;
+using PowersoftSDK.Entities;
+using PowersoftSDK.Audio.Entities;
+using PowersoftSDK.Macroing;
+using PowersoftSDK.Network;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
 {

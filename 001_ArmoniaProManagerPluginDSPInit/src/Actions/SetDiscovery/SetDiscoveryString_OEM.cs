@@ -1,11 +1,11 @@
 using ArmoniaProManager.Plugin.DSPInit.Device;
-using GarsalinSDK.Audio.Common.Adau.Commands;
-using GarsalinSDK.Audio.Common.DSP4.Commands;
-using GarsalinSDK.ArmoniaProMan.Common.Enum;
-using GarsalinSDK.Globalization;
-using GarsalinSDK.Entities;
-using GarsalinSDK.Macroing;
-using GarsalinSDK.Network;
+using PowersoftSDK.Audio.Common.Adau.Commands;
+using PowersoftSDK.Audio.Common.DSP4.Commands;
+using PowersoftSDK.ArmoniaProMan.Common.Enum;
+using PowersoftSDK.Globalization;
+using PowersoftSDK.Entities;
+using PowersoftSDK.Macroing;
+using PowersoftSDK.Network;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
 {
@@ -38,9 +38,9 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
         public override MacroActionToken CreateToken(Macro macro)
         {
             if (Device.DspType == DspType.Dsp4)
-                return new SetDiscoveryStringMacroActionToken<GarsalinSDK.Audio.Common.DSP4.Commands.SetDiscoveryString>(this, macro);
+                return new SetDiscoveryStringMacroActionToken<PowersoftSDK.Audio.Common.DSP4.Commands.SetDiscoveryString>(this, macro);
 
-            return new SetDiscoveryStringMacroActionToken<GarsalinSDK.Audio.Common.Adau.Commands.SetDiscoveryString>(this, macro);
+            return new SetDiscoveryStringMacroActionToken<PowersoftSDK.Audio.Common.Adau.Commands.SetDiscoveryString>(this, macro);
         }
     }
 
@@ -70,10 +70,10 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
                 case DspType.NetWiz:
                 case DspType.XpowerML1000:
                 case DspType.XpowerL1200:
-                    m_command = (T)System.Convert.ChangeType(new GarsalinSDK.Audio.Common.Adau.Commands.SetDiscoveryString(ModuleId, DiscoveryString), typeof(T));
+                    m_command = (T)System.Convert.ChangeType(new PowersoftSDK.Audio.Common.Adau.Commands.SetDiscoveryString(ModuleId, DiscoveryString), typeof(T));
                     break;
                 case DspType.Dsp4:
-                    m_command = (T)System.Convert.ChangeType(new GarsalinSDK.Audio.Common.DSP4.Commands.SetDiscoveryString(DiscoveryString), typeof(T));
+                    m_command = (T)System.Convert.ChangeType(new PowersoftSDK.Audio.Common.DSP4.Commands.SetDiscoveryString(DiscoveryString), typeof(T));
                     break;
                 case DspType.MezzoAmp:
                 case DspType.MezzoProcessor:

@@ -1,10 +1,10 @@
 using System;
 using ArmoniaProManager.Plugin.DSPInit.Device;
-using GarsalinSDK.Audio.Common.Adau.Commands;
-using GarsalinSDK.ArmoniaProMan.Common.Enum;
-using GarsalinSDK.Entities;
-using GarsalinSDK.Macroing;
-using GarsalinSDK.Network;
+using PowersoftSDK.Audio.Common.Adau.Commands;
+using PowersoftSDK.ArmoniaProMan.Common.Enum;
+using PowersoftSDK.Entities;
+using PowersoftSDK.Macroing;
+using PowersoftSDK.Network;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
 {

@@ -1,12 +1,12 @@
 using System;
 using ArmoniaProManager.Plugin.DSPInit.Device;
-using GarsalinSDK.Audio.Common.Adau.Commands;
-using GarsalinSDK.Audio.Common.DSP4.Commands;
+using PowersoftSDK.Audio.Common.Adau.Commands;
+using PowersoftSDK.Audio.Common.DSP4.Commands;
 using IPALProtocol.Commands;
-using GarsalinSDK.ArmoniaProMan.Common.Enum;
-using GarsalinSDK.Entities;
-using GarsalinSDK.Macroing;
-using GarsalinSDK.Network;
+using PowersoftSDK.ArmoniaProMan.Common.Enum;
+using PowersoftSDK.Entities;
+using PowersoftSDK.Macroing;
+using PowersoftSDK.Network;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
 {
@@ -41,13 +41,13 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
             switch (Device.DspType)
             {
                 case DspType.Dsp4:
-                    return new SetVendorStringMacroActionToken<GarsalinSDK.Audio.Common.DSP4.Commands.SetVendorString>(this, macro);
+                    return new SetVendorStringMacroActionToken<PowersoftSDK.Audio.Common.DSP4.Commands.SetVendorString>(this, macro);
                 case DspType.Armonia:
                 case DspType.XpowerInside:
                 case DspType.NetWiz:
                 case DspType.XpowerL1200:
                 case DspType.XpowerML1000:
-                    return new SetVendorStringMacroActionToken<GarsalinSDK.Audio.Common.Adau.Commands.SetVendorString>(this, macro);
+                    return new SetVendorStringMacroActionToken<PowersoftSDK.Audio.Common.Adau.Commands.SetVendorString>(this, macro);
                 case DspType.MezzoAmp:
                 case DspType.MezzoProcessor:
                     return new SetVendorStringMacroActionToken<SetVendorStringCommand>(this, macro);
@@ -79,14 +79,14 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
             switch (m_dspType)
             {
                 case DspType.Dsp4:
-                    m_command = (T) Convert.ChangeType(new GarsalinSDK.Audio.Common.DSP4.Commands.SetVendorString(DiscoveryString), typeof(T));
+                    m_command = (T) Convert.ChangeType(new PowersoftSDK.Audio.Common.DSP4.Commands.SetVendorString(DiscoveryString), typeof(T));
                     break;
                 case DspType.Armonia:
                 case DspType.XpowerInside:
                 case DspType.NetWiz:
                 case DspType.XpowerL1200:
                 case DspType.XpowerML1000:
-                    m_command = (T) Convert.ChangeType(new GarsalinSDK.Audio.Common.Adau.Commands.SetVendorString(ModuleId, DiscoveryString), typeof(T));
+                    m_command = (T) Convert.ChangeType(new PowersoftSDK.Audio.Common.Adau.Commands.SetVendorString(ModuleId, DiscoveryString), typeof(T));
                     break;
                 case DspType.MezzoAmp:
                 case DspType.MezzoProcessor:

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 using System.Windows;
 using Armonia.UI.Menu;
-using PowersoftSDK.UI.Shell;
 
 namespace ArmoniaProManager.Shell.Menu
 {

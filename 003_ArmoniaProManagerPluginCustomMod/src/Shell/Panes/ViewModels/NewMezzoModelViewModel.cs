@@ -1,7 +1,6 @@
 using System.Windows;
 using ArmoniaProManager.Plugin.CustomModelBuilder.RootShell;
 using Caliburn.Micro;
-using ArmoniaProManager.Plugin.CustomModelBuilder.Localization;
 using System.IO;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
 using PowersoftSDK.ArmoniaProMan.Common.Model;

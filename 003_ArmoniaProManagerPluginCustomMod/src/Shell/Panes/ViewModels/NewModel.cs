@@ -6,22 +6,14 @@ using System.Windows;
 using System.Windows.Media;
 using ArmoniaProManager.Plugin.CustomModelBuilder.Localization;
 using ArmoniaProManager.Plugin.CustomModelBuilder.RootShell;
-using Armonia.UI.ViewModels.MessageBox;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
-using PowersoftSDK.ArmoniaProMan.Common.Settings;
 using PowersoftSDK.Audio.Entities;
-using PowersoftSDK.Audio.Entities.Status;
-using PowersoftSDK.Drawing;
 using PowersoftSDK.Entities;
-using PowersoftSDK.Extensions;
 using PowersoftSDK.Globalization;
-using PowersoftSDK.MVVM.Windows.Interfaces;
 using PowersoftSDK.UI.ViewModels.WizardShell;
 using PowersoftSDK.WebSDK.OEM.Interfaces;
 using Caliburn.Micro;
 using Image = System.Drawing.Image;
-using ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels;
-using PowersoftSDK.ArmoniaProMan.Common.Helpers;
 
 namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 {

@@ -7,12 +7,10 @@ using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Media;
 using ArmoniaProManager.Plugin.CustomModelBuilder.Localization;
-using ArmoniaProManager.Plugin.CustomModelBuilder.RootShell;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
 using PowersoftSDK.Audio.Entities;
 using PowersoftSDK.Audio.Entities.Status;
-using PowersoftSDK.Drawing;
 using PowersoftSDK.Entities;
 using PowersoftSDK.Extensions;
 using PowersoftSDK.Globalization;
@@ -22,7 +20,6 @@ using PowersoftSDK.Windows.Dialogs;
 using PowersoftSDK.WebSDK.OEM.Interfaces;
 using Caliburn.Micro;
 using Image = System.Drawing.Image;
-using ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels;
 using PowersoftSDK.ArmoniaProMan.Common.Helpers;
 
 namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels

@@ -1,26 +1,16 @@
 using ArmoniaProManager.Plugin.CustomModelBuilder.Model;
 using ArmoniaProManager.Plugin.CustomModelBuilder.RootShell;
-using ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels.PresetViewModel;
-using Armonia.UI.ViewModels.MessageBox;
 using Caliburn.Micro;
 using PowersoftSDK.ArmoniaProMan.Common.Helpers;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
-using PowersoftSDK.UI.ViewModels.Shell;
-using PowersoftSDK.Audio.Entities;
 using PowersoftSDK.Audio.Entities.Status;
-using PowersoftSDK.Controls.EventArguments;
 using PowersoftSDK.Diagnostics.Logging;
 using PowersoftSDK.Entities;
 using PowersoftSDK.Extensions;
 using PowersoftSDK.Globalization;
 using PowersoftSDK.MVVM.Windows.Extensions;
 using PowersoftSDK.MVVM.Windows.Interfaces;
-using PowersoftSDK.MVVM.Windows.MessageBoxes;
-using PowersoftSDK.Net;
-using PowersoftSDK.PackageManager;
-using PowersoftSDK.WebSDK.Companies;
 using PowersoftSDK.WebSDK.OEM.Interfaces;
-using PowersoftSDK.WebSDK.PackageManager.Interfaces;
 using PowersoftSDK.Windows.Dialogs;
 using System;
 using System.Collections.Generic;
@@ -33,8 +23,8 @@ using System.Windows.Controls;
 using System.Xml;
 using System.Xml.Serialization;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
-using Armonia.UI.ViewModels;
 using PowersoftSDK.Xml.Serialization;
+using LogManager = PowersoftSDK.Diagnostics.Logging.LogManager;
 
 namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 {
