@@ -5,7 +5,6 @@ using PowersoftSDK.Plugins;
 using PowersoftSDK.Audio.Entities;
 using PowersoftSDK.Windows.Plugins;
 using ArmoniaProManager.Plugin.DSPInit.RootShell;
-using PowersoftSDK.UI.ViewModels.Shell;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
 
 namespace ArmoniaProManager.Plugin.DSPInit

@@ -16,3 +16,9 @@ public enum TTMAvailableColorsPaletteEnum
 {
     Default,
 }
+
+public enum FaultStep
+{
+    FirmwarePreparation,
+    LoadingPreset,
+}

@@ -38,6 +38,8 @@ public interface ISupportRemoteControl
     IEnumerable<RequestResponseID> RequestsManaged { get; }
     bool ValidateRequest(RequestResponseID requestType, string json, out BaseRequest request);
     void ProcessRemoteMessage(BaseRequest request);
+    void UpdateResponse(int code, string message = null);
+    void Send(bool completed = true);
 }
 
 public interface ISupportRemoteResponse

@@ -34,6 +34,7 @@ public class ModelData
     public string DefaultPam { get; set; }
     public string LockingPassword { get; set; }
     public List<EEPromPreset> EEPromPresetsList { get; set; } = new();
+    public string FileName { get; set; }
 }
 
 public class TTMModelData : ModelData
@@ -71,6 +72,8 @@ public class LotoModelData : ModelData
     public TTMAvailableColorsPaletteEnum SelectedColorPalette { get; set; }
     public string FirmwareDisplaySplashScreen { get; set; }
     public uint ASPKLibraryRevision { get; set; }
+    public double GlobalSensitivity { get; set; }
+    public List<double> Gains { get; set; } = new();
 }
 
 public class LotoBank
@@ -118,6 +121,169 @@ public class ModuleData
 {
     public enModuleType ModuleType { get; set; }
     public string UniqueID { get; set; }
+    public string Name { get; set; }
+    public string FilterPresetByName { get; set; }
+    public string Ch1Enabled { get; set; }
+    public string Ch2Enabled { get; set; }
+    public List<ParameterInfo> DefaultParameters { get; set; } = new();
+}
+
+public enum enParameterType
+{
+    dSOA_Num_Chans,
+}
+
+// A DSP parameter of a module: where it lies in the parameter block and the value to write.
+public class ParameterInfo
+{
+    public ParameterInfo()
+    {
+    }
+
+    public ParameterInfo(enParameterType type, double value)
+    {
+        Type = type;
+        Value = value;
+    }
+
+    public enParameterType Type { get; set; }
+    public double Value { get; set; }
+    public int Channel { get; set; }
+    public int Offset { get; set; }
+    public int Size { get; set; }
+    public bool IsSoaParameter { get; set; }
+
+    public int getOffset() => Offset;
+    public int getSize() => Size;
+}
+
+// A firmware of the online feed or of the firmware folder (Offline).
+public class FirmwareInfo
+{
+    public FirmwareInfo()
+    {
+    }
+
+    public FirmwareInfo(string model, string uri, Version version)
+    {
+        Model = model;
+        Uri = uri;
+        Version = version;
+        FileName = Path.GetFileName(uri);
+    }
+
+    public string Model { get; set; }
+    public string Uri { get; set; }
+    public string FileName { get; set; }
+    public bool Offline { get; set; }
+    [XmlIgnore]
+    public Version Version { get; set; }
+    [XmlElement("Version")]
+    public string VersionText { get => Version?.ToString(); set => Version = value == null ? null : Version.Parse(value); }
+}
+
+public struct SerializableKeyValuePair<TKey, TValue>
+{
+    public TKey Key { get; set; }
+    public TValue Value { get; set; }
+}
+
+public enum WayMode
+{
+    Bypass,
+    VMeterIncluded,
+    Bridge,
+    Bridged,
+}
+
+public enum WayConfiguration
+{
+    NVersusNBridged,
+    NVersusNPlusOneBridged,
+}
+
+public enum ArmoniaOverrideLotoEnum
+{
+    MaxV,
+    Vpeak,
+    ClipLimiter,
+    MaxArms,
+    MaxWavg,
+    PowerMeter,
+    CurrentMeter,
+    TruePowerLimiter,
+    CurrentLimiter,
+    Damping,
+    LiveImpedance,
+    Diagnostic,
+    LoadMonitor,
+    NominalImpedanceDetection,
+}
+
+public enum LotosAmpModelsEnum
+{
+}
+
+public enum LotosAmpConfigurationsEnum
+{
+}
+
+// What is connected to one amplifier input of a Loto: the amplifier model and its configuration.
+public class OutConfiguration : PropertyChangedBase
+{
+    private LotosAmpModelsEnum? m_ampModel;
+    private LotosAmpConfigurationsEnum? m_ampConfiguration;
+
+    public OutConfiguration(int index)
+    {
+        Index = index;
+    }
+
+    public int Index { get; }
+    public LotosAmpModelsEnum? AmpModel { get => m_ampModel; set { m_ampModel = value; NotifyOfPropertyChange(() => AmpModel); } }
+    public LotosAmpConfigurationsEnum? AmpConfiguration { get => m_ampConfiguration; set { m_ampConfiguration = value; NotifyOfPropertyChange(() => AmpConfiguration); } }
+}
+
+// One output way of a Loto as configured: amplifier, configuration, mode, gain and the values it overrides.
+public class OutConfigurationDetailed : PropertyChangedBase
+{
+    private double m_gain;
+    private SerializableKeyValuePair<WayMode, int>? m_outputMode;
+
+    public OutConfigurationDetailed()
+    {
+    }
+
+    public OutConfigurationDetailed(int index)
+    {
+        Index = index;
+    }
+
+    public int Index { get; set; }
+    public double Gain { get => m_gain; set { m_gain = value; NotifyOfPropertyChange(() => Gain); } }
+    public SerializableKeyValuePair<WayMode, int>? OutputMode { get => m_outputMode; set { m_outputMode = value; NotifyOfPropertyChange(() => OutputMode); } }
+    public BindableCollection<SerializableKeyValuePair<WayMode, int>> AvailableOutputModes { get; set; } = new();
+    // The amplifier models come with the Loto table, which this stand-in does not ship: the enum has no names to write.
+    [XmlIgnore]
+    public LotosAmpModelsEnum? Model { get; set; }
+    public WayConfiguration? Configuration { get; set; }
+    [XmlIgnore]
+    public IDictionary<ArmoniaOverrideLotoEnum, object> ArmoniaValues { get; set; } = new Dictionary<ArmoniaOverrideLotoEnum, object>();
+
+    public void Reset()
+    {
+        AvailableOutputModes.Clear();
+        OutputMode = null;
+        Model = null;
+        Configuration = null;
+        ArmoniaValues = new Dictionary<ArmoniaOverrideLotoEnum, object>();
+        Gain = 0;
+    }
+}
+
+// Amplifiers connected -> amplifier model -> configuration -> the ways it gives.
+public class LotoConfigurations : Dictionary<int, Dictionary<LotosAmpModelsEnum, Dictionary<LotosAmpConfigurationsEnum, List<OutConfigurationDetailed>>>>
+{
 }
 
 public class EEPromPreset

@@ -11,7 +11,8 @@ using PowersoftSDK.Xml.Serialization;
 namespace PowersoftSDK.ArmoniaProMan.Common.Settings;
 
 // Every folder lies under SettingsPath: Models/<type> (factory model files), Models/<type>/<id> (factory model
-// resources), CustomModels/<type>/<id> (custom model: <id>.xml, Images, Images/FWSplash, Pam), Modules/<type>, SpeakersLibrary.
+// resources), CustomModels/<type>/<id> (custom model: <id>.xml, Images, Images/FWSplash, Pam), Modules/<type>, SpeakersLibrary,
+// Firmware/<type>, FirmwareDisplay/<type>, Presets/<type> (<name>.preset).
 public class SettingsManager
 {
     private static SettingsManager s_istance;
@@ -24,7 +25,70 @@ public class SettingsManager
 
     public string CustomSpeakerLibraryPath => ensure(Path.Combine(SettingsPath, "SpeakersLibrary"));
 
+    public string CustomSpeakerLibraryFile => Path.Combine(CustomSpeakerLibraryPath, "SpeakersLibrary.xml");
+
+    public string PresetRootPath { get; set; }
+
+    public List<ModelData> KnownModels { get; private set; } = new();
+
     public void EnsureSettingsPath() => ensure(SettingsPath);
+
+    // The factory models (Models/<type>/*.xml) and the custom ones, read again from disk when asked or never read yet.
+    public List<ModelData> GetKnownModels(bool loadModels = false)
+    {
+        if (!loadModels && KnownModels.Count > 0)
+            return KnownModels;
+        var models = new List<ModelData>();
+        var root = Path.Combine(SettingsPath, "Models");
+        foreach (var file in Directory.Exists(root) ? Directory.GetDirectories(root).SelectMany(d => Directory.GetFiles(d, "*.xml")) : Enumerable.Empty<string>())
+        {
+            try
+            {
+                var model = ModelDataProvider.LoadModelData(file);
+                model.FileName = file;
+                models.Add(model);
+            }
+            catch (InvalidOperationException)
+            {
+            }
+        }
+        models.AddRange(GetCustomModels());
+        return KnownModels = models;
+    }
+
+    public string getSettingsPath(bool powersoftModel, DspType dspType) => ensure(Path.Combine(SettingsPath, powersoftModel ? "Models" : "CustomModels", dspType.ToString()));
+
+    public string GetFirmwarePath(DspType dspType) => ensure(Path.Combine(SettingsPath, "Firmware", dspType.ToString()));
+
+    public string GetFirmwareDisplayPath(DspType dspType) => ensure(Path.Combine(SettingsPath, "FirmwareDisplay", dspType.ToString()));
+
+    public string GetPresetPath(DspType dspType) => ensure(Path.Combine(SettingsPath, "Presets", dspType.ToString()));
+
+    public string GetModuleFolderPath(DspType dspType, string subFolder) => ensure(Path.Combine(SettingsPath, "Modules", dspType.ToString(), subFolder));
+
+    public string GetModulePath(DspType dspType, string subFolder, string moduleName) => Path.Combine(GetModuleFolderPath(dspType, subFolder), moduleName + ".xml");
+
+    // The firmware files of a type, by file name.
+    public List<string> GetFirmwareFiles(DspType dspType, bool crossCheckSupportedVersion = false) =>
+        Directory.GetFiles(GetFirmwarePath(dspType)).Select(Path.GetFileName).OrderBy(n => n).ToList();
+
+    public byte[] GetFirmwareByteArray(bool powersoftModel, DspType dspType, string firmware)
+    {
+        var file = Directory.GetFiles(GetFirmwarePath(dspType)).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == firmware);
+        return file == null ? null : File.ReadAllBytes(file);
+    }
+
+    // The preset names of a type, those whose name holds the filter when one is given.
+    public List<string> GetPresetFiles(DspType dspType, string filter) =>
+        Directory.GetFiles(GetPresetPath(dspType), "*.preset").Select(Path.GetFileNameWithoutExtension)
+            .Where(n => string.IsNullOrEmpty(filter) || n.IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0).OrderBy(n => n).ToList();
+
+    public byte[] GetPresetByteArray(DspType dspType, string presetName) => File.ReadAllBytes(Path.Combine(GetPresetPath(dspType), presetName + ".preset"));
+
+    // The PAM names (.pam and .pam2) of a factory model.
+    public List<string> GetPamFiles(DspType dspType, string modelUniqueId) =>
+        Directory.GetFiles(GetPamPath(true, modelUniqueId, dspType)).Where(f => f.EndsWith(".pam", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".pam2", StringComparison.OrdinalIgnoreCase))
+            .Select(Path.GetFileNameWithoutExtension).Distinct().OrderBy(n => n).ToList();
 
     public List<ModelData> GetCustomModels(bool reload = false)
     {

@@ -14,3 +14,9 @@ public class AudioSystemStatusEntity
     public BaseStatus Status { get; set; } = new();
     public List<BaseStatus> ChildrenStatus { get; set; } = new();
 }
+
+public enum BaseStatusData
+{
+    OK,
+    Invalid,
+}

@@ -6,7 +6,7 @@ using PowersoftSDK.Diagnostics.Logging.Writers;
 
 namespace PowersoftSDK.Diagnostics.Logging;
 
-public enum LogMessageType { Error = 2, Warning = 8, Information = 32, Verbose = 64 }
+public enum LogMessageType { Error = 2, Warning = 8, Information = 32, Verbose = 64, INFO = 128, Debug = 256 }
 
 [Flags]
 public enum LogMessageFilter : ushort { Core = 1, Error = 2, Event = 4, Warning = 8, HardwareError = 16, Informational = 32 }
@@ -49,9 +49,10 @@ public static class LogManager
     {
         if (Allows(type)) LogWriterManager.Current.Write(type, args == null || args.Length == 0 ? format : string.Format(CultureInfo.InvariantCulture, format, args));
     }
-    public static void WriteError(string message) => Write(LogMessageType.Error, message);
-    public static void WriteWarning(string message) => Write(LogMessageType.Warning, message);
-    public static void WriteInformation(string message) => Write(LogMessageType.Information, message);
+    public static void WriteError(string format, params object[] args) => Write(LogMessageType.Error, format, args);
+    public static void WriteWarning(string format, params object[] args) => Write(LogMessageType.Warning, format, args);
+    public static void WriteInformation(string format, params object[] args) => Write(LogMessageType.Information, format, args);
+    public static void WriteTrace(string format, params object[] args) => Write(LogMessageType.Verbose, format, args);
 }
 
 public static class LogExtensions

@@ -2,13 +2,92 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PowersoftSDK.Audio.Entities.Status;
+using PowersoftSDK.Entities.Components.Generic;
 using PowersoftSDK.Entities.Interfaces;
+using PowersoftSDK.Network;
 
 namespace PowersoftSDK.Entities;
 
-public interface IEntityModel { int EntitiesNumber { get; } }
+public interface IEntityModel
+{
+    int EntitiesNumber { get; }
+    string UniqueId { get; }
+    string Name { get; }
+    IDeviceFamily DeviceFamily { get; }
+    IEntity CreateEntity(Guid uniqueId);
+}
 
-public class BaseEntity
+public interface IEntity
+{
+    Guid UniqueId { get; }
+    string Name { get; set; }
+}
+
+public interface IDeviceFamily
+{
+    string ID { get; }
+}
+
+public interface ILockableEntity
+{
+    EditableProperty<string> LockPassword { get; }
+}
+
+public enum MemoryAccessEnum
+{
+    ReadWrite,
+}
+
+public enum MemoryTypeEnum
+{
+    Factory,
+    User,
+    EEProm,
+    ListFile,
+}
+
+public enum StatusOperation
+{
+    New,
+    SetActive,
+}
+
+public class DeviceFamilyMemorySlot
+{
+    public string Description { get; set; }
+    public MemoryAccessEnum MemoryAccess { get; set; }
+    public MemoryTypeEnum MemoryType { get; set; }
+    public int NumberOfPresets { get; set; }
+}
+
+public abstract class DeviceFamily : IDeviceFamily
+{
+    protected bool m_HandlesSinglePresetLocking;
+
+    protected DeviceFamily(string id)
+    {
+        ID = id;
+    }
+
+    public string ID { get; }
+    public string Description { get; set; }
+    public bool HandlesPresetLocking { get; set; }
+    public abstract DeviceFamilyMemorySlot[] GetSlots();
+    public abstract string OfficialProductFamily { get; }
+}
+
+public class FixSerialCommand : Command
+{
+    public FixSerialCommand(string serial)
+    {
+        Serial = serial;
+    }
+
+    public string Serial { get; }
+}
+
+public class BaseEntity : IEntity
 {
     public Guid UniqueId { get; set; } = Guid.NewGuid();
     public string Name { get; set; }
@@ -16,8 +95,37 @@ public class BaseEntity
     public override string ToString() => Name ?? UniqueId.ToString();
 }
 
+// An entity kept in step with a device through a communication link.
 public class RemoteableEntity : BaseEntity
 {
+    private RemoteEntity m_link;
+
+    public string LinkId => m_link?.UniqueId;
+    public string CommunicationId => m_link?.CommunicationId;
+    public bool IsLinkActive => m_link != null && m_link.IsConnected && !IsLinkPaused;
+    public bool IsLinkPaused { get; private set; }
+    public bool IsBusy { get; protected set; }
+    public bool IsInitializing { get; protected set; }
+    public bool IsSuccesfullyInizialized { get; protected set; }
+
+    public void Link(RemoteEntity remote)
+    {
+        m_link = remote;
+        IsSuccesfullyInizialized = remote != null;
+    }
+
+    public void PauseCommunicationLink() => IsLinkPaused = true;
+
+    public void ResumeCommunicationLink(bool realign, bool initialize) => IsLinkPaused = false;
+
+    public AudioSystemStatusEntity Status { get; private set; }
+
+    public bool SetStatusTree(AudioSystemStatusEntity status, bool checkModel, bool notify, StatusOperation operation)
+    {
+        Status = status;
+        return status != null;
+    }
+
     public EventHandler<DesynchronizedEventArgs> DesynchronizationHandler { get; set; }
     public event EventHandler<DesynchronizedEventArgs> Desynchronized;
     public event EventHandler<InitializationStartedEventArgs> InitializationStarted;
@@ -38,7 +146,32 @@ public class RemoteableEntity : BaseEntity
     }
 }
 
-public class EntityModelManager { }
+public class SynchronizableEntity : RemoteableEntity
+{
+    public void ForceSynchronization(bool local)
+    {
+    }
+}
+
+public class EntityModelManager
+{
+    private readonly List<IEntityModel> m_models = new();
+
+    public IReadOnlyList<IEntityModel> Models { get { lock (m_models) return m_models.ToList(); } }
+
+    public void Add(IEntityModel model)
+    {
+        lock (m_models) m_models.Add(model);
+    }
+
+    public IEntityModel GetModel(string uniqueId) => Models.FirstOrDefault(m => m.UniqueId == uniqueId);
+
+    public bool TryGetModel(string uniqueId, out IEntityModel model) => (model = GetModel(uniqueId)) != null;
+
+    // Custom models are named after the model they are based on followed by their own id.
+    public IEntityModel GetCustomModelBase(string uniqueId) =>
+        Models.Where(m => uniqueId != null && uniqueId.StartsWith(m.UniqueId)).OrderByDescending(m => m.UniqueId.Length).FirstOrDefault();
+}
 
 public class ModificationManager : IModificationManager { }
 
@@ -76,7 +209,11 @@ public class EntityRemovedEventArgs : EntityEventArgs { public EntityRemovedEven
 public class InitializationStartedEventArgs : EntityEventArgs { public InitializationStartedEventArgs(BaseEntity entity) : base(entity) { } }
 public class InitializationFailedEventArgs : EntityEventArgs { public InitializationFailedEventArgs(BaseEntity entity) : base(entity) { } }
 public class InitializationAbortedEventArgs : EntityEventArgs { public InitializationAbortedEventArgs(BaseEntity entity) : base(entity) { } }
-public class InitializationSucceededEventArgs : EntityEventArgs { public InitializationSucceededEventArgs(BaseEntity entity) : base(entity) { } }
+public class InitializationSucceededEventArgs : EntityEventArgs
+{
+    public InitializationSucceededEventArgs(BaseEntity entity) : base(entity) { }
+    public bool WasDesynchronized { get; set; }
+}
 public class RealignStartedEventArgs : EntityEventArgs { public RealignStartedEventArgs(BaseEntity entity) : base(entity) { } }
 public class RealignSucceededEventArgs : EntityEventArgs { public RealignSucceededEventArgs(BaseEntity entity) : base(entity) { } }
 public class RealignAbortedEventArgs : EntityEventArgs { public RealignAbortedEventArgs(BaseEntity entity) : base(entity) { } }
@@ -112,6 +249,7 @@ public class DesynchronizedEventArgs : EventArgs
     public bool? Realign { get; set; }
 }
 
+// Each name the code uses once, with its own value.
 public enum DspType
 {
     Undefined,
@@ -126,4 +264,69 @@ public enum DspType
     Network8,
     Network12,
     DspModule,
+    ADAU,
+    AUDIOMOD,
+    BabyBot,
+    CecilFmd,
+    CecilIPAL,
+    DCellV1,
+    DLPX,
+    DSP4,
+    DSPA,
+    DSPB,
+    DSPC,
+    DSPD,
+    DSPL,
+    Dsp4,
+    DspLink3,
+    DspLinkAura8,
+    Eleonora,
+    EleonoraAes50,
+    EleonoraSharc24,
+    Evo,
+    EvoSE,
+    FLEXA,
+    FlexaKMDanteMonoChannelAmp,
+    FlexaUC6Amp,
+    FlexaUSB,
+    IPAL,
+    Ipal1DSP2,
+    Katana1250,
+    Katana1800,
+    Katana2500,
+    Katana3600,
+    Katana600,
+    KegasAdau,
+    KegasDsp,
+    Kolme,
+    KolmeHoneywell,
+    KolmeUsb,
+    LIS200,
+    Lesvi200,
+    LiteMod,
+    LotoPX,
+    M_DRIVE,
+    Mezzo,
+    MezzoAmp,
+    MezzoLite,
+    MezzoProcessor,
+    NetWiz,
+    PRISMA,
+    SX6400,
+    SX6400p,
+    TTMXC,
+    TTMXccessMezzo,
+    TTMXccessMezzoV4,
+    TTMXccessSerial,
+    TesseractSpeaker,
+    UNKNOWN,
+    Unknown,
+    V2,
+    V3,
+    V3SE,
+    VIDEOMOD,
+    Vega8,
+    XpowerInside,
+    XpowerL1200,
+    XpowerML1000,
 }

@@ -33,6 +33,32 @@ public static class SequenceExtensions
     }
 }
 
+public static class ArrayExtensions
+{
+    public static T[] GetCopy<T>(this T[] array) => (T[])array.Clone();
+}
+
+public static class DictionaryExtensions
+{
+    // Reads a value and converts it to T: the value itself, an enum from its name or number, or a convertible.
+    public static bool TryGetValueAndConvert<T>(this IDictionary<string, object> dictionary, string key, out T value)
+    {
+        value = default;
+        if (!dictionary.TryGetValue(key, out var raw) || raw == null) return false;
+        try
+        {
+            if (raw is T typed) value = typed;
+            else if (typeof(T).IsEnum) value = (T)(raw is string name ? Enum.Parse(typeof(T), name) : Enum.ToObject(typeof(T), raw));
+            else value = (T)Convert.ChangeType(raw, typeof(T));
+            return true;
+        }
+        catch (Exception ex) when (ex is InvalidCastException || ex is FormatException || ex is ArgumentException || ex is OverflowException)
+        {
+            return false;
+        }
+    }
+}
+
 public static class ComparableExtensions
 {
     public static TimeSpan ClampMin(this TimeSpan value, TimeSpan min) => value < min ? min : value;

@@ -5,6 +5,9 @@ public static class Path
 {
     public static string EnsureFileName(string fileName, string defaultFileName) =>
         string.IsNullOrWhiteSpace(fileName) || fileName.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0 ? defaultFileName : fileName;
+
+    // A new name in the temporary folder; unlike System.IO.Path.GetTempFileName no file is created.
+    public static string GetUniqueTempFileName() => System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".tmp");
 }
 
 public static class Directory

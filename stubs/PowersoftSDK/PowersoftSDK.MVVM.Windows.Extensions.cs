@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Threading.Tasks;
 using Caliburn.Micro;
 using PowersoftSDK.Globalization;
 using PowersoftSDK.MVVM.SelectPathDialog;
@@ -30,10 +31,18 @@ public static class WindowManagerExExtensions
 public static class ParentExtensions
 {
     // The parents of a child up its Parent chain, nearest first, that are of type T.
-    public static IEnumerable<T> FindParents<T>(this object child)
+    public static IEnumerable<T> FindParents<T>(this object child, Func<T, bool> predicate = null)
     {
         for (var parent = (child as IChild)?.Parent; parent != null; parent = (parent as IChild)?.Parent)
-            if (parent is T found)
+            if (parent is T found && (predicate == null || predicate(found)))
                 yield return found;
     }
+}
+
+public static class TaskFactoryExtensions
+{
+    // Runs the action on the UI thread once the work queued there before it is done.
+    public static Task StartOnNextUiCycle(this TaskFactory factory, System.Action action) => factory.StartNew(() => Execute.OnUIThread(action));
+
+    public static Task StartOnNextUiCycleRecursive(this TaskFactory factory, System.Action action) => factory.StartOnNextUiCycle(action);
 }

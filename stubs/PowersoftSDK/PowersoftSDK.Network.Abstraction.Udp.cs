@@ -3,7 +3,7 @@ using System.Net;
 
 namespace PowersoftSDK.Network.Abstraction.Udp;
 
-public class UdpLinkManager : LinkManager
+public class UdpLinkManager : LinkManager, IEthernetLinkManager
 {
     public UdpLinkManager(IPEndPoint localEndPoint, int remotePort, IPAddress subnetMask, string macAddress) : base(localEndPoint.ToString())
     {

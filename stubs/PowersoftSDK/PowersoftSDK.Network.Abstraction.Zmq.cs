@@ -3,7 +3,7 @@ using System.Net;
 
 namespace PowersoftSDK.Network.Abstraction.Zmq;
 
-public class ZmqLinkManager : LinkManager
+public class ZmqLinkManager : LinkManager, IEthernetLinkManager
 {
     public ZmqLinkManager(IPEndPoint localEndPoint, int remotePort, IPAddress subnetMask, string macAddress) : base(localEndPoint.ToString())
     {

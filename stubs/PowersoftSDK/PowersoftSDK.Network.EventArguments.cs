@@ -87,3 +87,5 @@ public class OperationInvokedEventArgs : EventArgs
 
     public Operation Operation { get; }
 }
+
+public class DataSentEventArgs : LinkDataEventArgs { public DataSentEventArgs(LinkManager link, byte[] data) : base(link, data) { } }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
+using System.Threading;
 using PowersoftSDK.Collections.Threading;
 using PowersoftSDK.Entities;
 using PowersoftSDK.Network.Abstraction;
@@ -10,8 +11,17 @@ using PowersoftSDK.Network.EventArguments;
 
 namespace PowersoftSDK.Network;
 
+// A request to a device; the answer comes back as an Operation that names it.
 public class Command
 {
+    private static int s_lastId;
+
+    public Command()
+    {
+        CommandId = Interlocked.Increment(ref s_lastId);
+    }
+
+    public int CommandId { get; }
 }
 
 public class Operation
@@ -24,6 +34,45 @@ public class Operation
     public Command Command { get; }
 }
 
+// Commands sent as one.
+public abstract class BaseAggregatedCommand : Command
+{
+    protected BaseAggregatedCommand(Command[] commands)
+    {
+        Commands = commands;
+    }
+
+    public Command[] Commands { get; }
+}
+
+public class AggregatedCommand : BaseAggregatedCommand
+{
+    public AggregatedCommand(params Command[] commands) : base(commands)
+    {
+    }
+}
+
+public class AggregatedOperation : Operation
+{
+    public AggregatedOperation(Command command, IEnumerable<Operation> operations) : base(command)
+    {
+        Operations = operations.ToList();
+    }
+
+    public List<Operation> Operations { get; }
+
+    public IEnumerable<Operation> GetAllSubOperations(bool recursive)
+    {
+        foreach (var operation in Operations)
+        {
+            yield return operation;
+            if (recursive && operation is AggregatedOperation aggregated)
+                foreach (var sub in aggregated.GetAllSubOperations(true))
+                    yield return sub;
+        }
+    }
+}
+
 // A device reached over the network; for now it keeps the commands it is given.
 public class RemoteEntity
 {
@@ -32,6 +81,8 @@ public class RemoteEntity
     public IEntityModel Model { get; set; }
     public string ModelId { get; set; }
     public string CommunicationId { get; set; }
+    public object CommunicationAddress { get; set; }
+    public string FirmwareVersionString { get; set; }
     public bool IsConnected { get; set; }
     public List<Command> SentCommands { get; } = new();
 
@@ -39,7 +90,47 @@ public class RemoteEntity
     public event EventHandler<RemoteEntityDisconnectedEventArgs> Disconnected;
     public event EventHandler<OperationInvokedEventArgs> OperationInvoked;
 
-    public void Execute(Command command) => SentCommands.Add(command);
+    public void Execute(Command command)
+    {
+        lock (SentCommands)
+            SentCommands.Add(command);
+    }
+
+    public void ExecuteAsync(Command command) => Execute(command);
+
+    // Sends the command and waits up to timeout milliseconds for the operation that answers it.
+    public bool ExecuteSync(Command command, int timeout, out Operation operation)
+    {
+        Operation answer = null;
+        using var answered = new ManualResetEventSlim(false);
+        EventHandler<OperationInvokedEventArgs> handler = (s, e) =>
+        {
+            if (e.Operation?.Command != command)
+                return;
+            answer = e.Operation;
+            answered.Set();
+        };
+        OperationInvoked += handler;
+        try
+        {
+            Execute(command);
+            answered.Wait(timeout);
+        }
+        finally
+        {
+            OperationInvoked -= handler;
+        }
+        operation = answer;
+        return answer != null;
+    }
+
+    public bool TryUpdateModelId(string modelId)
+    {
+        if (string.IsNullOrEmpty(modelId))
+            return false;
+        ModelId = modelId;
+        return true;
+    }
 
     public override string ToString() => Name ?? UniqueId;
 }
@@ -107,6 +198,30 @@ public class CommunicationManager
         }
         if (entity != null) RemoteEntityRemoved?.Invoke(this, new RemoteEntityRemovedEventArgs(entity));
     }
+
+    // Asks the network who is there: the entities already known are announced again.
+    public void Discovery() => Discovery(RemoteEntities.ToList());
+
+    public void Discovery(List<RemoteEntity> entities)
+    {
+        if (!IsStarted) return;
+        foreach (var entity in entities)
+        {
+            lock (m_remoteEntities)
+                if (!m_remoteEntities.Contains(entity)) m_remoteEntities.Add(entity);
+            RemoteEntityFound?.Invoke(this, new RemoteEntityFoundEventArgs(entity));
+        }
+    }
+
+    public bool TryUpdateRemoteEntityUniqueId(RemoteEntity entity, string uniqueId)
+    {
+        lock (m_remoteEntities)
+        {
+            if (string.IsNullOrEmpty(uniqueId) || m_remoteEntities.Any(e => e != entity && e.UniqueId == uniqueId)) return false;
+            entity.UniqueId = uniqueId;
+            return true;
+        }
+    }
 }
 
 public class NetworkDiscoveryHelper
@@ -125,4 +240,9 @@ public static class NetworkInterfaceHelper
 public class Message
 {
     public int MessageId { get; set; }
+}
+
+public interface IHaveMacAddress
+{
+    string MacAddress { get; }
 }

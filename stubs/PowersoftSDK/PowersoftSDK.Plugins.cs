@@ -47,6 +47,7 @@ public abstract class Plugin
         if (IsActive) return;
         OnConfigurationLoaded();
         IsActive = true;
+        PluginManager.SetActive(this, true);
         OnActivate();
     }
 
@@ -54,6 +55,7 @@ public abstract class Plugin
     {
         if (!IsActive) return;
         IsActive = false;
+        PluginManager.SetActive(this, false);
         OnDeactivate();
     }
 
@@ -80,6 +82,19 @@ public class PluginToken
 
 public static class PluginManager
 {
+    private static readonly List<Plugin> s_activePlugins = new();
+
+    public static IEnumerable<Plugin> ActivePlugins { get { lock (s_activePlugins) return s_activePlugins.ToList(); } }
+
+    internal static void SetActive(Plugin plugin, bool active)
+    {
+        lock (s_activePlugins)
+        {
+            s_activePlugins.Remove(plugin);
+            if (active) s_activePlugins.Add(plugin);
+        }
+    }
+
     public static IEnumerable<PluginToken> FindPlugins<T>(string directory, out string[] errors)
     {
         var tokens = new List<PluginToken>();

@@ -73,6 +73,14 @@ public class Shell : Screen, IShell
         set { m_showBlur = value; NotifyOfPropertyChange(() => ShowBlur); }
     }
 
+    private string m_message;
+
+    public string Message
+    {
+        get => m_message;
+        set { m_message = value; NotifyOfPropertyChange(() => Message); }
+    }
+
     public bool DisableUserInteraction
     {
         get => m_disableUserInteraction;

@@ -1,4 +1,5 @@
 // Stand-in for the vendor SDK namespace PowersoftSDK.UI.WizardShell, which can't be had: only the members this project calls.
+using System.Collections.Generic;
 using Caliburn.Micro;
 
 namespace PowersoftSDK.UI.WizardShell;
@@ -10,4 +11,5 @@ public interface IWizardShellPane : IScreen
     void OnMovingNext();
     void OnMovingBack();
     bool IsNecessary();
+    List<IWizardShellPane> Childrens { get; }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the vendor SDK namespace PowersoftSDK.Versioning, which can't be had: only the members this project calls.
 namespace PowersoftSDK.Versioning;
 
-public enum VersionType { Ripple, Alpha, RC, Release }
+public enum VersionType { Ripple, Alpha, RC, Release, Beta }
 
 public static class VersionHandler
 {

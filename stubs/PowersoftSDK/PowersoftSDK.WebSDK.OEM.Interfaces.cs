@@ -18,8 +18,8 @@ public interface ICloudDataManager
     event EventHandler OnSyncStarted;
     event EventHandler OnSyncCompleted;
     void Sync();
-    bool SecurityCheck(OemDevice device, string serial);
-    bool CanIManageSomeoneElseDsp(OemDevice targetDsp, string discoveryInfo);
+    bool SecurityCheck(Device device, string serial);
+    bool CanIManageSomeoneElseDsp(Device targetDsp, string discoveryInfo);
 }
 
 public interface ICloudDataManagerEx { event EventHandler<int> OnSyncStep; }

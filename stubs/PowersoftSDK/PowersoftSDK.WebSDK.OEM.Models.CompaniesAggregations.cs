@@ -4,4 +4,5 @@ namespace PowersoftSDK.WebSDK.OEM.Models.CompaniesAggregations;
 public class BusinessCompanyUserRole
 {
     public BusinessCompany BusinessCompany { get; set; }
+    public System.Guid UserId { get; set; }
 }

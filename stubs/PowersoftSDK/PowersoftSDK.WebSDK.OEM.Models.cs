@@ -1,4 +1,7 @@
 // Stand-in for the vendor SDK namespace PowersoftSDK.WebSDK.OEM.Models (sign-in), which can't be had: only the members this project calls.
+using System;
+using System.Collections.Generic;
+using PowersoftSDK.WebSDK.OEM.Enums;
 using PowersoftSDK.WebSDK.OEM.Models.CompaniesAggregations;
 
 namespace PowersoftSDK.WebSDK.OEM.Models;
@@ -12,8 +15,12 @@ public class OemWorkspace
 
 public class OEMCompany
 {
+    public Guid CompanyId { get; set; }
     public string ManufacturerCode { get; set; }
     public string ManufacturerCodeDisplayed { get; set; }
+    public List<UserOptions> Options { get; set; } = new();
+
+    public bool IsOptionEnabled(UserOptions option) => Options.Contains(option);
 }
 
 public class BusinessCompany

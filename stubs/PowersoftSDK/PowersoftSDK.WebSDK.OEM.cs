@@ -20,6 +20,6 @@ public class CloudService
         SyncCompleted?.Invoke(this, EventArgs.Empty);
     }
 
-    public bool SecurityCheck(OemDevice device, string serial) => false;
-    public bool CanIManageSomeoneElseDsp(OemDevice targetDsp, string discoveryInfo) => false;
+    public bool SecurityCheck(Device device, string serial) => false;
+    public bool CanIManageSomeoneElseDsp(Device targetDsp, string discoveryInfo) => false;
 }

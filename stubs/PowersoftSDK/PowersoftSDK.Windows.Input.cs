@@ -20,3 +20,23 @@ public static class CursorHandler
         return restore;
     }
 }
+
+public class DelegateCommand : ICommand
+{
+    private readonly Action m_execute;
+    private readonly Func<bool> m_canExecute;
+
+    public DelegateCommand(Action execute, Func<bool> canExecute = null)
+    {
+        m_execute = execute;
+        m_canExecute = canExecute;
+    }
+
+    public event EventHandler CanExecuteChanged;
+
+    public bool CanExecute(object parameter) => m_canExecute == null || m_canExecute();
+
+    public void Execute(object parameter) => m_execute();
+
+    public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+}

@@ -11,7 +11,7 @@ using PowersoftSDK.ArmoniaProMan.Common;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
 using PowersoftSDK.Entities;
-using PowersoftSDK.Extensions;
+using PowersoftSDK.Diagnostics.Logging;
 using PowersoftSDK.Xml.Serialization;
 using System;
 using System.IO;

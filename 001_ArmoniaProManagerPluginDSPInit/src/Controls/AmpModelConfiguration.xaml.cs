@@ -9,7 +9,6 @@
 using Caliburn.Micro;
 using PowersoftSDK.ArmoniaProMan.Common;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
-using PowersoftSDK.Extensions;
 using PowersoftSDK.Xml.Serialization;
 using System;
 using System.Collections.Generic;

@@ -8,13 +8,11 @@ using PowersoftSDK.ArmoniaProMan.Common.Interfaces;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.ArmoniaProMan.Common.Remote;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
-using PowersoftSDK.Diagnostics.Logging;
 using PowersoftSDK.Events;
 using PowersoftSDK.Extensions;
 using PowersoftSDK.Globalization;
 using PowersoftSDK.MVVM.Windows.Extensions;
 using PowersoftSDK.UI.Shell;
-using PowersoftSDK.UI.ViewModels.Shell;
 using PowersoftSDK.UI.ViewModels.WizardShell;
 using PowersoftSDK.UI.WizardShell;
 using PowersoftSDK.WebSDK.OEM.Interfaces;
@@ -23,6 +21,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using LogManager = PowersoftSDK.Diagnostics.Logging.LogManager;
 
 namespace ArmoniaProManager.Plugin.DSPInit.RootShell
 {

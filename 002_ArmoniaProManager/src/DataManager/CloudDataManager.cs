@@ -38,12 +38,12 @@ public class CloudDataManager : ICloudDataManager, ICloudDataManagerEx, IOffline
 		m_cloud.Sync();
 	}
 
-	public bool SecurityCheck(OemDevice device, string serial)
+	public bool SecurityCheck(Device device, string serial)
 	{
 		return m_cloud.SecurityCheck(device, serial);
 	}
 
-	public bool CanIManageSomeoneElseDsp(OemDevice targetDsp, string discoveryInfo)
+	public bool CanIManageSomeoneElseDsp(Device targetDsp, string discoveryInfo)
 	{
 		return m_cloud.CanIManageSomeoneElseDsp(targetDsp, discoveryInfo);
 	}

@@ -1,7 +1,6 @@
 using ArmoniaProManager.Plugin.DSPInit.Device;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.Audio.Common.DSP4.Commands;
-using PowersoftSDK.Audio.Entities;
 using PowersoftSDK.Diagnostics.Logging;
 using PowersoftSDK.Entities;
 using PowersoftSDK.Macroing;

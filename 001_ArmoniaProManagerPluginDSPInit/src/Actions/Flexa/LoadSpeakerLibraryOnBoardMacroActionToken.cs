@@ -1,11 +1,9 @@
 using PowersoftSDK.Diagnostics.Logging;
-using PowersoftSDK.Extensions;
 using System;
 using System.IO;
 using System.Threading;
 
 using ArmoniaProManager.Plugin.DSPInit.Actions.Loto;
-using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
 using PowersoftSDK.Audio.Models.Flexa.Helpers;
 using PowersoftSDK.Macroing;

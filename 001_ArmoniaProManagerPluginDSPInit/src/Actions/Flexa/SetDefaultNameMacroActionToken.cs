@@ -1,9 +1,7 @@
 using System;
 using PowersoftSDK.Audio.Common.Commands;
-using PowersoftSDK.Audio.Common.Flexa.Commands;
 using PowersoftSDK.Diagnostics.Logging;
 using PowersoftSDK.Macroing;
-using PowersoftSDK.Network.Extensions;
 using PowersoftSDK.Entities;
 using PowersoftSDK.Audio.Common.Operations;
 using PowersoftSDK.Network;

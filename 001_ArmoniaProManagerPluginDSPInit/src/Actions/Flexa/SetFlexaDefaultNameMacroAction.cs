@@ -1,8 +1,6 @@
 using ArmoniaProManager.Plugin.DSPInit.Device;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
-using PowersoftSDK.Audio.Models.Flexa;
 using PowersoftSDK.Macroing;
-using PowersoftSDK.Network;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Actions.Flexa
 {

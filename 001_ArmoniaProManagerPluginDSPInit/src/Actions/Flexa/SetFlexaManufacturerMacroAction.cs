@@ -2,7 +2,6 @@ using ArmoniaProManager.Plugin.DSPInit.Actions.Loto;
 using ArmoniaProManager.Plugin.DSPInit.Device;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.Macroing;
-using PowersoftSDK.Network;
 using PowersoftSDK.Network.Extensions;
 using System;
 using System.Text.RegularExpressions;

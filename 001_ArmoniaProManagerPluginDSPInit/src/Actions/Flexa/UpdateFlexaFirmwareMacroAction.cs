@@ -2,7 +2,6 @@ using ArmoniaProManager.Plugin.DSPInit.Device;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.Audio.Entities;
 using PowersoftSDK.Diagnostics.Logging;
-using PowersoftSDK.Entities;
 using PowersoftSDK.FirmwareUpdate;
 using PowersoftSDK.Macroing;
 using PowersoftSDK.Network;

@@ -1,6 +1,5 @@
 using IPALProtocol.Commands;
 using IPALProtocol.Operations;
-using PowersoftSDK.Entities;
 using PowersoftSDK.Macroing;
 using PowersoftSDK.Network;
 

@@ -6,7 +6,6 @@ using PowersoftSDK.ArmoniaProMan.Common;
 using PowersoftSDK.ArmoniaProMan.Common.Converters;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.Macroing;
-using PowersoftSDK.Network;
 using System;
 using System.IO;
 using System.Reflection;

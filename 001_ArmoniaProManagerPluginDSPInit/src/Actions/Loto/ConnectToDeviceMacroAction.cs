@@ -1,6 +1,5 @@
 using ArmoniaProManager.Plugin.DSPInit.Device;
 using PowersoftSDK.Macroing;
-using PowersoftSDK.Network;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
 {

@@ -1,10 +1,8 @@
-using PowersoftSDK.ArmoniaProMan.Common;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using System.Collections.Generic;
 
 using ArmoniaProManager.Plugin.DSPInit.Device;
 using PowersoftSDK.Macroing;
-using PowersoftSDK.Network;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
 {

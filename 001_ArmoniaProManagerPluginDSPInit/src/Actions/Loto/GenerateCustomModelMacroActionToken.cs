@@ -3,7 +3,6 @@ using PowersoftSDK.Audio.CustomModels;
 using PowersoftSDK.Audio.CustomModels.Core.Xml;
 using PowersoftSDK.PrivateSecurity;
 using PowersoftSDK.PrivateSecurity.OemLicense;
-using PowersoftSDK.ArmoniaProMan.Common;
 using PowersoftSDK.Versioning;
 using PowersoftSDK.Diagnostics.Logging;
 using PowersoftSDK.Entities;

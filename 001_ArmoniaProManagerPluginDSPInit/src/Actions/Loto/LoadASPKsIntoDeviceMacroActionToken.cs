@@ -1,7 +1,6 @@
 using ArmoniaProManager.Plugin.DSPInit.Device;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.ArmoniaProMan.Security;
-using PowersoftSDK.Extensions;
 using PowersoftSDK.Macroing;
 using PowersoftSDK.PrivateSecurity;
 using Renci.SshNet.Common;

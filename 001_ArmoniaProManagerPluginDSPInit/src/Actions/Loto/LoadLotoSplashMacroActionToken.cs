@@ -2,7 +2,6 @@ using ArmoniaProManager.Plugin.DSPInit.Device;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
 using PowersoftSDK.ArmoniaProMan.Security;
-using PowersoftSDK.Extensions;
 using PowersoftSDK.Macroing;
 using Renci.SshNet.Common;
 using System;

@@ -1,10 +1,7 @@
 using ArmoniaProManager.Plugin.DSPInit.Device;
-using PowersoftSDK.Audio.CustomModels;
 using PowersoftSDK.Audio.Entities;
-using PowersoftSDK.Audio.Models.Flexa;
 using PowersoftSDK.Audio.Models.Flexa.Helpers;
 using PowersoftSDK.ArmoniaProMan.Security;
-using PowersoftSDK.Extensions;
 using PowersoftSDK.Macroing;
 using Renci.SshNet.Common;
 using System;

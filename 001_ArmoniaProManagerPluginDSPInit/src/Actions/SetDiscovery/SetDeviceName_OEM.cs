@@ -5,7 +5,6 @@ using PowersoftSDK.Audio.Common.DSP4.Commands;
 using PowersoftSDK.ArmoniaProMan.Common.Enum;
 using IPALProtocol.Commands;
 using PowersoftSDK.Entities;
-using PowersoftSDK.Audio.Entities;
 using PowersoftSDK.Macroing;
 using PowersoftSDK.Network;
 

@@ -1,5 +1,4 @@
 using ArmoniaProManager.Plugin.DSPInit.Device;
-using PowersoftSDK.Audio.Common.Adau.Commands;
 using PowersoftSDK.Audio.Common.DSP4.Commands;
 using PowersoftSDK.ArmoniaProMan.Common.Enum;
 using PowersoftSDK.Globalization;

@@ -1,6 +1,5 @@
 using System;
 using ArmoniaProManager.Plugin.DSPInit.Device;
-using PowersoftSDK.Audio.Common.Adau.Commands;
 using PowersoftSDK.Audio.Common.DSP4.Commands;
 using IPALProtocol.Commands;
 using PowersoftSDK.ArmoniaProMan.Common.Enum;

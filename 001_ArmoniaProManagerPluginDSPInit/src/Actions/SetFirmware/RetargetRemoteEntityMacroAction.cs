@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ArmoniaProManager.Plugin.DSPInit.Device;
 using PowersoftSDK.Audio.Entities;
-using PowersoftSDK.Entities;
 using PowersoftSDK.Macroing;
-using ArmoniaProManager.Plugin.DSPInit.Core.MacroActions;
 using PowersoftSDK.Network;
 using System.Threading;
 

@@ -5,7 +5,6 @@ using PowersoftSDK.Audio.Common.Adau.Commands;
 using PowersoftSDK.Audio.Common.DSP4.Commands;
 using PowersoftSDK.Entities;
 using PowersoftSDK.Macroing;
-using ArmoniaProManager.Plugin.DSPInit.Core.MacroActions;
 using PowersoftSDK.ArmoniaProMan.Common.Enum;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetFirmware

@@ -1,5 +1,4 @@
 using PowersoftSDK.Audio.Common.Adau.Commands;
-using PowersoftSDK.Audio.Entities;
 using PowersoftSDK.Entities;
 using PowersoftSDK.Macroing;
 using PowersoftSDK.Network;

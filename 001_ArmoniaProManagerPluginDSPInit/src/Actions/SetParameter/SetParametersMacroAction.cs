@@ -1,6 +1,5 @@
 using ArmoniaProManager.Plugin.DSPInit.Device;
 using PowersoftSDK.Audio.Common.Adau;
-using PowersoftSDK.Audio.Entities;
 using PowersoftSDK.Macroing;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetParameter

@@ -1,4 +1,3 @@
-using PowersoftSDK.Audio.Common;
 using PowersoftSDK.Audio.Common.Adau.Commands;
 using PowersoftSDK.Macroing;
 using PowersoftSDK.Network;

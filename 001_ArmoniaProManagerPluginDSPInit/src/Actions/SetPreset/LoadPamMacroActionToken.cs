@@ -1,4 +1,3 @@
-using PowersoftSDK.Audio.Common.Adau.Commands;
 using PowersoftSDK.Audio.Common.Adau;
 using System;
 using System.Collections.Generic;
@@ -10,16 +9,13 @@ using PowersoftSDK.Network;
 using Caliburn.Micro;
 using PowersoftSDK.Audio.Models.Adau;
 using PowersoftSDK.Audio.Entities.Status;
-using PowersoftSDK.Entities.Trees;
 using System.Threading;
 using System.Diagnostics;
 using PowersoftSDK.Diagnostics.Logging;
-using PowersoftSDK.Entities.Components;
 using PowersoftSDK.ArmoniaProMan.Common.Helpers;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
-using PowersoftSDK.Audio.Common;
 using PowersoftSDK.Entities.Components.Generic;
-using PowersoftSDK.Audio.Entities.Extensions;
+using LogManager = PowersoftSDK.Diagnostics.Logging.LogManager;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
 {

@@ -1,6 +1,4 @@
-using PowersoftSDK.Audio.Common;
 using PowersoftSDK.Audio.Common.Adau.Commands;
-using PowersoftSDK.Audio.Entities.Extensions;
 using PowersoftSDK.Macroing;
 using PowersoftSDK.Network;
 using System;

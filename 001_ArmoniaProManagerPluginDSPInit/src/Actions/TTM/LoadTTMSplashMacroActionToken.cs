@@ -1,7 +1,6 @@
 using Caliburn.Micro;
 using ArmoniaProManager.Plugin.DSPInit.Actions.Loto;
 using ArmoniaProManager.Plugin.DSPInit.Device;
-using PowersoftSDK;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
 using PowersoftSDK.ArmoniaProMan.Security;

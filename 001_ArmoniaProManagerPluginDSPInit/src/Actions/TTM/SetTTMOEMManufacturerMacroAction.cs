@@ -3,7 +3,6 @@ using ArmoniaProManager.Plugin.DSPInit.Device;
 using Caliburn.Micro;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.Macroing;
-using PowersoftSDK.WebSDK.OEM.Interfaces;
 using System;
 using System.Text.RegularExpressions;
 

@@ -1,4 +1,3 @@
-using PowersoftSDK.Audio.Common.Flexa.Commands;
 using PowersoftSDK.Audio.Common.Flexa.Mezzo.Common;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Actions.Mezzo.Command

@@ -1,6 +1,4 @@
-using PowersoftSDK.Audio;
 using PowersoftSDK.Audio.Common.Commands;
-using PowersoftSDK.Audio.Common.Flexa.Commands;
 using PowersoftSDK.Audio.Common.Flexa.Mezzo.Common;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Actions.Mezzo.Command

@@ -5,10 +5,8 @@ using PowersoftSDK.Audio.Common.Adau.Operations;
 using PowersoftSDK.Audio.Common.DSP4.Operations;
 using PowersoftSDK.Audio.Entities;
 using PowersoftSDK.Audio.Protocols.Flexa.Messages.Incoming;
-using PowersoftSDK.Diagnostics.Logging;
 using PowersoftSDK.Entities;
 using PowersoftSDK.MVVM.Windows.Extensions;
-using PowersoftSDK.Network.Abstraction;
 using PowersoftSDK.Network.EventArguments;
 using PowersoftSDK.Network.Helpers.WIZnet;
 using PowersoftSDK.WebSDK.OEM.Enums;
@@ -26,6 +24,7 @@ using System.Text.RegularExpressions;
 using ArmoniaProManager.Plugin.DSPInit.Device;
 using ArmoniaProManager.Plugin.DSPInit.RootShell;
 using OemDevice = PowersoftSDK.WebSDK.OEM.Enums.Device;
+using LogManager = PowersoftSDK.Diagnostics.Logging.LogManager;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 {

@@ -11,7 +11,6 @@ using ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset;
 using ArmoniaProManager.Plugin.DSPInit.Actions.TTM;
 using ArmoniaProManager.Plugin.DSPInit.Context;
 using ArmoniaProManager.Plugin.DSPInit.Device;
-using ArmoniaProManager.Plugin.DSPInit.Localization.Helper;
 using ArmoniaProManager.Plugin.DSPInit.Model;
 using ArmoniaProManager.Plugin.DSPInit.Properties;
 using ArmoniaProManager.Plugin.DSPInit.RootShell;
@@ -30,23 +29,15 @@ using PowersoftSDK.Audio.Common.DSP4;
 using PowersoftSDK.Audio.Common.DSP4.Commands;
 using PowersoftSDK.Audio.Common.DSP4.Commands.Group;
 using PowersoftSDK.Audio.Common.DSP4.Commands.Input;
-using PowersoftSDK.Audio.Common.DSP4.Commands.LoadSpeakerPresetLibrary;
 using PowersoftSDK.Audio.Common.DSP4.Commands.Misc;
 using PowersoftSDK.Audio.Common.DSP4.Commands.Output.Channel;
-using PowersoftSDK.Audio.Common.DSP4.Commands.OutputStruct.Set;
 using PowersoftSDK.Audio.Common.DSP4.Commands.PreOutputEqualizerStruct.Set;
-using PowersoftSDK.Audio.Common.DSP4.Commands.SOA;
-using PowersoftSDK.Audio.Common.Flexa;
 using PowersoftSDK.Audio.Common.Flexa.Mezzo;
 using PowersoftSDK.Audio.Common.Interfaces;
-using PowersoftSDK.Audio.Common.KDSP;
 using PowersoftSDK.Audio.Entities;
 using PowersoftSDK.Audio.Entities.Presets;
 using PowersoftSDK.Audio.Entities.Status;
-using PowersoftSDK.Audio.Models.Adau;
 using PowersoftSDK.Audio.Models.DSP4;
-using PowersoftSDK.Audio.Protocols.Adau;
-using PowersoftSDK.Collections;
 using PowersoftSDK.Diagnostics.Logging;
 using PowersoftSDK.Entities;
 using PowersoftSDK.Entities.Firmware;
@@ -55,7 +46,6 @@ using PowersoftSDK.Globalization;
 using PowersoftSDK.Macroing;
 using PowersoftSDK.MVVM.Windows.Extensions;
 using PowersoftSDK.Network;
-using PowersoftSDK.UI.ViewModels.Shell;
 using PowersoftSDK.UI.ViewModels.WizardShell;
 using PowersoftSDK.UI.WizardShell;
 using PowersoftSDK.Versioning;
@@ -69,9 +59,12 @@ using System.Media;
 using System.Text.RegularExpressions;
 using System.Windows;
 using ParameterInfo = PowersoftSDK.ArmoniaProMan.Common.Model.ParameterInfo;
+using LogManager = PowersoftSDK.Diagnostics.Logging.LogManager;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 {
+    using static ArmoniaProManager.Plugin.DSPInit.Localization.Helper;
+
     public class DoInitialization : WizardShellPane
     {
         #region Private Members
@@ -183,7 +176,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
             if (Macros.Count == 0)
                 Play();
 
-            var shell = this.FindParents<Shell>().FirstOrDefault();
+            var shell = this.FindParents<PowersoftSDK.UI.ViewModels.Shell.Shell>().FirstOrDefault();
             if (null != shell)
             {
                 shell.Message = LocalizationManager.GetResource<string>(LocalizationSource, "DoInitialization_ExecutionInProgressMessageLabel");

@@ -9,36 +9,27 @@ using System.Windows;
 using ArmoniaProManager.Plugin.DSPInit.Context;
 using ArmoniaProManager.Plugin.DSPInit.Device;
 using ArmoniaProManager.Plugin.DSPInit.Localization;
-using ArmoniaProManager.Plugin.DSPInit.Modules;
 using ArmoniaProManager.Plugin.DSPInit.PresetDescription;
 using ArmoniaProManager.Plugin.DSPInit.RootShell;
 using Caliburn.Micro;
 using IPALCommon.ProtocolData;
-using PowersoftSDK;
 using PowersoftSDK.ArmoniaProMan.Common;
 using PowersoftSDK.ArmoniaProMan.Common.Helpers;
 using PowersoftSDK.ArmoniaProMan.Common.Interfaces;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
-using PowersoftSDK.Audio;
 using PowersoftSDK.Audio.Common;
-using PowersoftSDK.Audio.Common.DSP3;
-using PowersoftSDK.Audio.Common.Flexa.RP;
 using PowersoftSDK.Audio.Common.Interfaces;
 using PowersoftSDK.Audio.Entities;
 using PowersoftSDK.Audio.Entities.Status;
-using PowersoftSDK.Audio.Models.DSP4;
 using PowersoftSDK.Audio.Models.Flexa;
 using PowersoftSDK.Entities;
-using PowersoftSDK.Globalization;
 using PowersoftSDK.MVVM.Windows;
 using PowersoftSDK.MVVM.Windows.Extensions;
 using PowersoftSDK.MVVM.Windows.Interfaces;
-using PowersoftSDK.UI;
 using PowersoftSDK.UI.ViewModels.Shell;
 using PowersoftSDK.UI.ViewModels.WizardShell;
 using PowersoftSDK.UI.WizardShell;
-using PowersoftSDK.WebSDK.OEM.SoftwareUpdate;
 using PowersoftSDK.Windows.Dialogs;
 using LocalizationManager = PowersoftSDK.Globalization.LocalizationManager;
 using ParentShell = PowersoftSDK.UI.ViewModels.Shell.Shell;
@@ -226,7 +217,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                 if (DspType == DspType.DSPL)
                 {
                     var supportedFirmwares = new List<string>();
-                    var consider = SelectedDevice.FirmwareVersion >= Firmware.FirmwareVersion.Parse("2.0.0");
+                    var consider = SelectedDevice.FirmwareVersion >= PowersoftSDK.Entities.Firmware.FirmwareVersion.Parse("2.0.0");
                     SelectedDevice.DecryptFirmware = consider;
 
                     var skipBuffer = "DSPL-2.0.0";
@@ -253,7 +244,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                         var matches = Regex.Matches(Path.GetFileNameWithoutExtension(f), @"\d+.\d+.\d+");
                         try
                         {
-                            var result = Firmware.FirmwareVersion.Parse(matches[0].Groups[0].Value) >=
+                            var result = PowersoftSDK.Entities.Firmware.FirmwareVersion.Parse(matches[0].Groups[0].Value) >=
                                    m_selectedDevice.LatestSupportedFirmwareVersion;
 
                             return result;

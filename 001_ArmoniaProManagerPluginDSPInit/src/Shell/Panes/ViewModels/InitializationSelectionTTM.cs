@@ -1,28 +1,18 @@
 using ArmoniaProManager.Plugin.DSPInit.Context;
-using ArmoniaProManager.Plugin.DSPInit.Core;
 using ArmoniaProManager.Plugin.DSPInit.Device;
 using ArmoniaProManager.Plugin.DSPInit.Localization;
 using PowersoftSDK.ArmoniaProMan.Common;
 using PowersoftSDK.ArmoniaProMan.Common.FirmwareManager;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
-using PowersoftSDK.Audio.Common.IPAL;
-using PowersoftSDK.Audio.Controller;
-using PowersoftSDK.Audio.Devices.Control;
 using PowersoftSDK.Audio.Entities;
-using PowersoftSDK.Audio.Models.Flexa.Models;
-using PowersoftSDK.Collections.LinqOverrides;
 using PowersoftSDK.Globalization;
-using PowersoftSDK.MVVM.Windows;
 using PowersoftSDK.MVVM.Windows.Interfaces;
-using PowersoftSDK.Network.Common;
 using PowersoftSDK.UI.ViewModels.WizardShell;
-using PowersoftSDK.UI.ViewModels.WizardShell.Interfaces;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using System.Windows;
-using PowersoftSDK;
 using System;
 using PowersoftSDK.Windows.Dialogs;
 using Caliburn.Micro;
@@ -90,6 +80,16 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
         protected override bool isFWFiltered()
         {
             return false;
+        }
+
+        protected override Version minorFWVersion()
+        {
+            return null;
+        }
+
+        protected override System.Text.RegularExpressions.Regex filterRegex()
+        {
+            return null;
         }
 
         protected override void OnActivate()

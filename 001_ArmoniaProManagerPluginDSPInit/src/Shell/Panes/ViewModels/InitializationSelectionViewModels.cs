@@ -11,7 +11,6 @@ using PowersoftSDK.ArmoniaProMan.Common.Interfaces;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
 using PowersoftSDK.Audio.Entities;
-using PowersoftSDK.Collections.ObjectModel;
 using PowersoftSDK.Collections.Threading;
 using PowersoftSDK.Globalization;
 using PowersoftSDK.MVVM.Windows.Collections;

@@ -1,9 +1,7 @@
 using ArmoniaProManager.Plugin.DSPInit.Context;
-using ArmoniaProManager.Plugin.DSPInit.Core;
 using PowersoftSDK.Audio.Entities;
 using PowersoftSDK.Entities;
 using PowersoftSDK.Globalization;
-using PowersoftSDK.MVVM.Windows;
 using PowersoftSDK.MVVM.Windows.Interfaces;
 using PowersoftSDK.UI.ViewModels.WizardShell;
 using PowersoftSDK.UI.WizardShell;
@@ -11,11 +9,8 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using PowersoftSDK.WebSDK.OEM.BaseObjects;
 using ArmoniaProManager.Plugin.DSPInit.Localization;
-using PowersoftSDK.Logging;
 using PowersoftSDK;
-using ArmoniaProManager.Plugin.DSPInit.Shell.ViewModels;
 using Caliburn.Micro;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels

@@ -5,11 +5,9 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using PowersoftSDK.Windows.Extensions;
 
 using ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels;
 using PowersoftSDK.WebSDK.OEM;
-using PowersoftSDK.WebSDK.OEM.Entities;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.Views
 {

@@ -5,10 +5,8 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using PowersoftSDK.Windows.Extensions;
 
 using ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels;
-using PowersoftSDK.WebSDK.OEM.Entities;
 using PowersoftSDK.WebSDK.OEM;
 
 namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.Views

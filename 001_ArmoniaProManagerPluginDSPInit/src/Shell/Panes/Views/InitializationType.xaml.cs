@@ -4,7 +4,6 @@
  */
 using System.Windows.Controls;
 
-using PowersoftSDK.Windows;
 using ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels;
 
 using PowersoftSDK.WebSDK.OEM;

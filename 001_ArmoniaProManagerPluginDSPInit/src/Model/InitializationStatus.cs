@@ -1,0 +1,10 @@
+namespace ArmoniaProManager.Plugin.DSPInit.Model
+{
+    public enum InitializationStatus
+    {
+        Queued,
+        Progress,
+        Success,
+        Failed
+    }
+}
