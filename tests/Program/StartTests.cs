@@ -34,7 +34,7 @@ namespace ArmoniaProManager.Tests.Program
             Assert.Contains(host.AudioSystem.CommunicationManager.LinkManagers.Values, link => link.UniqueId == "COM7" && link.IsStarted);
             Assert.Contains(host.Plugins, plugin => plugin is CustomModelBuilder && plugin.IsActive);
             Assert.Single(shell.Browser.Roots.OfType<Plugin.CustomModelBuilder.RootShell.RootShellPaneViewModel>());
-            ArmoniaProManager.RemoteController.RemoteController.Stop();
+            ProgramSupport.StopRemoteController();
             Properties.Settings.Default.Reload();
         }
     }

@@ -27,7 +27,7 @@ public class BusyOperationManager : IBusyOperationManager
 
 	private void evaluateRaiseBusyStatus()
 	{
-		if (m_counter <= 2)
+		if (m_counter <= 1)
 		{
 			this.RaiseBusyStatus?.Invoke(this, m_counter == 1);
 		}

@@ -92,7 +92,8 @@ namespace ArmoniaProManager.Framework
 
             //User notification
             var logMessage = exception.GetLogMessage(title);
-            IoC.Get<IWindowManagerEx>().ShowExceptionBox(exception, title, logMessage);
+            if (IsReady) IoC.Get<IWindowManagerEx>().ShowExceptionBox(exception, title, logMessage);
+            else MessageBox.Show(logMessage, title, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         [Export(typeof(ShowSelectPathDialog))]

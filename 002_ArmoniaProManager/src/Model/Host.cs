@@ -834,8 +834,8 @@ namespace ArmoniaProManager.Model
         /// </summary>
         private void InitializeAudioSystem()
         {
-            var minProbeDelay = Settings.Default.MinInvokeDelay.ClampMin(TimeSpan.Zero);
-            var minInvokeDelay = Settings.Default.MinProbeDelay.ClampMin(TimeSpan.Zero);
+            var minProbeDelay = Settings.Default.MinProbeDelay.ClampMin(TimeSpan.Zero);
+            var minInvokeDelay = Settings.Default.MinInvokeDelay.ClampMin(TimeSpan.Zero);
             var priorities = Settings.Default.PrioritiesCount.ClampMin(3);
             var unhandeledThreshold = Settings.Default.UnhandledThreshold.ClampMin(500);
 
@@ -1055,6 +1055,7 @@ namespace ArmoniaProManager.Model
         {
             LogManager.WriteInformation("[Host] StartCommunication called");
             AudioSystem.CommunicationManager.Start();
+            InitializeLinkManagers();
         }
 
 

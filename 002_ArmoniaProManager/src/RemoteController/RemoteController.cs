@@ -104,7 +104,6 @@ namespace ArmoniaProManager.RemoteController
                 throw;
             }
 
-            m_serverSocket.Shutdown(SocketShutdown.Both);
             m_serverSocket.Close();
             m_serverSocket.Dispose();
         }

@@ -142,8 +142,6 @@ namespace ArmoniaProManager.Shell
         //AUTO UPDATE
         public override void CanClose(Action<bool> callback)
         {
-            base.CanClose(callback);
-
             if (m_UpdateDownloadInProgress)
             {
                 var mBox = IoC.Get<ShowAdvancedMessageBox>();
@@ -163,6 +161,7 @@ namespace ArmoniaProManager.Shell
                 mBox(LocalizationManager.GetResource<string>(Localization.Helper.LocalizationSource, TextKeys.AutoUpdateStarting),
                     "Update", AdvancedMessageBoxButton.OK, MessageBoxImage.Information, AdvancedMessageBoxResult.OK);
             }
+            base.CanClose(callback);
         }
 
         protected override void OnDeactivate(bool close)
