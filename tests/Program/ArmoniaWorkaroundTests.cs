@@ -1,4 +1,3 @@
-using System;
 using ArmoniaProManager.Model;
 using PowersoftSDK.Audio.Common.Equalizers.Interfaces;
 using PowersoftSDK.Audio.Entities.Enums;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using PowersoftSDK.Entities;
 using PowersoftSDK.MVVM.Windows;
 using PowersoftSDK.WebSDK.OEM;

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
@@ -22,7 +21,8 @@ namespace ArmoniaProManager.Tests.Program
         [Fact]
         public void OnePartExportsTheWindowManagerSoMefCanBuildTheContextMenuServiceOnIt()
         {
-            var exports = ModuleDefinition.ReadModule(typeof(ContextMenuService).Assembly.Location).Types.Select(type => type.CustomAttributes
+            using var program = ModuleDefinition.ReadModule(typeof(ContextMenuService).Assembly.Location);
+            var exports = program.Types.Select(type => type.CustomAttributes
                 .Where(attribute => attribute.AttributeType.FullName == typeof(ExportAttribute).FullName)
                 .SelectMany(attribute => attribute.ConstructorArguments.Select(argument => argument.Value).OfType<TypeReference>().Select(contract => contract.FullName)).ToList());
             var import = (ContractBasedImportDefinition)new TypeCatalog(typeof(ContextMenuService)).Parts.Single().ImportDefinitions.Single();
@@ -31,7 +31,7 @@ namespace ArmoniaProManager.Tests.Program
             Assert.Equal((AttributedModelServices.GetContractName(typeof(IWindowManagerEx)), ImportCardinality.ExactlyOne), (import.ContractName, import.Cardinality));
         }
 
-        // The service's window manager only shows the menu it builds; building it is what runs here.
+        // No window manager can be made here (WPF) and it only shows the menu: the service is taken without one to build the menu.
         [Theory]
         [InlineData(true, "own|-|near|-|far")]
         [InlineData(false, "own")]
