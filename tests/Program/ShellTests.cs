@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Armonia.Framework;
 using ArmoniaProManager.DataManager;
@@ -10,6 +11,7 @@ using ArmoniaProManager.Model;
 using Caliburn.Micro;
 using Microsoft.Win32;
 using FileTypeManager = PowersoftSDK.IO.FileTypeManager;
+using PowersoftSDK.AutoUpdate;
 using PowersoftSDK.MVVM.Windows.Interfaces;
 using PowersoftSDK.Versioning;
 using PowersoftSDK.WebSDK.OAuth;
@@ -78,6 +80,18 @@ namespace ArmoniaProManager.Tests.Program
             CloudDataManager.Istance.Sync();
 
             lock (texts) Assert.True(texts.IndexOf("Syncing 100%") > texts.IndexOf("Offline") && texts.LastIndexOf("") > texts.IndexOf("Syncing 100%"), string.Join("|", texts));
+        }
+
+        // The update check's handler asks with a WPF box; the versions it describes there are these.
+        [Fact]
+        public void TheNewVersionQuestionDescribesTheVersionsNewerThanThisOneNewestFirst()
+        {
+            var shell = NewShell(new Host(new ProManagerAppInfo(), FileTypeManager.Default));
+            var versions = new[] { ("0.9", "older"), ("1.2", "second"), ("2.0", "first"), (typeof(Host).Assembly.GetName().Version.ToString(), "this") };
+
+            var description = ProgramSupport.Call(shell, "getUpdateDescription", versions.Select(v => new VersionDetails { Version = v.Item1, Description = v.Item2 }));
+
+            Assert.Equal("first\r\nsecond\r\n", description);
         }
 
         // The download's completion handler also holds the WPF error box; its success branch keeps the file and asks for the update, as set here.
