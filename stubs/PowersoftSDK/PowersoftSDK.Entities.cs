@@ -117,7 +117,7 @@ public enum DspType
     Undefined,
     LOTO,
     TTM,
-    MEZZO,
+    Mezzo,
     Flexa,
     Armonia,
     ArmoniaC,

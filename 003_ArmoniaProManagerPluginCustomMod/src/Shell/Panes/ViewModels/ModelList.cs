@@ -48,6 +48,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
                 m_selectedModel = value;
                 NotifyOfPropertyChange(() => SelectedModel);
                 NotifyOfPropertyChange(() => CanDelete);
+                NotifyOfPropertyChange(() => CanEdit);
                 NotifyOfPropertyChange(() => CanExport);
             }
         }
@@ -72,6 +73,11 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
         }
 
         public bool CanDelete
+        {
+            get { return SelectedModel != null; }
+        }
+
+        public bool CanEdit
         {
             get { return SelectedModel != null; }
         }
@@ -154,6 +160,20 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
         public void NewModel()
         {
             ((RootShellPaneViewModel)m_Root).MoveNext();
+        }
+
+        /// <summary>
+        /// Opens the selected model in the new model pane, on the form of its DSP type.
+        /// </summary>
+        public void Edit()
+        {
+            if (SelectedModel == null)
+                return;
+
+            var root = (RootShellPaneViewModel)m_Root;
+            ModelData model = SelectedModel;
+            root.MoveNext();
+            ((NewModel)root.Panels[1]).SetModelDetails(model);
         }
 
         public void MoveBack()

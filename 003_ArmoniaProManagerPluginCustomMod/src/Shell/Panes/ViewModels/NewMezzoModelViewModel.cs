@@ -92,9 +92,6 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
             if (((Armonia.UI.ViewModels.MessageBox.MessageBox)dialog).GetResult() == MessageBoxResult.No)
                 return;
 
-            if (m_Editing && m_SelectedModel != null)
-                ModelList.DeleteModel(m_SelectedModel, true);
-
             var model = new MezzoModelData();
 
             string uniqueId = generateModelUniqueId();
@@ -122,6 +119,9 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
                 model.IsModified = true;
                 model.RemoteCloudFile = m_SelectedModel.RemoteCloudFile;
             }
+
+            if (m_Editing && m_SelectedModel != null)
+                ModelList.DeleteModel(m_SelectedModel, true);
 
             string dir = SettingsManager.Istance.CreateModelPath(SelectedDspType, model.UniqueId);
             ModelDataProvider.StoreModelData(model, Path.Combine(dir, model.UniqueId + ".xml"));

@@ -150,7 +150,8 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
             m_Root = root;
             m_host = host;
 
-            m_dspType = new List<DspType>();
+            m_dspType = new List<DspType> { DspType.LOTO, DspType.TTM, DspType.Mezzo, DspType.Flexa, DspType.Armonia, DspType.ArmoniaC, DspType.ArmoniaPlus,
+                DspType.ArmoniaBridge, DspType.Network8, DspType.Network12, DspType.DspModule };
         }
 
         private void m_newSpecificModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -181,7 +182,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
             {
                 NewSpecificModel = new NewTTMModelViewModel(m_Root as RootShellPaneViewModel, m_host);
             }
-            else if (type == DspType.MEZZO)
+            else if (type == DspType.Mezzo)
             {
                 NewSpecificModel = new NewMezzoModelViewModel(m_Root as RootShellPaneViewModel, m_host);
             }
@@ -213,11 +214,21 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
             }
         }
 
+        protected override void OnActivate()
+        {
+            base.OnActivate();
+            if (NewSpecificModel != null)
+            {
+                NewSpecificModel.Activate();
+            }
+        }
+
         protected override void OnDeactivate(bool close)
         {
             if (NewSpecificModel != null)
             {
                 NewSpecificModel.DeleteTempFolder();
+                NewSpecificModel.Deactivate(false);
             }
             base.OnDeactivate(close);
         }

@@ -271,6 +271,8 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
         #region Events
         protected override void OnActivate()
         {
+            m_Editing = false;
+            m_SelectedModel = null;
             ProductNameEnabled = true;
             Clear();
             base.OnActivate();

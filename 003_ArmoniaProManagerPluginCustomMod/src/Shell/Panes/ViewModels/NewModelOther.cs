@@ -172,7 +172,8 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 					ModuleData module = null;
 					module = SettingsManager.Istance.GetModule(SelectedDspType, "", m_SelectedMod1Module);
 
-					m_SelectedModuleType = module.ModuleType;
+					if (module != null)
+						m_SelectedModuleType = module.ModuleType;
 					NotifyOfPropertyChange(() => SelectedMod1Module);
 					NotifyOfPropertyChange(() => Mod2Modules);
 					setCanSave();
@@ -428,9 +429,6 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 		{
 			if (((Armonia.UI.ViewModels.MessageBox.MessageBox)dialog).GetResult() == MessageBoxResult.Yes)
 			{
-				if ((m_Editing) && (m_SelectedModel != null))
-				    ModelList.DeleteModel(m_SelectedModel,false);
-
 				ModelData modelDatum = new ModelData();
 				String uniqueId = generateModelUniqueId();
 
@@ -499,6 +497,9 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 					modelDatum.IsModified = true;
 					modelDatum.RemoteCloudFile = m_SelectedModel.RemoteCloudFile;
 				}
+
+				if ((m_Editing) && (m_SelectedModel != null))
+				    ModelList.DeleteModel(m_SelectedModel,false);
 
 				String uniqueModelPath = SettingsManager.Istance.CreateModelPath(SelectedDspType, modelDatum.UniqueId);
 				String uniquePamPath = SettingsManager.Istance.GetPamPath(false, modelDatum.UniqueId, SelectedDspType);
@@ -674,8 +675,6 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 
 		protected override void OnActivate()
 		{
-			m_Editing = false;
-			m_SelectedModel = null;
 			DspTypeVisible = true;
 			NotifyOfPropertyChange(() => Manufacturer);
 			

@@ -223,17 +223,6 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
             // Any result other than No goes ahead with the save.
             if (((Armonia.UI.ViewModels.MessageBox.MessageBox) dialog).GetResult() != MessageBoxResult.No)
             {
-                if (m_Editing)
-                {
-                    if (m_SelectedModel != null)
-                    {
-                        // The edited model is deleted before its replacement is built; its
-                        // UniqueId and RemoteCloudFile are still read from m_SelectedModel
-                        // afterwards.
-                        ModelList.DeleteModel(m_SelectedModel, true);
-                    }
-                }
-
                 TTMModelData newModelData = new TTMModelData();
                 // A fresh ID is generated every time but is replaced by the existing ID when
                 // editing, so an edited model keeps its identity and its folder name.
@@ -281,6 +270,16 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
                     // file reference.
                     newModelData.IsModified = true;
                     newModelData.RemoteCloudFile = m_SelectedModel.RemoteCloudFile;
+                }
+
+                if (m_Editing)
+                {
+                    if (m_SelectedModel != null)
+                    {
+                        // The edited model is deleted once its replacement is built, so a failed
+                        // build leaves it in place.
+                        ModelList.DeleteModel(m_SelectedModel, true);
+                    }
                 }
 
                 //// Store metadata of the custom model.
