@@ -47,10 +47,14 @@ public class WizardShellPane : LocalizableScreen, IWizardShellPane
     }
 
     public virtual bool IsNecessary() => true;
+}
 
-    public void Activate() => ((IActivate)this).Activate();
+// Extensions, not members: a public Activate() on the pane would take over IActivate.Activate and call itself.
+public static class WizardShellPaneExtensions
+{
+    public static void Activate(this WizardShellPane pane) => ((IActivate)pane).Activate();
 
-    public void Deactivate(bool close) => ((IDeactivate)this).Deactivate(close);
+    public static void Deactivate(this WizardShellPane pane, bool close) => ((IDeactivate)pane).Deactivate(close);
 }
 
 // The first pane of a plug-in's wizard, listed in the shell's browser.
