@@ -66,11 +66,17 @@ public class SettingsManager
 
     public string GetModuleFolderPath(DspType dspType, string subFolder) => ensure(Path.Combine(SettingsPath, "Modules", dspType.ToString(), subFolder));
 
-    public string GetModulePath(DspType dspType, string subFolder, string moduleName) => Path.Combine(GetModuleFolderPath(dspType, subFolder), moduleName + ".xml");
+    // A model's module lies in the model's folder; one found only in its type's folder (where custom models take theirs from) is read there.
+    public string GetModulePath(DspType dspType, string subFolder, string moduleName)
+    {
+        var file = Path.Combine(GetModuleFolderPath(dspType, subFolder), moduleName + ".xml");
+        var typeFile = Path.Combine(GetModuleFolderPath(dspType, string.Empty), moduleName + ".xml");
+        return File.Exists(file) || !File.Exists(typeFile) ? file : typeFile;
+    }
 
-    // The firmware files of a type, by file name.
+    // The firmware files of a type, by path: the panes select an imported firmware by the path the import gives.
     public List<string> GetFirmwareFiles(DspType dspType, bool crossCheckSupportedVersion = false) =>
-        Directory.GetFiles(GetFirmwarePath(dspType)).Select(Path.GetFileName).OrderBy(n => n).ToList();
+        Directory.GetFiles(GetFirmwarePath(dspType)).OrderBy(n => n).ToList();
 
     public byte[] GetFirmwareByteArray(bool powersoftModel, DspType dspType, string firmware)
     {
@@ -130,7 +136,7 @@ public class SettingsManager
     {
         if (string.IsNullOrEmpty(moduleName))
             return null;
-        var file = Path.Combine(SettingsPath, "Modules", dspType.ToString(), subFolder, moduleName + ".xml");
+        var file = GetModulePath(dspType, subFolder, moduleName);
         if (!File.Exists(file))
             return null;
         using var stream = File.OpenRead(file);

@@ -100,6 +100,14 @@ namespace ArmoniaProManager.Tests.DspInit
             }
         }
 
+        // A file of the settings folder, written with its folders.
+        public static string Write(string path, string text = "data")
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+            return path;
+        }
+
         public static T Model<T>(string uniqueId, DspType type, bool custom, string basedOn = "MODEL1") where T : ModelData, new() =>
             new T { UniqueId = uniqueId, Name = uniqueId + " name", DSPType = type, IsCustom = custom, BasedOn = basedOn };
 
