@@ -260,8 +260,9 @@ public class OutConfigurationDetailed : PropertyChangedBase
     }
 
     public int Index { get; set; }
-    public double Gain { get => m_gain; set { m_gain = value; NotifyOfPropertyChange(() => Gain); } }
-    public SerializableKeyValuePair<WayMode, int>? OutputMode { get => m_outputMode; set { m_outputMode = value; NotifyOfPropertyChange(() => OutputMode); } }
+    // An equal value raises no change: the Loto pane copies a way's gain and mode to its paired way on each change.
+    public double Gain { get => m_gain; set { if (m_gain == value) return; m_gain = value; NotifyOfPropertyChange(() => Gain); } }
+    public SerializableKeyValuePair<WayMode, int>? OutputMode { get => m_outputMode; set { if (Equals(m_outputMode, value)) return; m_outputMode = value; NotifyOfPropertyChange(() => OutputMode); } }
     public BindableCollection<SerializableKeyValuePair<WayMode, int>> AvailableOutputModes { get; set; } = new();
     // The amplifier models come with the Loto table, which this stand-in does not ship: the enum has no names to write.
     [XmlIgnore]

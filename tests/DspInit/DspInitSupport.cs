@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using ArmoniaProManager.DataManager;
 using ArmoniaProManager.Framework;
 using ArmoniaProManager.Model;
@@ -19,6 +21,7 @@ using PowersoftSDK.Macroing;
 using PowersoftSDK.Network;
 using PowersoftSDK.UI.ViewModels.WizardShell;
 using PowersoftSDK.WebSDK.OEM.Interfaces;
+using PowersoftSDK.Xml.Serialization;
 using ShellViewModel = PowersoftSDK.UI.ViewModels.Shell.Shell;
 
 namespace ArmoniaProManager.Tests.DspInit
@@ -28,6 +31,7 @@ namespace ArmoniaProManager.Tests.DspInit
     internal sealed class DspInitProgram : IDisposable
     {
         private readonly string m_previousSettingsPath = SettingsManager.Istance.SettingsPath;
+        private readonly IPlatformProvider m_previousPlatform = PlatformProvider.Current;
 
         public DspInitProgram(params ModelData[] models)
         {
@@ -38,6 +42,7 @@ namespace ArmoniaProManager.Tests.DspInit
                     ? Path.Combine(SettingsManager.Istance.CreateModelPath(model.DSPType, model.UniqueId), model.UniqueId + ".xml")
                     : Path.Combine(SettingsManager.Istance.getSettingsPath(true, model.DSPType), model.UniqueId + ".xml"));
             DSPInitContext.Instance.Session = new DSPInitActiveSession();
+            PlatformProvider.Current = new UiThread();
             Host = new Host(new ProManagerAppInfo(), FileTypeManager.Default);
             Shell = new ShellViewModel(null, null, null);
             IoC.GetInstance = (type, key) =>
@@ -108,6 +113,33 @@ namespace ArmoniaProManager.Tests.DspInit
             return path;
         }
 
+        public static string Store(ModuleData module, string path)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (var stream = File.Create(path))
+                XmlSerializerCache.Default.GetSerializer(typeof(ModuleData)).Serialize(stream, module);
+            return path;
+        }
+
+        // The vendor's Loto table (amplifiers -> amplifier model -> configuration -> ways) does not ship with the stand-in:
+        // the pane's copy gets the one row a test uses, one amplifier of model 0 in configuration 0, ways bypassed or bridged.
+        public static void AddLotoTableRow(InitializationSelectionLoto loto)
+        {
+            var table = (LotoConfigurations)typeof(InitializationSelectionLoto).GetField("m_combo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loto);
+            table[1] = new Dictionary<LotosAmpModelsEnum, Dictionary<LotosAmpConfigurationsEnum, List<OutConfigurationDetailed>>>
+            {
+                [0] = new Dictionary<LotosAmpConfigurationsEnum, List<OutConfigurationDetailed>>
+                {
+                    [0] = Enumerable.Range(0, 4).Select(i => new OutConfigurationDetailed(i)
+                    {
+                        Gain = i < 2 ? 3 : 6,
+                        Configuration = WayConfiguration.NVersusNBridged,
+                        AvailableOutputModes = { new SerializableKeyValuePair<WayMode, int> { Key = WayMode.Bypass, Value = 0 }, new SerializableKeyValuePair<WayMode, int> { Key = WayMode.Bridge, Value = 1 } },
+                    }).ToList(),
+                },
+            };
+        }
+
         public static T Model<T>(string uniqueId, DspType type, bool custom, string basedOn = "MODEL1") where T : ModelData, new() =>
             new T { UniqueId = uniqueId, Name = uniqueId + " name", DSPType = type, IsCustom = custom, BasedOn = basedOn };
 
@@ -117,6 +149,7 @@ namespace ArmoniaProManager.Tests.DspInit
                 plugin.Deactivate();
             ArmoniaProManager.RemoteController.RemoteController.Stop();
             RemoteControllerContext.Istance.Reset();
+            PlatformProvider.Current = m_previousPlatform;
             SettingsManager.Istance.SettingsPath = m_previousSettingsPath;
             try
             {
@@ -126,5 +159,19 @@ namespace ArmoniaProManager.Tests.DspInit
             {
             }
         }
+    }
+
+    // The program's work for the UI thread runs there one piece at a time: here, one piece at a time under a lock.
+    internal sealed class UiThread : DefaultPlatformProvider, IPlatformProvider
+    {
+        public new void OnUIThread(System.Action action)
+        {
+            lock (this)
+                action();
+        }
+
+        public new void BeginOnUIThread(System.Action action) => OnUIThread(action);
+
+        public new System.Threading.Tasks.Task OnUIThreadAsync(System.Action action) => System.Threading.Tasks.Task.Run(() => OnUIThread(action));
     }
 }
