@@ -75,6 +75,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
                 {
                     // On this path settings still holds the deserialized object, even though the
                     // result is false.
+                    Directory.Delete(tempDirPath, true);
                     return false;
                 }
 
@@ -164,6 +165,17 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
             {
                 return false;
             }
+
+            var model = (from p in SettingsManager.Istance.KnownModels
+                         where p.UniqueId == settings.ModelUniqueID
+                         select p).FirstOrDefault();
+
+            // For every type except DspLink3 a model that cannot be found makes the method return false, before
+            // anything is written.
+            if (model == null && dspType != DspType.DspLink3)
+            {
+                return false;
+            }
             String tempDirPath = Utils.GetTemporaryDirectory();
             // All four subfolders are always created, even when empty, using the same names
             // LoadSettings looks for.
@@ -196,10 +208,6 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
                 }
             }
 
-            var model = (from p in SettingsManager.Istance.KnownModels
-                         where p.UniqueId == settings.ModelUniqueID
-                         select p).FirstOrDefault();
-
             // Duplicates are removed because File.Copy without overwrite throws when the
             // destination already exists.
             foreach (var fpModule in settings.Modules.Distinct())
@@ -223,24 +231,20 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
             if (!string.IsNullOrEmpty(settings.DefaultPam))
             {
                 var origin = Path.Combine(PowersoftSDK.ArmoniaProMan.Common.Settings.SettingsManager.Istance.GetPamPath(powersoftModels, model.UniqueId, model.DSPType), settings.DefaultPam + ".pam2");
-                var dest = Path.Combine(tempDirPath, "Pam", settings.DefaultPam + ".pam");
+                var dest = Path.Combine(tempDirPath, "Pam", settings.DefaultPam + ".pam2");
                 // When no .pam2 file exists for the default PAM, the .pam file is used instead.
                 if (!File.Exists(origin))
                 {
                     origin = Path.Combine(PowersoftSDK.ArmoniaProMan.Common.Settings.SettingsManager.Istance.GetPamPath(powersoftModels, model.UniqueId, model.DSPType), settings.DefaultPam + ".pam");
-                    dest = Path.Combine(tempDirPath, "Pam", settings.DefaultPam + ".pam2");
+                    dest = Path.Combine(tempDirPath, "Pam", settings.DefaultPam + ".pam");
                 }
                 File.Copy(origin, dest);
             }
 
             // For every type except DspLink3, the model's configuration file is added at the root
-            // of the archive, and a model that cannot be found makes the method return false.
+            // of the archive.
             if (dspType != DspType.DspLink3)
             {
-                if (model == null)
-                {
-                    return false;
-                }
                 var configurationFileName = Path.GetFileName(model.FileName);
                 File.Copy(Path.Combine(SettingsManager.Istance.getSettingsPath(powersoftModels, dspType), configurationFileName), Path.Combine(tempDirPath, configurationFileName));
             }
