@@ -887,7 +887,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
             if (result != null && result.Value)
             {
                 string destinationPath = Path.Combine(SettingsManager.Istance.GetPresetPath(SelectedDevice.DspType), Path.GetFileName(dialog.FileName));
-                File.Copy(dialog.FileName, destinationPath);
+                File.Copy(dialog.FileName, destinationPath, true);
                 loadPresets();
             }
         }
