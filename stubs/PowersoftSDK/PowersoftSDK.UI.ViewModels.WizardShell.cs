@@ -49,8 +49,7 @@ public class WizardShellPane : LocalizableScreen, IWizardShellPane
     public virtual bool IsNecessary() => true;
 }
 
-// Activate and Deactivate called on a pane: extension methods, since a public method of that shape on WizardShellPane
-// would itself become the pane's IActivate/IDeactivate implementation (the class re-implements IScreen) and call itself.
+// Extensions, not members: a public Activate() on the pane would take over IActivate.Activate and call itself.
 public static class WizardShellPaneExtensions
 {
     public static void Activate(this WizardShellPane pane) => ((IActivate)pane).Activate();

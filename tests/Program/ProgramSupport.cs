@@ -34,14 +34,7 @@ namespace ArmoniaProManager.Tests.Program
         // Only the host started last hears the remote controller and the cloud's desync.
         static Host StartHost(bool withPlugins, object[] services)
         {
-            var folder = Path.Combine(Path.GetDirectoryName(typeof(Host).Assembly.Location), "Plugins");
-            if (Directory.Exists(folder)) Directory.Delete(folder, true);
-            if (withPlugins)
-            {
-                Directory.CreateDirectory(folder);
-                foreach (var plugin in new[] { typeof(DSPInitPlugin).Assembly, typeof(CustomModelBuilder).Assembly })
-                    File.Copy(plugin.Location, Path.Combine(folder, Path.GetFileName(plugin.Location)));
-            }
+            PluginFolder(withPlugins);
             StopRemoteController();
             Field(typeof(Controller), "MessageReceived").SetValue(null, null);
             Field(typeof(CloudService), "Desync").SetValue(CloudService.Istance, null);
@@ -49,6 +42,17 @@ namespace ArmoniaProManager.Tests.Program
             var host = new Host(new ProManagerAppInfo(), FileTypeManager.Default);
             host.Startup(new string[0]);
             return host;
+        }
+
+        // The program's plug-in folder beside it: the two plug-ins, as the build puts them there, or none.
+        internal static void PluginFolder(bool withPlugins)
+        {
+            var folder = Path.Combine(Path.GetDirectoryName(typeof(Host).Assembly.Location), "Plugins");
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            if (!withPlugins) return;
+            Directory.CreateDirectory(folder);
+            foreach (var plugin in new[] { typeof(DSPInitPlugin).Assembly, typeof(CustomModelBuilder).Assembly })
+                File.Copy(plugin.Location, Path.Combine(folder, Path.GetFileName(plugin.Location)));
         }
 
         // The server sets Running on its own thread, so a Stop() before that is lost: wait for it, then for the thread to let the port go.
