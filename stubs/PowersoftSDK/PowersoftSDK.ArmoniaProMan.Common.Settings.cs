@@ -11,7 +11,8 @@ using PowersoftSDK.Xml.Serialization;
 namespace PowersoftSDK.ArmoniaProMan.Common.Settings;
 
 // Every folder lies under SettingsPath: Models/<type> (factory model files), Models/<type>/<id> (factory model
-// resources), CustomModels/<type>/<id> (custom model: <id>.xml, Images, Images/FWSplash, Pam), Modules/<type>, SpeakersLibrary,
+// resources), CustomModels/<type> (custom model files <id>.xml), CustomModels/<type>/<id> (its Images, Images/FWSplash, Pam),
+// Modules/<type>, SpeakersLibrary,
 // Firmware/<type>, FirmwareDisplay/<type>, Presets/<type> (<name>.preset).
 public class SettingsManager
 {
@@ -96,20 +97,20 @@ public class SettingsManager
         Directory.GetFiles(GetPamPath(true, modelUniqueId, dspType)).Where(f => f.EndsWith(".pam", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".pam2", StringComparison.OrdinalIgnoreCase))
             .Select(Path.GetFileNameWithoutExtension).Distinct().OrderBy(n => n).ToList();
 
+    // The custom models: CustomModels/<type>/<id>.xml, each remembering the file it was read from.
     public List<ModelData> GetCustomModels(bool reload = false)
     {
         var models = new List<ModelData>();
         var root = Path.Combine(SettingsPath, "CustomModels");
         if (!Directory.Exists(root))
             return models;
-        foreach (var folder in Directory.GetDirectories(root).SelectMany(Directory.GetDirectories))
+        foreach (var file in Directory.GetDirectories(root).SelectMany(d => Directory.GetFiles(d, "*.xml")))
         {
-            var file = Path.Combine(folder, Path.GetFileName(folder) + ".xml");
-            if (!File.Exists(file))
-                continue;
             try
             {
-                models.Add(ModelDataProvider.LoadModelData(file));
+                var model = ModelDataProvider.LoadModelData(file);
+                model.FileName = file;
+                models.Add(model);
             }
             catch (InvalidOperationException)
             {
@@ -118,7 +119,12 @@ public class SettingsManager
         return models;
     }
 
-    public string CreateModelPath(DspType dspType, string modelUniqueId) => ensure(Path.Combine(SettingsPath, "CustomModels", dspType.ToString(), modelUniqueId));
+    // The folder of a type's custom model files, with the model's own folder (images, PAM files) made beside them.
+    public string CreateModelPath(DspType dspType, string modelUniqueId)
+    {
+        ensure(modelPath(false, modelUniqueId, dspType));
+        return getSettingsPath(false, dspType);
+    }
 
     public string GetImagePath(bool powersoftModel, string modelUniqueId, DspType dspType) => ensure(Path.Combine(modelPath(powersoftModel, modelUniqueId, dspType), "Images"));
 
@@ -150,7 +156,7 @@ public class SettingsManager
     }
 
     private string modelPath(bool powersoftModel, string modelUniqueId, DspType dspType) =>
-        powersoftModel ? Path.Combine(SettingsPath, "Models", dspType.ToString(), modelUniqueId) : CreateModelPath(dspType, modelUniqueId);
+        Path.Combine(getSettingsPath(powersoftModel, dspType), modelUniqueId);
 
     private static string ensure(string folder)
     {

@@ -255,20 +255,14 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
         }
 
         /// <summary>
-        /// Removes the stored model: its XML and its images. With deleteResources the whole model folder goes, PAM files
+        /// Removes the stored model: its XML and its images. With deleteResources the model's whole folder goes, PAM files
         /// and splash included; without it the PAM folder stays for the caller, which empties and refills it.
         /// </summary>
         public static void DeleteModel(ModelData model, bool deleteResources)
         {
-            string modelFolder = SettingsManager.Istance.CreateModelPath(model.DSPType, model.UniqueId);
-            if (deleteResources)
-            {
-                Directory.Delete(modelFolder, true);
-                return;
-            }
-
-            File.Delete(Path.Combine(modelFolder, model.UniqueId + ".xml"));
-            Directory.Delete(SettingsManager.Istance.GetImagePath(false, model.UniqueId, model.DSPType), true);
+            File.Delete(Path.Combine(SettingsManager.Istance.CreateModelPath(model.DSPType, model.UniqueId), model.UniqueId + ".xml"));
+            string imageFolder = SettingsManager.Istance.GetImagePath(false, model.UniqueId, model.DSPType);
+            Directory.Delete(deleteResources ? Path.GetDirectoryName(imageFolder) : imageFolder, true);
         }
     }
 }
