@@ -42,7 +42,7 @@ public static class Utils
 
     public static string GetBasedOnIdentifier(DspType dspType, string moduleUniqueId) => moduleUniqueId;
 
-    public static int GetModelModules(DspType dspType) => dspType == DspType.Network8 ? 2 : dspType is DspType.Armonia or DspType.ArmoniaC or DspType.Flexa ? 0 : 1;
+    public static int GetModelModules(DspType dspType) => dspType == DspType.Network8 ? 2 : dspType is DspType.Armonia or DspType.ArmoniaC or DspType.FLEXA ? 0 : 1;
 
     public static bool HavePresets(DspType dspType) => dspType is DspType.DSPA or DspType.DSPB or DspType.DSPC or DspType.DSPD or DspType.ADAU or DspType.DSPL;
 

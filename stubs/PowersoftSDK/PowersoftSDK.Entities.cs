@@ -256,7 +256,6 @@ public enum DspType
     LOTO,
     TTM,
     Mezzo,
-    Flexa,
     Armonia,
     ArmoniaC,
     ArmoniaPlus,

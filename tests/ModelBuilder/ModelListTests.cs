@@ -35,7 +35,7 @@ namespace ArmoniaProManager.Tests.ModelBuilder
                 builder.List.NewModel();
 
                 Assert.Same(builder.NewModel, builder.Root.ActiveItem);
-                Assert.Equal("LOTO TTM Mezzo Flexa Armonia ArmoniaC ArmoniaPlus ArmoniaBridge Network8 Network12 DspModule", string.Join(" ", builder.NewModel.DspTypes));
+                Assert.Equal("LOTO TTM Mezzo FLEXA Armonia ArmoniaC ArmoniaPlus ArmoniaBridge Network8 Network12 DspModule", string.Join(" ", builder.NewModel.DspTypes));
             }
         }
 

@@ -150,7 +150,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
             m_Root = root;
             m_host = host;
 
-            m_dspType = new List<DspType> { DspType.LOTO, DspType.TTM, DspType.Mezzo, DspType.Flexa, DspType.Armonia, DspType.ArmoniaC, DspType.ArmoniaPlus,
+            m_dspType = new List<DspType> { DspType.LOTO, DspType.TTM, DspType.Mezzo, DspType.FLEXA, DspType.Armonia, DspType.ArmoniaC, DspType.ArmoniaPlus,
                 DspType.ArmoniaBridge, DspType.Network8, DspType.Network12, DspType.DspModule };
         }
 

@@ -249,7 +249,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 						return 4;
 					case DspType.Armonia:
 					case DspType.ArmoniaC:
-					case DspType.Flexa:
+					case DspType.FLEXA:
 						return 0;
 					default:
 						return 2;
@@ -272,7 +272,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 						return 10;
 					case DspType.Armonia:
 					case DspType.ArmoniaC:
-					case DspType.Flexa:
+					case DspType.FLEXA:
 						return 0;
 					default:
 						return 4;
@@ -287,7 +287,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 
 		public Visibility DefaultPresetVisibility
 		{
-			get { return SelectedDspType != DspType.Flexa ? Visibility.Visible : Visibility.Collapsed; }
+			get { return SelectedDspType != DspType.FLEXA ? Visibility.Visible : Visibility.Collapsed; }
 		}
 
 		public List<String> Mod2Modules
@@ -372,7 +372,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 			string str = string.Empty;
 			switch (dspType)
 			{
-				case DspType.Flexa:
+				case DspType.FLEXA:
 					str = "{B3730E5D-097A-444C-8001-873E68A7EE04}";
 					break;
 				case DspType.Armonia:
@@ -439,7 +439,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 				modelDatum.Category = SelectedSerie;
 				modelDatum.DSPType = SelectedDspType;
 				modelDatum.PowersoftManufacturerCompatibility = PowersoftManufacturerCompatibility;
-				if (SelectedDspType == DspType.Flexa)
+				if (SelectedDspType == DspType.FLEXA)
 				{
 					modelDatum.BasedOn = SelectedFlexaModel.ModelId;
 				}
@@ -615,7 +615,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 					this.Module2Visible = true;
 					break;
 
-				case DspType.Flexa:
+				case DspType.FLEXA:
 					this.FlexaModelsVisible = true;
 					this.EEPromPresets = new BindableCollection<PresetViewModel.PresetViewModel>();
 					this.Module1Visible = false;
@@ -877,7 +877,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 			this.Family = model.Family;
 			this.SelectedDspType = model.DSPType;
 			PowersoftManufacturerCompatibility = model.PowersoftManufacturerCompatibility;
-			if (SelectedDspType == DspType.Flexa)
+			if (SelectedDspType == DspType.FLEXA)
 			{
 				DspTypeVisible = false;
 				NotifyOfPropertyChange(() => DspTypeVisible);
