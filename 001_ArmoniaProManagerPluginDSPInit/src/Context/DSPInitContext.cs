@@ -69,7 +69,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
                 // its DSPType matches, and the flag differs from IsCustom. For example, a known
                 // model with IsCustom false and a matching type is accepted with the flag true and
                 // rejected with it false.
-                if (!(model == null && dspType == DspType.DspLink3 && powersoftModel)
+                if (!(model == null && dspType == DspType.LOTO && powersoftModel)
                     &&
                     (model == null || model.DSPType != dspType || powersoftModel == model.IsCustom))
                 {
@@ -183,7 +183,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
             {
                 // DspLinkAura8 and DspLink3 firmware is stored as .zip and all other types as
                 // .bin. For example, Firmware "abc" on DspLink3 copies abc.zip.
-                if (dspType == DspType.DspLinkAura8 || dspType == DspType.DspLink3)
+                if (dspType == DspType.DspLinkAura8 || dspType == DspType.LOTO)
                 {
                     File.Copy(Path.Combine(SettingsManager.Istance.GetFirmwarePath(dspType), settings.Firmware + ".zip"), Path.Combine(tempDirPath,
                         "Firmware", settings.Firmware) + ".zip");
@@ -235,7 +235,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
 
             // For every type except DspLink3, the model's configuration file is added at the root
             // of the archive, and a model that cannot be found makes the method return false.
-            if (dspType != DspType.DspLink3)
+            if (dspType != DspType.LOTO)
             {
                 if (model == null)
                 {

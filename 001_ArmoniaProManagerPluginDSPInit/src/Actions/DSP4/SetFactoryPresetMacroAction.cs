@@ -38,7 +38,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.DSP4
         {
             base.ExecuteCommand(actionArgs);
             var remoteEntity = (RemoteEntity)actionArgs.Target;
-            if (m_dspType != DspType.DSP4)
+            if (m_dspType != DspType.DSPL)
             {
                 SignalSuccess();
                 return;

@@ -28,7 +28,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
 
         private string PadToLength(string topad)
         {
-            if(Device.DspType == DspType.Dsp4)
+            if(Device.DspType == DspType.DSPL)
                 return topad;
 
             return topad.PadRight(50, '\0');
@@ -39,16 +39,16 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
         {
             switch (Device.DspType)
             {
-                case DspType.Armonia:
+                case DspType.ADAU:
                 case DspType.XpowerInside:
                 case DspType.NetWiz:
                 case DspType.XpowerL1200:
                 case DspType.XpowerML1000:
                     return new SetDeviceNameMacroActionToken<SetDeviceNameCommand>(this,macro);
-                case DspType.Dsp4:
+                case DspType.DSPL:
                     return new SetDeviceNameMacroActionToken<SetName>(this, macro);
-                case DspType.MezzoAmp:
-                case DspType.MezzoProcessor:
+                case DspType.IPAL:
+                case DspType.M_DRIVE:
                     return new SetDeviceNameMacroActionToken<SetNameCommand>(this, macro);
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -77,18 +77,18 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
 
             switch (m_dspType)
             {
-                case DspType.Dsp4:
+                case DspType.DSPL:
                     m_command = (T) Convert.ChangeType(new SetName(DeviceName), typeof(T));
                     break;
-                case DspType.Armonia:
+                case DspType.ADAU:
                 case DspType.XpowerInside:
                 case DspType.NetWiz:
                 case DspType.XpowerL1200:
                 case DspType.XpowerML1000:
                     m_command = (T)Convert.ChangeType(new SetDeviceNameCommand(DeviceName), typeof(T));
                     break;
-                case DspType.MezzoAmp:
-                case DspType.MezzoProcessor:
+                case DspType.IPAL:
+                case DspType.M_DRIVE:
                     m_command = (T) Convert.ChangeType(new SetNameCommand(DeviceName), typeof(T));
                     break;
                 default:

@@ -36,7 +36,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
 
         public override MacroActionToken CreateToken(Macro macro)
         {
-            if (Device.DspType == DspType.Dsp4)
+            if (Device.DspType == DspType.DSPL)
                 return new SetDiscoveryStringMacroActionToken<PowersoftSDK.Audio.Common.DSP4.Commands.SetDiscoveryString>(this, macro);
 
             return new SetDiscoveryStringMacroActionToken<PowersoftSDK.Audio.Common.Adau.Commands.SetDiscoveryString>(this, macro);
@@ -64,18 +64,18 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
 
             switch (m_dspType)
             {
-                case DspType.Armonia:
+                case DspType.ADAU:
                 case DspType.XpowerInside:
                 case DspType.NetWiz:
                 case DspType.XpowerML1000:
                 case DspType.XpowerL1200:
                     m_command = (T)System.Convert.ChangeType(new PowersoftSDK.Audio.Common.Adau.Commands.SetDiscoveryString(ModuleId, DiscoveryString), typeof(T));
                     break;
-                case DspType.Dsp4:
+                case DspType.DSPL:
                     m_command = (T)System.Convert.ChangeType(new PowersoftSDK.Audio.Common.DSP4.Commands.SetDiscoveryString(DiscoveryString), typeof(T));
                     break;
-                case DspType.MezzoAmp:
-                case DspType.MezzoProcessor:
+                case DspType.IPAL:
+                case DspType.M_DRIVE:
                     throw new System.NotImplementedException();
                 default:
                     throw new System.ArgumentOutOfRangeException();

@@ -62,7 +62,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
             base.ExecuteCommand(actionArgs);
             RemoteEntity remoteEntity = actionArgs.Target as RemoteEntity;
 
-            if (m_dspType != DspType.Dsp4)
+            if (m_dspType != DspType.DSPL)
             {
                 m_command = new SetPresetLoadProtection(ModuleId, PresetLoadProtection);
                 remoteEntity.Execute(m_command);

@@ -39,16 +39,16 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
         {
             switch (Device.DspType)
             {
-                case DspType.Dsp4:
+                case DspType.DSPL:
                     return new SetVendorStringMacroActionToken<PowersoftSDK.Audio.Common.DSP4.Commands.SetVendorString>(this, macro);
-                case DspType.Armonia:
+                case DspType.ADAU:
                 case DspType.XpowerInside:
                 case DspType.NetWiz:
                 case DspType.XpowerL1200:
                 case DspType.XpowerML1000:
                     return new SetVendorStringMacroActionToken<PowersoftSDK.Audio.Common.Adau.Commands.SetVendorString>(this, macro);
-                case DspType.MezzoAmp:
-                case DspType.MezzoProcessor:
+                case DspType.IPAL:
+                case DspType.M_DRIVE:
                     return new SetVendorStringMacroActionToken<SetVendorStringCommand>(this, macro);
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -77,18 +77,18 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
 
             switch (m_dspType)
             {
-                case DspType.Dsp4:
+                case DspType.DSPL:
                     m_command = (T) Convert.ChangeType(new PowersoftSDK.Audio.Common.DSP4.Commands.SetVendorString(DiscoveryString), typeof(T));
                     break;
-                case DspType.Armonia:
+                case DspType.ADAU:
                 case DspType.XpowerInside:
                 case DspType.NetWiz:
                 case DspType.XpowerL1200:
                 case DspType.XpowerML1000:
                     m_command = (T) Convert.ChangeType(new PowersoftSDK.Audio.Common.Adau.Commands.SetVendorString(ModuleId, DiscoveryString), typeof(T));
                     break;
-                case DspType.MezzoAmp:
-                case DspType.MezzoProcessor:
+                case DspType.IPAL:
+                case DspType.M_DRIVE:
                     m_command = (T) Convert.ChangeType(new SetVendorStringCommand(DiscoveryString), typeof(T));
                     break;
                 default:

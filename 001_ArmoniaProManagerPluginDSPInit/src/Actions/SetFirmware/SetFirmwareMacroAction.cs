@@ -28,16 +28,16 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetFirmware
         {
             switch (Device.DspType)
             {
-                case DspType.Lesvi200:
+                case DspType.DSPL:
                     return new SetFirmwareMacroActionToken<UpdateFirmware>(this, macro);
-                case DspType.Katana600:
+                case DspType.ADAU:
                 case DspType.Katana1250:
                 case DspType.Katana1800:
                 case DspType.Katana2500:
                 case DspType.Katana3600:
                     return new SetFirmwareMacroActionToken<UpdateFirmwareCommand>(this, macro);               
-                case DspType.SX6400p:
-                case DspType.SX6400:
+                case DspType.M_DRIVE:
+                case DspType.IPAL:
                     return new SetFirmwareMacroActionToken<FirmwareUpdateCommand>(this, macro);
                 default:
                     throw new ArgumentOutOfRangeException();

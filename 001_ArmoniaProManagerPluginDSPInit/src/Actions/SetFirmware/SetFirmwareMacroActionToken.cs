@@ -40,7 +40,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetFirmware
 
             switch (m_dspType)
             {
-                case DspType.Lesvi200:
+                case DspType.DSPL:
                     m_command = (T)Convert.ChangeType(new UpdateFirmware(FirmwareData, ""), typeof(T));
                     break;
 
@@ -70,11 +70,11 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetFirmware
                     m_command = (T)Convert.ChangeType(new UpdateFirmwareCommand(FirmwareData, ModuleId), typeof(T));
                     break;
 
-                case DspType.Katana600:
+                case DspType.ADAU:
                     m_command = (T)Convert.ChangeType(new UpdateFirmwareCommand(FirmwareData, ModuleId), typeof(T));
                     break;
-                case DspType.SX6400p:
-                case DspType.SX6400:
+                case DspType.M_DRIVE:
+                case DspType.IPAL:
                     m_command = (T)Convert.ChangeType(new FirmwareUpdateCommand(FirmwareData, remote.CommunicationAddress.ToString()), typeof(T));
                     break;
                 default:

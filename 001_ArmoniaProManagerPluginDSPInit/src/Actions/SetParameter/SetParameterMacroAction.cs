@@ -27,7 +27,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetParameter
 
         public override MacroActionToken CreateToken(Macro macro)
         {
-            if (Device.DspType != DspType.Lesvi200)
+            if (Device.DspType != DspType.DSPL)
             {
                 return new SetParameterMacroActionToken(this, macro);
             }

@@ -34,7 +34,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetParameter
             base.ExecuteCommand(actionArgs);
 
             var remote = (RemoteEntity)actionArgs.Target;
-            if (m_dspType != PowersoftSDK.Entities.DspType.Lesvi200)
+            if (m_dspType != PowersoftSDK.Entities.DspType.DSPL)
             {
                 m_command = new SetCustomParameter(ModuleId,
                     ParameterInfo.getOffset(), ParameterInfo.getSize(),(int)ParameterInfo.Value);

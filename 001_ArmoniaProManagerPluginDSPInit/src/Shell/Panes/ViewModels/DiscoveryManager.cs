@@ -199,7 +199,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
         private string getPowersoftUniqueId(DspType dspType, string uniqueId)
         {
-            if (dspType == DspType.DLPX)
+            if (dspType == DspType.LOTO)
                 return "DLPX" + uniqueId;
             return uniqueId;
         }
@@ -237,7 +237,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
             }
 
             string uniqueIdFromMSG = "";
-            if (viewModel.DspType == DspType.DLPX || viewModel.DspType == DspType.TTM)
+            if (viewModel.DspType == DspType.LOTO || viewModel.DspType == DspType.TTM)
                 viewModel.IsDante = ((GetDiscoveryInfoResponse)e.Message).DanteBoardAvailability;
 
 
@@ -254,7 +254,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                 if (splittedVendorString.Length >= 4)
                 {
                     uniqueIdFromMSG = splittedVendorString[2];
-                    if (viewModel.DspType == DspType.DLPX && messageDiscoveryInfo != null && messageDiscoveryInfo.ManufacturerId == "")
+                    if (viewModel.DspType == DspType.LOTO && messageDiscoveryInfo != null && messageDiscoveryInfo.ManufacturerId == "")
                         viewModel.Serial = string.Empty;
                     else
                         viewModel.Serial = splittedVendorString[3];
@@ -272,7 +272,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                         {//Find Custom Model in Settings
                             viewModel.ModelName = customModel.Name;
                         }
-                        else if (viewModel.DspType == DspType.DLPX)
+                        else if (viewModel.DspType == DspType.LOTO)
                         {
                             if (uniqueIdFromMSG == "DLPX" || uniqueIdFromMSG == "DLPX_ND")
                                 viewModel.ModelName = "Unknown Model";
@@ -298,7 +298,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                 bool enableOemForbidden = false;
 
                 string discoveryStringFixed = ((IDiscoveryStringAwareMessage)message).DiscoveryString;
-                if (message.DspModel == DspType.DLPX)
+                if (message.DspModel == DspType.LOTO)
                 {
                     discoveryStringFixed = string.Join("", ((IDiscoveryStringAwareMessage)message).DiscoveryString.Split(Encoding.ASCII.GetChars(new byte[] { 0x1C }))
                                         .Select((str, index) => index == 5 ? string.Empty : str).ToArray());
@@ -392,7 +392,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
         private bool CheckIfDeviceIsPowersoftCustomModel(DeviceViewModel viewModel, string uniqueIdFromMSG)
         {
             //DLPX Powersoft Custom Models
-            if (viewModel.DspType == DspType.DLPX)
+            if (viewModel.DspType == DspType.LOTO)
             {
                 if ((uniqueIdFromMSG == "DLPX" || uniqueIdFromMSG == "DLPX_ND") || Regex.IsMatch(uniqueIdFromMSG, "^N?D(_\\d+)+$"))
                     return true;
@@ -431,8 +431,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                     if (!IoC.Get<IOemLoginManager>().CurrentWorkspace.OemCompany.IsOptionEnabled(UserOptions.OPTION_FLEXA_APP))
                         return false;
                     break;
-                case DspType.DLPX:
-                case DspType.DSP4:
+                case DspType.LOTO:
+                case DspType.DSPL:
                 case DspType.TTM:
                     if (!IoC.Get<IOemLoginManager>().CurrentWorkspace.OemCompany.IsOptionEnabled(UserOptions.OPTION_REMOTECONTROL_APP))
                         return false;
@@ -461,7 +461,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                 switch (model.DspType)
                 {
                     case DspType.PRISMA:
-                    case DspType.DLPX:
+                    case DspType.LOTO:
                     case DspType.TTM:
                         targetDsp = OemDevice.OMNIA;
                         break;

@@ -409,10 +409,10 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
             DspType targetDspType = Configuration.SelectedDevice.DspType;
 
-            if ((targetDspType != DspType.FlexaUSB) &&
-                (targetDspType != DspType.TTMXC) &&
-                (targetDspType != DspType.MezzoLite) &&
-                (targetDspType != DspType.LotoPX))
+            if ((targetDspType != DspType.FLEXA) &&
+                (targetDspType != DspType.TTM) &&
+                (targetDspType != DspType.Mezzo) &&
+                (targetDspType != DspType.LOTO))
             {
                 if (!Configuration.CurrentSettings.SkipFirmwareUpdate || Configuration.CurrentSettings.OnlyFirmwareUpdate)
                 {
@@ -422,11 +422,11 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                     //wait for device reboot
                     switch (targetDspType)
                     {
-                        case DspType.EleonoraSharc24:
+                        case DspType.DSPL:
                             actions.Add(new WaitDeviceRebootMacroAction(m_Host, Configuration.SelectedDevice, 0, Settings.Default.SharcUpdateFirmwareWaitTime, m_Host.AudioSystem.CommunicationManager.Discovery));
                             break;
-                        case DspType.CecilFmd:
-                        case DspType.CecilIPAL:
+                        case DspType.M_DRIVE:
+                        case DspType.IPAL:
                             actions.Add(new WaitDeviceRebootMacroAction(m_Host, Configuration.SelectedDevice, 0, Settings.Default.IpalMdriveUpdateFirmwareTime));                            
                             actions.Add(new RetargetRemoteEntityMacroAction(Configuration.SelectedDevice, m_Host.AudioSystem));
                             break;
@@ -438,7 +438,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
             }
 
             // spare area
-            if ((targetDspType == DspType.CecilFmd) || (targetDspType == DspType.CecilIPAL))
+            if ((targetDspType == DspType.M_DRIVE) || (targetDspType == DspType.IPAL))
             {
                 actions.Add(new ValidateSpareAreaMacroAction(Configuration.SelectedDevice));
             }
@@ -449,8 +449,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                 uint serialNumber = 0;
                 UInt32.TryParse(Configuration.DeviceSerialNumber, out serialNumber);
 
-                if ((targetDspType == DspType.CecilFmd) ||
-                    (targetDspType == DspType.CecilIPAL)) 
+                if ((targetDspType == DspType.M_DRIVE) ||
+                    (targetDspType == DspType.IPAL)) 
                 {
                     if (!checkFwVersion(targetDspType, new Version(1, 7, 2, 0)))
                     {
@@ -486,8 +486,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
                 baseOnIdentifier = Utils.GetBasedOnIdentifier(targetDspType, moduleUniqueId);
 
-                if ((targetDspType != DspType.CecilFmd) &&
-                   (targetDspType != DspType.CecilIPAL))
+                if ((targetDspType != DspType.M_DRIVE) &&
+                   (targetDspType != DspType.IPAL))
                 {
                     actions.Add(new SetDiscoveryStringMacroAction(Configuration.SelectedDevice, 0, "Northwind", targetDspType.ToString(), baseOnIdentifier, ""));
                 }
@@ -515,17 +515,17 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                 {
                     case DspType.Vega8:
                     case DspType.TesseractSpeaker:
-                    case DspType.Eleonora:
+                    case DspType.ADAU:
                     case DspType.EleonoraAes50:
                     case DspType.Ipal1DSP2:
                         initAdauBased(serialNumber, ref actions, ref customMacro);
                         break;
-                    case DspType.EleonoraSharc24:
+                    case DspType.DSPL:
                         if (!initSharcBased(ref actions, ref customMacro))
                             return false;
                         break;
-                    case DspType.CecilFmd:
-                    case DspType.CecilIPAL:
+                    case DspType.M_DRIVE:
+                    case DspType.IPAL:
                         if (!initIpalMdrive(serialNumber, ref actions, ref customMacro))
                             return false;
                         break;
@@ -740,9 +740,9 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
             switch (dspType)
             {
-                case DspType.EleonoraSharc24:
-                case DspType.CecilFmd:
-                case DspType.CecilIPAL:                    
+                case DspType.DSPL:
+                case DspType.M_DRIVE:
+                case DspType.IPAL:                    
                     if (settings.SkipFirmwareUpdate)
                     {
                         DeviceViewModel device = Configuration.SelectedDevice;
@@ -981,17 +981,17 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
             switch (Configuration.SelectedDevice.DspType)
             {
-                case DspType.LotoPX:
+                case DspType.LOTO:
                     res = !InitLotoMacros();
                     break;
-                case DspType.TTMXC:
+                case DspType.TTM:
                     res = !InitTTMMacros();
                     break;
-                case DspType.MezzoLite:
+                case DspType.Mezzo:
                     //Mezzo Lite
                     res = !InitMezzoMacros();
                     break;
-                case DspType.FlexaUSB:
+                case DspType.FLEXA:
                     //Flexa USB
                     res = !InitFlexaMacros();
                     break;
