@@ -100,6 +100,7 @@ public enum LotoLedColorsEnum
 
 public enum SpareButtonModeEnum
 {
+    [System.ComponentModel.DefaultValue(0)]
     NoSpareModBusRack,
 }
 

@@ -25,8 +25,6 @@ public class SettingsManager
 
     public string CustomSpeakerLibraryPath => ensure(Path.Combine(SettingsPath, "SpeakersLibrary"));
 
-    public string CustomSpeakerLibraryFile => Path.Combine(CustomSpeakerLibraryPath, "SpeakersLibrary.xml");
-
     public string PresetRootPath { get; set; }
 
     public List<ModelData> KnownModels { get; private set; } = new();

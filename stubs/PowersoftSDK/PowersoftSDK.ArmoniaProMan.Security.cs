@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
+using PowersoftSDK.Network;
 using Renci.SshNet.Common;
 
 namespace PowersoftSDK.ArmoniaProMan.Security;
@@ -19,19 +20,21 @@ public class ScpUploadCompletedEventArgs : EventArgs
     public string DestinationFilePath { get; }
 }
 
-// A secure shell to one device: for now it keeps the shell lines and the files it is given.
+// A secure shell to the amplifier at an address: the shell lines and files go to that amplifier, which takes or refuses them; with none there, nothing is taken.
 public class SecureConnection
 {
+    private const int Transfer = 10; // ms an upload takes
+    private readonly Amplifier m_amplifier;
+
     public SecureConnection(FirmwareUpdateType type, string address)
     {
         Type = type;
         Address = address;
+        m_amplifier = Amplifier.At(address);
     }
 
     public FirmwareUpdateType Type { get; }
     public string Address { get; }
-    public List<string> SentCommands { get; } = new();
-    public List<KeyValuePair<string, string>> SentFiles { get; } = new();
 
     public event Action<SecureConnection, ScpUploadCompletedEventArgs> ScpUploadCompleted;
     public event Action<SecureConnection, ExceptionEventArgs> ScpErrorOccurred;
@@ -40,25 +43,22 @@ public class SecureConnection
 
     public bool SendCommand(string command, out string message, out string sshAccessReason)
     {
-        lock (SentCommands)
-            SentCommands.Add(command);
-        message = string.Empty;
-        sshAccessReason = string.Empty;
-        return true;
+        var done = m_amplifier != null && m_amplifier.Take(command);
+        message = done ? string.Empty : "Not done";
+        sshAccessReason = m_amplifier == null ? "No device answers at " + Address : string.Empty;
+        return done;
     }
 
     // Copies a local file to the device; the end is told by ScpUploadCompleted or ScpErrorOccurred.
     public void SendFileAsync(string localPath, string remotePath)
     {
-        Task.Run(() =>
+        Task.Delay(Transfer).ContinueWith(_ =>
         {
-            if (!File.Exists(localPath))
+            if (m_amplifier == null || !File.Exists(localPath) || !m_amplifier.Take(new KeyValuePair<string, string>(localPath, remotePath)))
             {
-                ScpErrorOccurred?.Invoke(this, new ExceptionEventArgs(new FileNotFoundException("File to send not found", localPath)));
+                ScpErrorOccurred?.Invoke(this, new ExceptionEventArgs(new IOException(string.Format("{0} not sent to {1}:{2}", localPath, Address, remotePath))));
                 return;
             }
-            lock (SentFiles)
-                SentFiles.Add(new KeyValuePair<string, string>(localPath, remotePath));
             ScpUploadCompleted?.Invoke(this, new ScpUploadCompletedEventArgs(localPath, remotePath));
         });
     }
@@ -66,15 +66,5 @@ public class SecureConnection
 
 public static class SecureConnectionFactory
 {
-    private static readonly Dictionary<string, SecureConnection> s_connections = new();
-
-    public static SecureConnection GetSecureConnection(FirmwareUpdateType type, string address)
-    {
-        lock (s_connections)
-        {
-            if (!s_connections.TryGetValue(address, out var connection))
-                s_connections[address] = connection = new SecureConnection(type, address);
-            return connection;
-        }
-    }
+    public static SecureConnection GetSecureConnection(FirmwareUpdateType type, string address) => new(type, address);
 }

@@ -22,9 +22,10 @@ public class LoginCommand : Command
     public object Token { get; }
 }
 
-public class LoginConditionedCommand : Command
+// A command sent after a login, as one.
+public class LoginConditionedCommand : BaseAggregatedCommand
 {
-    public LoginConditionedCommand(LoginCommand login, Command command)
+    public LoginConditionedCommand(LoginCommand login, Command command) : base(new[] { login, command })
     {
         Login = login;
         Command = command;

@@ -8,7 +8,7 @@ using PowersoftSDK.Plugins;
 
 namespace PowersoftSDK.Audio.CustomModels;
 
-// The plug-in that turns custom model descriptions into entity models, named <based on><unique id>.
+// The plug-in that turns custom model descriptions into entity models, named <based on><unique id>; their entities are Flexa-platform amplifiers.
 public class CustomModelsPlugin : CustomEntityModelPlugin
 {
     private readonly List<IEntityModel> m_models = new();
@@ -44,6 +44,6 @@ public class CustomModelsPlugin : CustomEntityModelPlugin
         public int EntitiesNumber => 1;
         public IDeviceFamily DeviceFamily => this;
         public string ID => m_info.DeviceFamily?.GUID;
-        public IEntity CreateEntity(Guid uniqueId) => null;
+        public IEntity CreateEntity(Guid uniqueId) => new Models.Flexa.Flexa(uniqueId) { Model = this };
     }
 }

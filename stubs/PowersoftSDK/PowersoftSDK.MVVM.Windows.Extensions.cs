@@ -41,8 +41,24 @@ public static class ParentExtensions
 
 public static class TaskFactoryExtensions
 {
-    // Runs the action on the UI thread once the work queued there before it is done.
-    public static Task StartOnNextUiCycle(this TaskFactory factory, System.Action action) => factory.StartNew(() => Execute.OnUIThread(action));
+    // Queues the action on the UI thread after the work queued there before it (where no UI thread runs, it runs at once).
+    public static Task StartOnNextUiCycle(this TaskFactory factory, System.Action action)
+    {
+        var done = new TaskCompletionSource<object>();
+        Execute.BeginOnUIThread(() =>
+        {
+            try
+            {
+                action();
+                done.SetResult(null);
+            }
+            catch (Exception e)
+            {
+                done.SetException(e);
+            }
+        });
+        return done.Task;
+    }
 
     public static Task StartOnNextUiCycleRecursive(this TaskFactory factory, System.Action action) => factory.StartOnNextUiCycle(action);
 }

@@ -121,10 +121,13 @@ public abstract class MacroActionToken
     }
 }
 
-// Sends a command to the target and waits for the operation that answers it: accepted is success, otherwise it retries up to MaxRetry.
+// Sends a command to the target and waits for the operation that answers it: accepted is success; refused, or no answer
+// within AnswerTimeout, it retries up to MaxRetry.
 public abstract class CommandMacroActionToken<T> : MacroActionToken where T : Command
 {
+    private const int AnswerTimeout = 5000;
     private RemoteEntity m_target;
+    private Timer m_timeout;
     private MacroActionArgs m_actionArgs;
     private DateTime m_sentAt;
     private int m_retries;
@@ -154,6 +157,10 @@ public abstract class CommandMacroActionToken<T> : MacroActionToken where T : Co
                 m_target.OperationInvoked += onOperationInvoked;
         }
         m_sentAt = DateTime.Now;
+        m_timeout?.Dispose();
+        Timer timeout = null;
+        timeout = new Timer(_ => { if (m_timeout == timeout) OnOperationInvokeFailed(m_actionArgs, null); }, null, AnswerTimeout, Timeout.Infinite);
+        m_timeout = timeout;
     }
 
     protected virtual bool IsValidOperation(Operation operation) => m_command != null && operation.Command == m_command;
@@ -199,6 +206,8 @@ public abstract class CommandMacroActionToken<T> : MacroActionToken where T : Co
 
     private void detach()
     {
+        m_timeout?.Dispose();
+        m_timeout = null;
         if (m_target != null)
             m_target.OperationInvoked -= onOperationInvoked;
         m_target = null;

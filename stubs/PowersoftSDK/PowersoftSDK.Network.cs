@@ -1,12 +1,19 @@
-// Stand-in for the vendor SDK namespace PowersoftSDK.Network, which can't be had: the amplifier link layer, only the members this project calls.
+// Stand-in for the vendor SDK namespace PowersoftSDK.Network, which can't be had: the amplifier link layer and the amplifiers on this machine's network, only the members this project calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.NetworkInformation;
 using System.Threading;
+using System.Threading.Tasks;
+using IPALProtocol.Commands;
+using IPALProtocol.Operations;
+using PowersoftSDK.Audio.Common.Operations;
+using PowersoftSDK.Audio.Protocols.Flexa.Messages.Incoming;
 using PowersoftSDK.Collections.Threading;
 using PowersoftSDK.Entities;
 using PowersoftSDK.Network.Abstraction;
+using PowersoftSDK.Network.Abstraction.Udp;
 using PowersoftSDK.Network.EventArguments;
 
 namespace PowersoftSDK.Network;
@@ -73,9 +80,64 @@ public class AggregatedOperation : Operation
     }
 }
 
-// A device reached over the network; for now it keeps the commands it is given.
+// An amplifier on this machine's network (the device stand-in): it answers discovery on the links that reach its address,
+// keeps in order all that reaches it (commands, shell lines, uploads as local file -> remote path) and refuses what Refuse picks.
+public sealed class Amplifier : IDisposable
+{
+    private static readonly List<Amplifier> s_network = new();
+
+    public Amplifier()
+    {
+        lock (s_network) s_network.Add(this);
+    }
+
+    internal static List<Amplifier> OnNetwork { get { lock (s_network) return s_network.ToList(); } }
+
+    public IPAddress Address { get; set; } = IPAddress.Loopback;
+    public string UniqueId { get; set; } = Guid.NewGuid().ToString();
+    public string ModelId { get; set; }
+    public string FirmwareVersionString { get; set; }
+    public DspType DspType { get; set; }
+    public string DiscoveryString { get; set; } = string.Empty;
+    public string VendorString { get; set; } = string.Empty;
+    public string Serial { get; set; }
+    public string ManufacturerId { get; set; } = string.Empty;
+    public bool Dante { get; set; }
+    public Predicate<object> Refuse { get; set; } = _ => false;
+    public List<object> Received { get; } = new();
+
+    internal static Amplifier At(string address) => OnNetwork.FirstOrDefault(a => a.Address.ToString() == address);
+
+    // Keeps what reached the amplifier; false when it refuses it.
+    internal bool Take(object item)
+    {
+        lock (Received) Received.Add(item);
+        return !Refuse(item);
+    }
+
+    // The operation the amplifier answers a command with: a spare-area header tells whether it is valid, a refused command is rejected.
+    internal Operation Answer(Command command)
+    {
+        var accepted = !Refuse(command);
+        if (command is GetSpareAreaValidationHeaderCommand)
+            return new GetSpareAreaValidationHeaderOperation(command, accepted);
+        if (!accepted)
+            return new ReportReject(command);
+        return command is BaseAggregatedCommand aggregated ? new AggregatedOperation(command, aggregated.Commands.Select(Answer)) : new Operation(command);
+    }
+
+    public void Dispose()
+    {
+        lock (s_network) s_network.Remove(this);
+    }
+}
+
+// A device reached over the network: the commands it is given go to its amplifier, whose answers come back as OperationInvoked.
 public class RemoteEntity
 {
+    private const int RoundTrip = 10; // ms from a command to its answer on the link
+    private bool m_isConnected;
+
     public string UniqueId { get; set; } = Guid.NewGuid().ToString();
     public string Name { get; set; }
     public IEntityModel Model { get; set; }
@@ -83,8 +145,19 @@ public class RemoteEntity
     public string CommunicationId { get; set; }
     public object CommunicationAddress { get; set; }
     public string FirmwareVersionString { get; set; }
-    public bool IsConnected { get; set; }
-    public List<Command> SentCommands { get; } = new();
+    internal Amplifier Device { get; set; }
+
+    public bool IsConnected
+    {
+        get => m_isConnected;
+        set
+        {
+            if (m_isConnected == value) return;
+            m_isConnected = value;
+            if (value) Connected?.Invoke(this, new RemoteEntityConnectedEventArgs(this));
+            else Disconnected?.Invoke(this, new RemoteEntityDisconnectedEventArgs(this));
+        }
+    }
 
     public event EventHandler<RemoteEntityConnectedEventArgs> Connected;
     public event EventHandler<RemoteEntityDisconnectedEventArgs> Disconnected;
@@ -92,8 +165,10 @@ public class RemoteEntity
 
     public void Execute(Command command)
     {
-        lock (SentCommands)
-            SentCommands.Add(command);
+        var device = Device;
+        if (device == null) return;
+        device.Take(command);
+        Task.Delay(RoundTrip).ContinueWith(_ => OperationInvoked?.Invoke(this, new OperationInvokedEventArgs(device.Answer(command))));
     }
 
     public void ExecuteAsync(Command command) => Execute(command);
@@ -199,8 +274,43 @@ public class CommunicationManager
         if (entity != null) RemoteEntityRemoved?.Invoke(this, new RemoteEntityRemovedEventArgs(entity));
     }
 
-    // Asks the network who is there: the entities already known are announced again.
-    public void Discovery() => Discovery(RemoteEntities.ToList());
+    // Asks the network who is there: each amplifier a started UDP link reaches answers with its discovery information, found first when new.
+    public void Discovery()
+    {
+        if (!IsStarted) return;
+        foreach (var amplifier in Amplifier.OnNetwork)
+        {
+            var link = m_linkManagers.Values.OfType<UdpLinkManager>().FirstOrDefault(l => l.IsStarted && reaches(l, amplifier.Address));
+            if (link == null) continue;
+            RemoteEntity entity;
+            bool found;
+            lock (m_remoteEntities)
+            {
+                entity = m_remoteEntities.FirstOrDefault(e => e.Device == amplifier);
+                if (found = entity == null)
+                    m_remoteEntities.Add(entity = new RemoteEntity
+                    {
+                        UniqueId = amplifier.UniqueId, ModelId = amplifier.ModelId, FirmwareVersionString = amplifier.FirmwareVersionString, Device = amplifier,
+                        CommunicationId = string.Format("UDP_{0}:{1}", amplifier.Address, link.RemotePort), CommunicationAddress = amplifier.Address,
+                    });
+            }
+            entity.IsConnected = true;
+            if (found) RemoteEntityFound?.Invoke(this, new RemoteEntityFoundEventArgs(entity));
+            MessageReceived?.Invoke(this, new IncomingMessageReceivedEventArgs(link, entity, new GetDiscoveryInfoResponse
+            {
+                DspModel = amplifier.DspType, DiscoveryString = amplifier.DiscoveryString, VendorString = amplifier.VendorString,
+                PowersoftSerial = amplifier.Serial, ManufacturerId = amplifier.ManufacturerId, DanteBoardAvailability = amplifier.Dante,
+            }));
+        }
+    }
+
+    private static bool reaches(UdpLinkManager link, IPAddress address)
+    {
+        var local = link.LocalEndPoint.Address.GetAddressBytes();
+        var remote = address.GetAddressBytes();
+        var mask = link.SubnetMask?.GetAddressBytes();
+        return mask != null && local.Length == remote.Length && mask.Length == local.Length && Enumerable.Range(0, local.Length).All(i => (local[i] & mask[i]) == (remote[i] & mask[i]));
+    }
 
     public void Discovery(List<RemoteEntity> entities)
     {

@@ -1,6 +1,8 @@
 // Stand-in for the vendor SDK namespace PowersoftSDK.UI.ViewModels.WizardShell, which can't be had: only the members this project calls.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Caliburn.Micro;
 using PowersoftSDK.MVVM.Windows;
 using PowersoftSDK.UI.WizardShell;
@@ -48,9 +50,12 @@ public class WizardShellPane : LocalizableScreen, IWizardShellPane
 
     public virtual bool IsNecessary() => true;
 
-    public void Activate() => ((IActivate)this).Activate();
+    // Screen activates through its explicit IActivate/IDeactivate, which this class maps to these public forms: they hand on to Screen's.
+    public void Activate() => ((System.Action)Delegate.CreateDelegate(typeof(System.Action), this, screen(typeof(IActivate), "Activate")))();
 
-    public void Deactivate(bool close) => ((IDeactivate)this).Deactivate(close);
+    public void Deactivate(bool close) => ((Action<bool>)Delegate.CreateDelegate(typeof(Action<bool>), this, screen(typeof(IDeactivate), "Deactivate")))(close);
+
+    private static MethodInfo screen(Type contract, string name) => typeof(Screen).GetInterfaceMap(contract).TargetMethods.Single(m => m.Name.EndsWith("." + name));
 }
 
 // The first pane of a plug-in's wizard, listed in the shell's browser.

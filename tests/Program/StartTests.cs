@@ -38,7 +38,8 @@ namespace ArmoniaProManager.Tests.Program
             host.Startup(new string[0]);
 
             Assert.NotNull(host.AudioSystem);
-            Assert.Contains("Link manager COM7 has been added", log);
+            lock (log)
+                Assert.Contains("Link manager COM7 has been added", log);
             Assert.Contains(host.Plugins, plugin => plugin is CustomModelBuilder && plugin.IsActive);
             Assert.Contains(host.Plugins, plugin => plugin is DSPInitPlugin && plugin.IsActive);
             Assert.Single(shell.Browser.Roots.OfType<Plugin.CustomModelBuilder.RootShell.RootShellPaneViewModel>());

@@ -39,7 +39,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Flexa
                 var device = ((DeviceMacroAction)Action).Device;
                 var uri = string.Format("http://{0}/sp/upload/flash",
                     (device.CommunicationId).Split(':')[0]);
-                var presetDatas = PresetProvider.LoadPresetDataFromDir(SettingsManager.Istance.CustomSpeakerLibraryFile);
+                var presetDatas = PresetProvider.LoadPresetDataFromDir(SettingsManager.Istance.CustomSpeakerLibraryPath);
                 var parameters = new NameValueCollection();
                 foreach (var preset in presetDatas)
                 {
@@ -56,7 +56,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Flexa
                     if (!result)
                     {
                         SignalFailure();
-                        break;
+                        return;
                     }
                 }
             }
@@ -64,6 +64,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Flexa
             {
                 e.LogAsError();
                 SignalFailure();
+                return;
             }
             SignalSuccess();
         }

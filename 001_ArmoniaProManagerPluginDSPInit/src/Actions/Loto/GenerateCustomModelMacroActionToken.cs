@@ -125,7 +125,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
             }
         }
 
-        private void saveCustomModels()
+        private bool saveCustomModels()
         {
             try
             {
@@ -137,12 +137,14 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
                 {
                     m_serializer.Serialize(writer, m_models);
                 }
+                return true;
             }
             catch (Exception exception)
             {
                 LogManager.WriteError("Cannot save custom models xml");
                 LogManager.WriteError(exception.GetLogMessage(null));
                 SignalFailure();
+                return false;
             }
         }
 
@@ -231,7 +233,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
                 model.Signature = simplerAES.Encrypt(json);
 
                 m_models.Models.Add(model);
-                saveCustomModels();
+                if (!saveCustomModels())
+                    return;
             }
             CustomModelsPlugin customModelPlugin = PluginManager.ActivePlugins.OfType<CustomModelsPlugin>().FirstOrDefault();
             if (customModelPlugin == null)

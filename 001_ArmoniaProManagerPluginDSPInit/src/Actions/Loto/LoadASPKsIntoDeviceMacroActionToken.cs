@@ -103,6 +103,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
             if (!File.Exists(path))
             {
                 SignalFailure();
+                return;
             }
             if (ls is PamLotoSlot && !m_snapshotJustSent)
             {
@@ -110,6 +111,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
                 if (!File.Exists(path))
                 {
                     SignalFailure();
+                    return;
                 }
                 m_connection.SendFileAsync(path, SCP_PAM_IN_PATH);
                 m_snapshotJustSent = true;

@@ -1002,6 +1002,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
             if (res)
             {
+                OperationEnded = true;
+                Status = InitializationStatus.Failed;
                 this.RemoteEntities();
             }
             else

@@ -1,0 +1,46 @@
+using System.Linq;
+using ArmoniaProManager.Plugin.DSPInit.Context;
+using ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels;
+using PowersoftSDK.Entities;
+using Xunit;
+
+namespace ArmoniaProManager.Tests.DspInit
+{
+    public class DiscoveryTests
+    {
+        [Fact]
+        public void AnnouncedAmplifiersBecomeDevicesBehindTheLicenceCheck()
+        {
+            using var support = new DspInitSupport();
+            var kept = support.Amplifier(DspType.LOTO, "DLPX_ND", "|LOTO|ACME_loto|000042");
+            var dropped = support.Amplifier(DspType.FLEXA, "FLEXA", "|FLEXA|ACME_flexa|000043");
+            var discovery = new DiscoveryManager(null, support);
+            var told = 0;
+            discovery.PropertyChanged += (s, e) => told += e.PropertyName == nameof(discovery.VisibleDevices) ? 1 : 0;
+
+            discovery.Discovery().Wait();
+            DspInitSupport.WaitFor(() => told == 4); // each amplifier found, then its answer read
+
+            var device = discovery.Devices.Single();
+            Assert.Same(device, discovery.VisibleDevices.Single());
+            Assert.Equal(kept.UniqueId, device.UniqueId);
+            Assert.Equal("LOTO", device.ModelName);
+            Assert.DoesNotContain(support.AudioSystem.RemoteEntities, entity => entity.UniqueId == dropped.UniqueId);
+        }
+
+        [Fact]
+        public void TheDeviceSelectedInTheListIsHandedOnWhenMovingNext()
+        {
+            using var support = new DspInitSupport();
+            var device = support.Select(support.Amplifier(DspType.LOTO, "DLPX_ND"));
+            var pane = new RemoteEntities(null, support);
+            DSPInitContext.Instance.Session.SelectedDevice = null;
+
+            pane.DiscoveryManagerControl.SelectedDevice = device;
+            pane.OnMovingNext();
+
+            Assert.True(pane.CanMoveNext);
+            Assert.Same(device, DSPInitContext.Instance.Session.SelectedDevice);
+        }
+    }
+}
