@@ -133,6 +133,7 @@ namespace ArmoniaProManager.Tests.DspInit
             DSPInitContext.Instance.Session.SelectedDevice = null;
             DSPInitContext.Instance.Session.CurrentSettings = null;
             SettingsManager.Istance.SettingsPath = m_settingsPath;
+            SettingsManager.Istance.GetKnownModels(loadModels: true);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", m_configHome);
             try
             {
