@@ -1,6 +1,7 @@
 // Stand-in for the vendor SDK namespace PowersoftSDK.UI.ViewModels.WizardShell, which can't be had: only the members this project calls.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Caliburn.Micro;
 using PowersoftSDK.MVVM.Windows;
 using PowersoftSDK.UI.WizardShell;

@@ -65,11 +65,11 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
                 ModelData model = SettingsManager.Istance.KnownModels.Where(p => p.UniqueId == modelUniqueId).FirstOrDefault();
 
                 // The package is accepted in two cases. The first is when no model is known, the
-                // type is DspLink3 and the flag is true. The second is when the model is found,
+                // type is LOTO and the flag is true. The second is when the model is found,
                 // its DSPType matches, and the flag differs from IsCustom. For example, a known
                 // model with IsCustom false and a matching type is accepted with the flag true and
                 // rejected with it false.
-                if (!(model == null && dspType == DspType.DspLink3 && powersoftModel)
+                if (!(model == null && dspType == DspType.LOTO && powersoftModel)
                     &&
                     (model == null || model.DSPType != dspType || powersoftModel == model.IsCustom))
                 {
@@ -170,9 +170,9 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
                          where p.UniqueId == settings.ModelUniqueID
                          select p).FirstOrDefault();
 
-            // For every type except DspLink3 a model that cannot be found makes the method return false, before
+            // For every type except LOTO a model that cannot be found makes the method return false, before
             // anything is written.
-            if (model == null && dspType != DspType.DspLink3)
+            if (model == null && dspType != DspType.LOTO)
             {
                 return false;
             }
@@ -193,9 +193,9 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
             //Copy firmware
             if (!string.IsNullOrEmpty(settings.Firmware))
             {
-                // DspLinkAura8 and DspLink3 firmware is stored as .zip and all other types as
-                // .bin. For example, Firmware "abc" on DspLink3 copies abc.zip.
-                if (dspType == DspType.DspLinkAura8 || dspType == DspType.DspLink3)
+                // DspLinkAura8 and LOTO firmware is stored as .zip and all other types as
+                // .bin. For example, Firmware "abc" on LOTO copies abc.zip.
+                if (dspType == DspType.DspLinkAura8 || dspType == DspType.LOTO)
                 {
                     File.Copy(Path.Combine(SettingsManager.Istance.GetFirmwarePath(dspType), settings.Firmware + ".zip"), Path.Combine(tempDirPath,
                         "Firmware", settings.Firmware) + ".zip");
@@ -241,9 +241,9 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
                 File.Copy(origin, dest);
             }
 
-            // For every type except DspLink3, the model's configuration file is added at the root
+            // For every type except LOTO, the model's configuration file is added at the root
             // of the archive.
-            if (dspType != DspType.DspLink3)
+            if (dspType != DspType.LOTO)
             {
                 var configurationFileName = Path.GetFileName(model.FileName);
                 File.Copy(Path.Combine(SettingsManager.Istance.getSettingsPath(powersoftModels, dspType), configurationFileName), Path.Combine(tempDirPath, configurationFileName));
