@@ -5,7 +5,6 @@ using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
 using PowersoftSDK.Entities;
 
 namespace PowersoftSDK.Audio.Models.Flexa.Helpers;
@@ -55,19 +54,10 @@ public static class PresetProvider
 
 public static class HttpHelper
 {
-    // Posts the file as multipart form data; false when the device does not take it.
+    // Posts the file to the amplifier at the URL's address, which keeps it (local file, URL path); false when no amplifier is there or it refuses it.
     public static bool HttpUploadFile(string url, string file, string paramName, string contentType, NameValueCollection parameters, int timeout, object state)
     {
-        try
-        {
-            using var client = new WebClient();
-            client.QueryString = parameters;
-            client.UploadFile(url, "POST", file);
-            return true;
-        }
-        catch (WebException)
-        {
-            return false;
-        }
+        var uri = new Uri(url);
+        return File.Exists(file) && Network.Amplifier.At(uri.Host) is { } amplifier && amplifier.Take(new KeyValuePair<string, string>(file, uri.AbsolutePath));
     }
 }

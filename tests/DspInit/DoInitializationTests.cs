@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ArmoniaProManager.Plugin.DSPInit.Actions;
@@ -127,11 +128,13 @@ namespace ArmoniaProManager.Tests.DspInit
         }
 
         [Fact]
-        public void ASpeakerLibraryThatDoesNotReachTheAmplifierFailsItsStep()
+        public void ASpeakerLibraryTheAmplifierRefusesFailsItsStep()
         {
             using var support = new DspInitSupport();
             File.WriteAllText(Path.Combine(SettingsManager.Istance.CustomSpeakerLibraryPath, "speaker.spk"), "preset");
-            var device = support.Select(support.Amplifier(DspType.TTM, "DTTM"));
+            var amplifier = support.Amplifier(DspType.TTM, "DTTM");
+            amplifier.Refuse = item => item is KeyValuePair<string, string>;
+            var device = support.Select(amplifier);
             var macro = new Macro(device.Entity);
             macro.Import(new MacroAction[] { new LoadSpeakerLibraryOnBoardMacroAction(device, new TTMModelData()) });
 
@@ -139,6 +142,7 @@ namespace ArmoniaProManager.Tests.DspInit
             DspInitSupport.WaitFor(() => macro.OverallState != MacroState.Running);
 
             Assert.Equal(MacroState.Failed, macro.OverallState);
+            Assert.Equal("rm /sp/upload/flash /sp/upload/flash", DspInitSupport.Received(amplifier));
         }
 
         private static Amplifier arrange(DspInitSupport support, string family, out bool powersoftModel, out DSPInitSettings settings)

@@ -917,7 +917,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                 {
                     var Preset = new PresetEntry();
 
-                    Preset.DeviceFamilyId = getCategoryFamilyId(modelData.Category, modelData.DSPType);
+                    Preset.DeviceFamilyId = getCategoryFamilyId(modelData.Category, modelData.Family, modelData.DSPType);
                     Preset.MemoryType = MemoryTypeEnum.EEProm;
                     Preset.Id = (byte)(i);
                     if (modelData.EEPromPresetsList[i] == null || string.IsNullOrEmpty(modelData.EEPromPresetsList[i].PresetName))
@@ -953,9 +953,9 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
             return true;
         }
 
-        private int getCategoryFamilyId(String category, DspType dspType)
+        private int getCategoryFamilyId(String category, String family, DspType dspType)
         {
-            return (IoC.Get<IOemLoginManager>().CurrentWorkspace.OemCompany.ManufacturerCode + "_" + category + "_" + dspType.ToString()).GetOldHashCode();
+            return (IoC.Get<IOemLoginManager>().CurrentWorkspace.OemCompany.ManufacturerCode + "_" + category + "_" + family + "_" + dspType.ToString()).GetOldHashCode();
         }
 
         private void clearMacros()
