@@ -102,6 +102,12 @@ public class Shell : Screen, IShell
             responder.ProcessRemoteMessageCompleted += OnRemoteMessageCompleted;
         }
         target.ProcessRemoteMessage(typedRequest);
+        // The pane that takes the request is shown afresh: its wizard starts again from its first step, now in remote mode.
+        if (target is IWizardShellPane pane)
+        {
+            Browser.DeactivateItem(pane, false);
+            Browser.ActivateItem(pane);
+        }
         return true;
     }
 

@@ -64,6 +64,8 @@ namespace ArmoniaProManager.Tests.DspInit
                 : type == typeof(IAudioPluginHost) ? Host
                 : (object)null;
             Program.ProgramSupport.PluginFolder(true);
+            Program.ProgramSupport.StopRemoteController();
+            Program.ProgramSupport.Field(typeof(ArmoniaProManager.RemoteController.RemoteController), "MessageReceived").SetValue(null, null);
             Host.Startup(new string[0]);
             Root = Shell.Browser.Roots.OfType<RootShellPaneViewModel>().Single();
             ((IActivate)Shell.Browser).Activate();
@@ -159,7 +161,7 @@ namespace ArmoniaProManager.Tests.DspInit
         {
             foreach (var plugin in Host.Plugins)
                 plugin.Deactivate();
-            ArmoniaProManager.RemoteController.RemoteController.Stop();
+            Program.ProgramSupport.StopRemoteController();
             RemoteControllerContext.Istance.Reset();
             PlatformProvider.Current = m_previousPlatform;
             SettingsManager.Istance.SettingsPath = m_previousSettingsPath;
