@@ -80,6 +80,25 @@ namespace ArmoniaProManager.Tests.ModelBuilder
             }
         }
 
+        // An export packs the selected model alone: its XML and its own folder, not the other models of its type.
+        [Fact]
+        public void AnExportedModelHoldsItsXmlAndItsFolderAlone()
+        {
+            using (var builder = new ModelBuilderSupport())
+            {
+                var model = builder.Store(new ModelData(), DspType.Network8, "Eight");
+                builder.Store(new ModelData(), DspType.Network8, "Other");
+                File.WriteAllText(Path.Combine(SettingsManager.Istance.GetPamPath(false, model.UniqueId, model.DSPType), "default.pam"), "pam");
+                string file = Path.Combine(builder.Folder, "export.zip");
+                File.WriteAllText(file, "an earlier file");
+
+                ModelList.ExportModel(model, file);
+
+                using (var zip = System.IO.Compression.ZipFile.OpenRead(file))
+                    Assert.Equal(new[] { "ACM_EIGHT.xml", "ACM_EIGHT/Images/front.png", "ACM_EIGHT/Pam/default.pam" }, zip.Entries.Select(e => e.FullName).OrderBy(n => n, System.StringComparer.Ordinal));
+            }
+        }
+
         [Fact]
         public void PublishingTheSpeakerPresetsAsksTheCloudToSync()
         {

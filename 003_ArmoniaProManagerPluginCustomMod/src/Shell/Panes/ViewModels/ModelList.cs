@@ -182,7 +182,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
         }
 
         /// <summary>
-        /// Packs the folder of the selected model (its XML, images and PAM files) into a zip file.
+        /// Packs the selected model (its XML, images and PAM files) into a zip file.
         /// </summary>
         public void Export()
         {
@@ -199,9 +199,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 
             try
             {
-                if (File.Exists(dialog.FileName))
-                    File.Delete(dialog.FileName);
-                ZipFile.CreateFromDirectory(SettingsManager.Istance.CreateModelPath(SelectedModel.DSPType, SelectedModel.UniqueId), dialog.FileName);
+                ExportModel(SelectedModel, dialog.FileName);
             }
             catch (Exception ex)
             {
@@ -252,6 +250,24 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
         public void PublishSpeakerPreset()
         {
             IoC.Get<ICloudDataManager>().Sync();
+        }
+
+        /// <summary>
+        /// Writes the model's XML and its own folder (images, PAM files, splash) into a new zip file, in place of any file of that name.
+        /// </summary>
+        public static void ExportModel(ModelData model, string fileName)
+        {
+            string modelFile = Path.Combine(SettingsManager.Istance.CreateModelPath(model.DSPType, model.UniqueId), model.UniqueId + ".xml");
+            string modelFolder = Path.GetDirectoryName(SettingsManager.Istance.GetImagePath(false, model.UniqueId, model.DSPType));
+
+            if (File.Exists(fileName))
+                File.Delete(fileName);
+            using (ZipArchive zip = ZipFile.Open(fileName, ZipArchiveMode.Create))
+            {
+                zip.CreateEntryFromFile(modelFile, Path.GetFileName(modelFile));
+                foreach (string file in Directory.GetFiles(modelFolder, "*", SearchOption.AllDirectories))
+                    zip.CreateEntryFromFile(file, model.UniqueId + "/" + file.Substring(modelFolder.Length + 1).Replace('\\', '/'));
+            }
         }
 
         /// <summary>
