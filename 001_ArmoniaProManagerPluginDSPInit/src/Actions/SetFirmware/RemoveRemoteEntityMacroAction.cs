@@ -36,17 +36,19 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetFirmware
 
         protected override void OnExecute(MacroActionArgs actionArgs)
         {
-            var remote = (RemoteEntity)actionArgs.Target;
+            RemoveOthers(CurrentAudioSystem, (RemoteEntity)actionArgs.Target);
+            SignalSuccess();
+        }
 
-            // remove the other remote entities found at the address of this device
-            foreach (var toRemove in CurrentAudioSystem.RemoteEntities
+        // Removes the other remote entities found at the address of this device.
+        internal static void RemoveOthers(AudioSystem audioSystem, RemoteEntity remote)
+        {
+            foreach (var toRemove in audioSystem.RemoteEntities
                         .Where(x => (x.UniqueId != remote.UniqueId) && (x.CommunicationId == remote.CommunicationId))
                         .ToList())
             {
-                CurrentAudioSystem.CommunicationManager.RemoveRemoteEntity(toRemove.UniqueId, false);
+                audioSystem.CommunicationManager.RemoveRemoteEntity(toRemove.UniqueId, false);
             }
-
-            SignalSuccess();
         }
 
         protected override void OnAborted()

@@ -51,12 +51,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetFirmware
             {
                 // remove all other remote entities 
                 // related to this device 
-                foreach (var toRemove in CurrentAudioSystem.RemoteEntities
-                            .Where( x=> (x.UniqueId != remote.UniqueId) && (x.CommunicationId == remote.CommunicationId))
-                            .ToList())
-                {
-                    CurrentAudioSystem.CommunicationManager.RemoveRemoteEntity(toRemove.UniqueId, false);
-                }
+                RemoveRemoteEntityMacroActionToken.RemoveOthers(CurrentAudioSystem, remote);
 
                 CurrentAudioSystem.CommunicationManager.Discovery(new List<RemoteEntity>() { remote });
             }
