@@ -221,12 +221,17 @@ public enum ArmoniaOverrideLotoEnum
     NominalImpedanceDetection,
 }
 
+// The amplifiers a Loto drives and how each is configured: plain stand-in names, the values of the Loto table (Utils).
 public enum LotosAmpModelsEnum
 {
+    AmplifierA,
+    AmplifierB,
 }
 
 public enum LotosAmpConfigurationsEnum
 {
+    Stereo,
+    Bridged,
 }
 
 // What is connected to one amplifier input of a Loto: the amplifier model and its configuration.
@@ -265,8 +270,6 @@ public class OutConfigurationDetailed : PropertyChangedBase
     public double Gain { get => m_gain; set { if (m_gain == value) return; m_gain = value; NotifyOfPropertyChange(() => Gain); } }
     public SerializableKeyValuePair<WayMode, int>? OutputMode { get => m_outputMode; set { if (Equals(m_outputMode, value)) return; m_outputMode = value; NotifyOfPropertyChange(() => OutputMode); } }
     public BindableCollection<SerializableKeyValuePair<WayMode, int>> AvailableOutputModes { get; set; } = new();
-    // The amplifier models come with the Loto table, which this stand-in does not ship: the enum has no names to write.
-    [XmlIgnore]
     public LotosAmpModelsEnum? Model { get; set; }
     public WayConfiguration? Configuration { get; set; }
     [XmlIgnore]

@@ -1,4 +1,5 @@
 // Stand-in for the vendor SDK namespace PowersoftSDK.ArmoniaProMan.Common, which can't be had: only the members this project calls.
+// The Loto table (GetLotoConfigurations) holds plain stand-in values, not the vendor's.
 using System.Drawing;
 using System.Drawing.Imaging;
 using System;
@@ -72,8 +73,26 @@ public static class Utils
         return reader.ReadToEnd();
     }
 
-    // The Loto table: amplifiers connected -> amplifier model -> configuration -> ways. No table ships with this stand-in.
-    public static LotoConfigurations GetLotoConfigurations() => new();
+    // The Loto table: amplifiers connected -> amplifier model -> configuration -> its four ways. Plain stand-in values: one or
+    // two amplifiers, each model with its own way gain, the bridged configuration bridging the ways, each way bypassed or bridged.
+    public static LotoConfigurations GetLotoConfigurations()
+    {
+        var gains = new Dictionary<LotosAmpModelsEnum, double> { [LotosAmpModelsEnum.AmplifierA] = 26, [LotosAmpModelsEnum.AmplifierB] = 32 };
+        var table = new LotoConfigurations();
+        foreach (var amplifiers in new[] { 1, 2 })
+            table[amplifiers] = gains.ToDictionary(model => model.Key, model => System.Enum.GetValues(typeof(LotosAmpConfigurationsEnum)).Cast<LotosAmpConfigurationsEnum>()
+                .ToDictionary(configuration => configuration, configuration => Enumerable.Range(0, 4).Select(way => new OutConfigurationDetailed(way)
+                {
+                    Gain = model.Value,
+                    Configuration = configuration == LotosAmpConfigurationsEnum.Bridged ? WayConfiguration.NVersusNBridged : null,
+                    AvailableOutputModes =
+                    {
+                        new SerializableKeyValuePair<WayMode, int> { Key = WayMode.Bypass, Value = 0 },
+                        new SerializableKeyValuePair<WayMode, int> { Key = WayMode.Bridge, Value = 1 },
+                    },
+                }).ToList()));
+        return table;
+    }
 
     // Reads a Loto model id "{D|ND}_{analog inputs}_{AES3 0|1}_{dsp type}_{amps}[_{amp model}_{configuration}]..._{mode 0}_{mode 1}".
     public static IDictionary<string, object> ParseLotoConfiguration(string uniqueId)

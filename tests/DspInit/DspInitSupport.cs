@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Threading;
 using System;
 using ArmoniaProManager.DataManager;
@@ -133,25 +132,6 @@ namespace ArmoniaProManager.Tests.DspInit
             using (var stream = File.Create(path))
                 XmlSerializerCache.Default.GetSerializer(typeof(ModuleData)).Serialize(stream, module);
             return path;
-        }
-
-        // The vendor's Loto table (amplifiers -> amplifier model -> configuration -> ways) does not ship with the stand-in:
-        // the pane's copy gets the one row a test uses, one amplifier of model 0 in configuration 0, ways bypassed or bridged.
-        public static void AddLotoTableRow(InitializationSelectionLoto loto)
-        {
-            var table = (LotoConfigurations)typeof(InitializationSelectionLoto).GetField("m_combo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loto);
-            table[1] = new Dictionary<LotosAmpModelsEnum, Dictionary<LotosAmpConfigurationsEnum, List<OutConfigurationDetailed>>>
-            {
-                [0] = new Dictionary<LotosAmpConfigurationsEnum, List<OutConfigurationDetailed>>
-                {
-                    [0] = Enumerable.Range(0, 4).Select(i => new OutConfigurationDetailed(i)
-                    {
-                        Gain = i < 2 ? 3 : 6,
-                        Configuration = WayConfiguration.NVersusNBridged,
-                        AvailableOutputModes = { new SerializableKeyValuePair<WayMode, int> { Key = WayMode.Bypass, Value = 0 }, new SerializableKeyValuePair<WayMode, int> { Key = WayMode.Bridge, Value = 1 } },
-                    }).ToList(),
-                },
-            };
         }
 
         public static T Model<T>(string uniqueId, DspType type, bool custom, string basedOn = "MODEL1") where T : ModelData, new() =>

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using ArmoniaProManager.Plugin.DSPInit.Context;
@@ -17,10 +18,11 @@ namespace ArmoniaProManager.Tests.DspInit
         {
             using var program = new DspInitProgram();
             var loto = program.Select<InitializationSelectionLoto>(program.Device(DspType.LOTO, dante: true), powersoftModel: true);
-            DspInitProgram.AddLotoTableRow(loto);
-            loto.TotalAmpsConnected = 1;
-            loto.Configuration[0].AmpModel = 0;
-            loto.Configuration[0].AmpConfiguration = 0;
+            loto.TotalAmpsConnected = 2;
+            loto.Configuration[0].AmpModel = LotosAmpModelsEnum.AmplifierA;
+            loto.Configuration[0].AmpConfiguration = LotosAmpConfigurationsEnum.Stereo;
+            loto.Configuration[1].AmpModel = LotosAmpModelsEnum.AmplifierB;
+            loto.Configuration[1].AmpConfiguration = LotosAmpConfigurationsEnum.Bridged;
 
             loto.ApplyConfiguration();
             loto.ConfigurationDetailed[1].Gain = 2;
@@ -30,11 +32,12 @@ namespace ArmoniaProManager.Tests.DspInit
 
             var result = DSPInitContext.Instance.Session.CurrentSettings;
             Assert.IsType<DoInitialization>(program.Root.ActiveItem);
-            Assert.Equal(($"D_2_1_{(int)DspType.LOTO}_1_0_0_0_1", true, true, null), (result.ModelUniqueID, result.HasAES3, result.SkipFirmwareUpdate, result.FirmwareInfo));
+            Assert.Equal(($"D_2_1_{(int)DspType.LOTO}_2_0_0_1_1_0_1", true, true, null), (result.ModelUniqueID, result.HasAES3, result.SkipFirmwareUpdate, result.FirmwareInfo));
             Assert.Equal(new[] { 0, 1 }, result.LotoModules);
-            Assert.Equal(new[] { 2.0, 2, 6, 6 }, result.OutConfigurationsDetailed.Select(way => way.Gain));
-            Assert.Equal(new[] { ConversionHelper.DbToLinear(2), ConversionHelper.DbToLinear(6) }, result.Compensations);
-            Assert.Equal(new[] { ConversionHelper.DbToLinear(-2), ConversionHelper.DbToLinear(-6) }, result.Gains);
+            Assert.Equal(new[] { 2.0, 2, 32, 32 }, result.OutConfigurationsDetailed.Select(way => way.Gain));
+            Assert.Equal(new WayConfiguration?[] { null, null, WayConfiguration.NVersusNBridged, WayConfiguration.NVersusNBridged }, result.OutConfigurationsDetailed.Select(way => way.Configuration));
+            Assert.Equal(new[] { ConversionHelper.DbToLinear(2), ConversionHelper.DbToLinear(32) }, result.Compensations);
+            Assert.Equal(new[] { ConversionHelper.DbToLinear(-2), ConversionHelper.DbToLinear(-32) }, result.Gains);
             Assert.Equal(ConversionHelper.DbuVToLinear(4), result.GlobalSensitivity);
         }
 
@@ -49,7 +52,6 @@ namespace ArmoniaProManager.Tests.DspInit
             custom.Gains.AddRange(new[] { 5.0, 5, 7, 7 });
             using var program = new DspInitProgram(custom, DspInitProgram.Model<LotoModelData>("DANTE", DspType.LOTO, true, basedOn: "DLPX"));
             var loto = program.Select<InitializationSelectionLoto>(program.Device(DspType.LOTO), powersoftModel: false);
-            DspInitProgram.AddLotoTableRow(loto);
 
             loto.SelectedCustomModel = loto.AvailableCustomModels.Single();
             Assert.Equal((true, 1, 1, false, 8), (loto.OutConfigurated, loto.TotalAmpsConnected, loto.AnalogSourceCount, loto.HasAES3, loto.GlobalSensivity));
@@ -62,6 +64,26 @@ namespace ArmoniaProManager.Tests.DspInit
             Assert.Equal(new[] { 0, 1 }, result.LotoModules);
             Assert.Equal(new[] { ConversionHelper.DbToLinear(5), ConversionHelper.DbToLinear(7) }, result.Compensations);
             Assert.Equal(ConversionHelper.DbuVToLinear(8), result.GlobalSensitivity);
+        }
+
+        [Fact]
+        public void EachAmplifierCountModelAndConfigurationOfferedGivesFourWaysWithTheirModes()
+        {
+            using var program = new DspInitProgram();
+            var loto = program.Select<InitializationSelectionLoto>(program.Device(DspType.LOTO), powersoftModel: true);
+
+            foreach (var amplifiers in loto.AmpsCanBeConnected)
+                foreach (LotosAmpModelsEnum model in Enum.GetValues(typeof(LotosAmpModelsEnum)))
+                    foreach (LotosAmpConfigurationsEnum configuration in Enum.GetValues(typeof(LotosAmpConfigurationsEnum)))
+                    {
+                        loto.TotalAmpsConnected = amplifiers;
+                        foreach (var amplifier in loto.Configuration.Take(amplifiers))
+                            (amplifier.AmpModel, amplifier.AmpConfiguration) = (model, configuration);
+                        loto.ApplyConfiguration();
+
+                        Assert.True(loto.OutConfigurated);
+                        Assert.All(loto.ConfigurationDetailed, way => Assert.Equal(way.AvailableOutputModes.First(), way.OutputMode));
+                    }
         }
 
         // Imported Loto firmware lands in the firmware folder, whence it is offered when named -vX.X.X.X from 1.10.0.76 on.

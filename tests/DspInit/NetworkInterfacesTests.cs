@@ -44,6 +44,11 @@ namespace ArmoniaProManager.Tests.DspInit
             var addresses = NetworkInterface.GetAllNetworkInterfaces()
                 .Where(n => n.OperationalStatus == OperationalStatus.Up && (n.NetworkInterfaceType == NetworkInterfaceType.Ethernet || n.NetworkInterfaceType == NetworkInterfaceType.Wireless80211))
                 .SelectMany(n => n.GetIPProperties().UnicastAddresses).Where(a => a.Address.AddressFamily == AddressFamily.InterNetwork).Select(a => a.Address.ToString());
+            var adapter = network.NetworkInterfaces.First(n => n.Type == NICType.UDP);
+            network.Remove(network.NetworkInterfaces[0]);
+            WaitFor(() => links.LinkManagers.Count == 0);
+            network.Play(adapter);
+            WaitFor(() => links.LinkManagers.Count == 2);
             var port = SerialPort.GetPortNames().FirstOrDefault();
             if (port != null)
                 links.AddLinkManager(new SerialLinkManager(port));

@@ -49,6 +49,7 @@ namespace ArmoniaProManager.Tests.DspInit
         [InlineData(DspType.DSPC, "A1", true)]
         [InlineData(DspType.IPAL, "12345", false)]
         [InlineData(DspType.M_DRIVE, "123456", true)]
+        [InlineData(DspType.FLEXA, "F1", true)]
         public void ACustomModelNeedsASerialOfTheFamilysFormAModuleOfItsTypeAndAFirmwareOrSkip(DspType type, string serial, bool canNext)
         {
             using var program = new DspInitProgram(DspInitProgram.Model<ModelData>("CUSTOM", type, true));

@@ -770,6 +770,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                 case (DspType.DSPA):    case (DspType.DSPB):
                 case (DspType.DSPC):    case (DspType.DSPD):
                 case (DspType.ADAU):    case (DspType.DSPL):
+                case (DspType.FLEXA):
                     return true;
                 case (DspType.IPAL):    case (DspType.M_DRIVE):
                     return IPALSerial.IsValid(serial);

@@ -124,6 +124,8 @@ p.IsCustom && p.BasedOn == DSPInitContext.Instance.Session.SelectedDevice.ModelI
         protected override void OnActivate()
         {
             base.OnActivate();
+            this.NotifyOfPropertyChange(() => this.IsPowersoftModelEnabled);
+            this.NotifyOfPropertyChange(() => this.IsCustomModelEnabled);
 
             var selectedDevice = DSPInitContext.Instance.Session.SelectedDevice;
 
