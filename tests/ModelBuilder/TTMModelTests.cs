@@ -101,11 +101,12 @@ namespace ArmoniaProManager.Tests.ModelBuilder
         }
 
         [Fact]
-        public void ANewModelStartedAfterAnEditIsNoLongerAnEditAndTheEditsCopyIsGone()
+        public void ANewModelStartedAfterAnEditIsNoLongerAnEditAndTheEditsCopyAndSplashAreGone()
         {
             using (var builder = new ModelBuilderSupport())
             {
-                builder.Store(new TTMModelData(), DspType.TTM, "Zeta");
+                var stored = builder.Store(new TTMModelData { FirmwareDisplaySplashScreen = "logo.png" }, DspType.TTM, "Zeta");
+                ModelBuilderSupport.Picture(Path.Combine(SettingsManager.Istance.GetFirmwareDisplaySplashScreenPath(stored.UniqueId, DspType.TTM), "logo.png"), 480, 272);
                 builder.List.RefreshButton();
                 builder.List.SelectedModel = builder.List.Models.Single();
                 builder.List.Edit();
@@ -121,6 +122,7 @@ namespace ArmoniaProManager.Tests.ModelBuilder
                 Assert.False(form.Editing);
                 Assert.True(form.ProductNameEnabled);
                 Assert.Equal("", form.ProductName);
+                Assert.Equal((null, null), (form.FirmwareDisplaySplashScreen, form.FirmwareDisplaySplashScreenPath));
                 Assert.False(builder.NewModel.CanSave);
             }
         }

@@ -220,6 +220,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
             if (NewSpecificModel != null)
             {
                 NewSpecificModel.Activate();
+                NewSpecificModel.SelectedDspType = SelectedDspType;
             }
         }
 

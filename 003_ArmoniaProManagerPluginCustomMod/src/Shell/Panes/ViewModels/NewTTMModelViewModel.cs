@@ -432,6 +432,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
             ModelImage = String.Empty;
             AllowUserPreset = false;
             LoadSpeakerPresetLibrary = false;
+            FirmwareDisplaySplashScreenPath = null;
         }
 
         public void SelectDisplaySplashScreen()
