@@ -32,6 +32,7 @@ namespace ArmoniaProManager.Tests.DspInit
         [InlineData("Flexa", "ls /opt/device/bin/remove_model.sh /opt/device/bin/x8-write_oem_manufacter /sbin/shutdown")]
         public void EachFamilysMacroIsPlayedOnTheSelectedAmplifier(string family, string received)
         {
+            using var program = new DspInitProgram();
             using var support = new DspInitSupport();
             var amplifier = arrange(support, family, out var powersoftModel, out var settings);
 
@@ -87,6 +88,7 @@ namespace ArmoniaProManager.Tests.DspInit
         [Fact]
         public void ALotoModelThatCannotBeSavedIsNotAddedToTheCustomModels()
         {
+            using var program = new DspInitProgram();
             using var support = new DspInitSupport();
             var amplifier = arrange(support, "Loto", out var powersoftModel, out var settings);
             Directory.CreateDirectory(Path.Combine(support.Folder, @"Powersoft\ArmoniaPlus\CustomModels", "Powersoft", "Loto.xml"));
@@ -94,7 +96,7 @@ namespace ArmoniaProManager.Tests.DspInit
             var initialization = support.Initialize(powersoftModel, settings, out _);
 
             Assert.Equal(InitializationStatus.Failed, initialization.Status);
-            Assert.Empty(support.CustomModels.Models);
+            Assert.Empty(program.Host.Plugins.OfType<PowersoftSDK.Audio.CustomModels.CustomModelsPlugin>().Single().Models);
         }
 
         // The steps every classic device gets before its family's own (InitMacros, whose body shows message boxes and so

@@ -15,7 +15,6 @@ using ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels;
 using Caliburn.Micro;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
-using PowersoftSDK.Audio.CustomModels;
 using PowersoftSDK.Audio.Entities;
 using PowersoftSDK.Entities;
 using PowersoftSDK.Globalization.Interfaces;
@@ -169,15 +168,15 @@ namespace ArmoniaProManager.Tests.DspInit
         public new System.Threading.Tasks.Task OnUIThreadAsync(System.Action action) => System.Threading.Tasks.Task.Run(() => OnUIThread(action));
     }
 
-    // The plug-in's world on this machine: a host whose audio system has a loopback link, the SDK's custom model plug-in,
-    // settings and %AppData% in a temporary folder, an OEM workspace signed in through the program's login manager and the
-    // program's cloud (its licence answers refuse). Disposing unplugs the amplifiers and restores what it changed.
+    // The plug-in's world on this machine: a host whose audio system has a loopback link, settings and %AppData% in a
+    // temporary folder, an OEM workspace signed in through the program's login manager and the program's cloud (its licence
+    // answers refuse). Disposing unplugs the amplifiers and restores what it changed.
     internal sealed class DspInitSupport : IDisposable, IAudioPluginHost
     {
         private readonly string m_settingsPath = SettingsManager.Istance.SettingsPath;
         private readonly string m_configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         private readonly List<Amplifier> m_amplifiers = new List<Amplifier>();
-        private readonly CustomModelsPlugin m_customModels;
+        private readonly Func<Type, string, object> m_getInstance = IoC.GetInstance;
 
         public DspInitSupport()
         {
@@ -195,15 +194,12 @@ namespace ArmoniaProManager.Tests.DspInit
                 : type == typeof(IOemLoginManager) ? ProManagerLoginManager.Instance
                 : type == typeof(ICloudDataManager) ? CloudDataManager.Istance
                 : (object)null;
-            m_customModels = new CustomModelsPlugin(this);
-            m_customModels.Activate();
         }
 
         public string Folder { get; } = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         public AudioSystem AudioSystem { get; } = new AudioSystem(TimeSpan.Zero, TimeSpan.Zero, 3, 500);
         public IApplicationInfo Info => null;
         public string PluginsDirectory => Folder;
-        public CustomModelsPlugin CustomModels => m_customModels;
 
         public Amplifier Amplifier(DspType type, string modelId, string vendorString = "")
         {
@@ -269,7 +265,7 @@ namespace ArmoniaProManager.Tests.DspInit
         public void Dispose()
         {
             m_amplifiers.ForEach(a => a.Dispose());
-            m_customModels.Deactivate();
+            IoC.GetInstance = m_getInstance;
             SignIn(null);
             DSPInitContext.Instance.Session.SelectedDevice = null;
             DSPInitContext.Instance.Session.CurrentSettings = null;

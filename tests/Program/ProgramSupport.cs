@@ -28,7 +28,7 @@ namespace ArmoniaProManager.Tests.Program
         // Starts a host as the bootstrapper does (services given first), with no plug-in in its folder.
         internal static Host StartHost(params object[] services) => StartHost(false, services);
 
-        // Starts a host as the bootstrapper does, with the two plug-ins in its folder as the build puts them there.
+        // Starts a host as the bootstrapper does, with the plug-ins in its folder as the build puts them there.
         internal static Host StartHostWithPlugins(params object[] services) => StartHost(true, services);
 
         // Only the host started last hears the remote controller and the cloud's desync.
@@ -44,14 +44,14 @@ namespace ArmoniaProManager.Tests.Program
             return host;
         }
 
-        // The program's plug-in folder beside it: the two plug-ins, as the build puts them there, or none.
+        // The program's plug-in folder beside it: the two plug-ins and the SDK's custom models plug-in, as the build puts them there, or none.
         internal static void PluginFolder(bool withPlugins)
         {
             var folder = Path.Combine(Path.GetDirectoryName(typeof(Host).Assembly.Location), "Plugins");
             if (Directory.Exists(folder)) Directory.Delete(folder, true);
             if (!withPlugins) return;
             Directory.CreateDirectory(folder);
-            foreach (var plugin in new[] { typeof(DSPInitPlugin).Assembly, typeof(CustomModelBuilder).Assembly })
+            foreach (var plugin in new[] { typeof(DSPInitPlugin).Assembly, typeof(CustomModelBuilder).Assembly, typeof(PowersoftSDK.Audio.CustomModels.CustomModelsPlugin).Assembly })
                 File.Copy(plugin.Location, Path.Combine(folder, Path.GetFileName(plugin.Location)));
         }
 

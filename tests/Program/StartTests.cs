@@ -2,6 +2,8 @@ using System.Linq;
 using ArmoniaProManager.Plugin.CustomModelBuilder;
 using ArmoniaProManager.Plugin.DSPInit;
 using Caliburn.Micro;
+using PowersoftSDK.Audio.CustomModels;
+using PowersoftSDK.Plugins;
 using Xunit;
 using SdkShell = PowersoftSDK.UI.ViewModels.Shell.Shell;
 
@@ -22,6 +24,7 @@ namespace ArmoniaProManager.Tests.Program
             Assert.Contains("Information Link manager COM7 has been added", log.Lines);
             Assert.Contains(host.Plugins, plugin => plugin is CustomModelBuilder && plugin.IsActive);
             Assert.Contains(host.Plugins, plugin => plugin is DSPInitPlugin && plugin.IsActive);
+            Assert.Contains(PluginManager.ActivePlugins, plugin => plugin is CustomModelsPlugin && host.Plugins.Contains(plugin));
             Assert.Single(shell.Browser.Roots.OfType<Plugin.CustomModelBuilder.RootShell.RootShellPaneViewModel>());
             Assert.Single(shell.Browser.Roots.OfType<Plugin.DSPInit.RootShell.RootShellPaneViewModel>());
 

@@ -1,4 +1,5 @@
 // Stand-in for the vendor SDK namespace PowersoftSDK.Audio.CustomModels, which can't be had: only the members this project calls.
+// Its own assembly, a plug-in the program finds in its plug-in folder and activates, as the DSP initializer expects.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,6 +10,7 @@ using PowersoftSDK.Plugins;
 namespace PowersoftSDK.Audio.CustomModels;
 
 // The plug-in that turns custom model descriptions into entity models, named <based on><unique id>; their entities are Flexa-platform amplifiers.
+[PluginInformation("163DF21A-8FBB-4A5C-979E-13A55F058262", "Custom models", typeof(CustomEntityModelPlugin))]
 public class CustomModelsPlugin : CustomEntityModelPlugin
 {
     private readonly List<IEntityModel> m_models = new();
