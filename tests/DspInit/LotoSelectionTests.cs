@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using ArmoniaProManager.Plugin.DSPInit.Context;
+using ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels;
 using ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
@@ -42,14 +43,23 @@ namespace ArmoniaProManager.Tests.DspInit
         }
 
         [Fact]
-        public void ACustomModelBringsItsConfigurationGainsAndSensitivity()
+        public void ACustomModelFromTheModelBuilderBringsItsConfigurationGainsAndSensitivity()
         {
-            var custom = DspInitProgram.Model<LotoModelData>("LC", DspType.LOTO, true, basedOn: "DLPX");
+            LotoModelData custom;
+            using (var builder = new ModelBuilder.ModelBuilderSupport())
+            {
+                builder.List.NewModel();
+                builder.NewModel.SelectedDspType = DspType.LOTO;
+                custom = ((NewLotoModelViewModel)builder.NewModel.NewSpecificModel).LotoSettings;
+            }
+            // The form's save sits behind a WPF message box: what it sets on its Loto settings before storing them is set here.
+            (custom.UniqueId, custom.Name, custom.DSPType, custom.IsCustom, custom.BasedOn) = ("LC", "LC name", DspType.LOTO, true, "DLPX");
             custom.ConfigurationUniqueId = $"DLPXND_1_0_{(int)DspType.LOTO}_1_0_0_0_1";
             custom.IsBasic = true;
             custom.IsUserInteractionDisplay = true;
             custom.GlobalSensitivity = 8;
-            custom.Gains.AddRange(new[] { 5.0, 5, 7, 7 });
+            custom.Gains[0] = 5;
+            custom.Gains[2] = 7;
             using var program = new DspInitProgram(custom, DspInitProgram.Model<LotoModelData>("DANTE", DspType.LOTO, true, basedOn: "DLPX"));
             var loto = program.Select<InitializationSelectionLoto>(program.Device(DspType.LOTO), powersoftModel: false);
 

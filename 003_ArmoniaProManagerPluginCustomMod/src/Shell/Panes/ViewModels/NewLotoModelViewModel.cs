@@ -114,6 +114,8 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
                 MemoryNavigationBankMode = true,
                 EnergySaveModeMute = true,
                 ASPKLibraryRevision = revision,
+                // One gain per way (dB); the DSP initializer reads those of ways 0 and 2.
+                Gains = { 0, 0, 0, 0 },
             };
             for (int i = 0; i < BANKS_COUNT; i++)
             {
