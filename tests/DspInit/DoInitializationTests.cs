@@ -25,6 +25,7 @@ namespace ArmoniaProManager.Tests.DspInit
     {
         private static readonly string LotoId = string.Format("ND_2_0_{0}_1_0_0", (int)DspType.LOTO);
 
+        // The program is started for the custom models plug-in it loads from its folder, where a Loto macro adds its model.
         [Theory]
         [InlineData("Loto", "ls /opt/device/bin/remove_model.sh mount /opt/device/static/model_settings1 mount /opt/device/static/default.csv touch /sbin/shutdown")]
         [InlineData("custom Loto", "ls /opt/device/bin/remove_model.sh mount /opt/device/static/model_settings1 /opt/device/bin/x8-write_oem_manufacter mount /opt/device/static/default_firmware_display_splash.ppm mount /opt/device/static/default.csv /opt/device/static/aspk/0.aspk echo touch /sbin/shutdown")]
