@@ -467,20 +467,24 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 				{
 					try
 					{
-						var image = System.Drawing.Image.FromFile(m_ModelImageFilePath);
-					    modelDatum.Image.Width = image.Width.ToString();
-					    modelDatum.Image.Height = image.Height.ToString();
+						using (var image = System.Drawing.Image.FromFile(m_ModelImageFilePath))
+						{
+							modelDatum.Image.Width = image.Width.ToString();
+							modelDatum.Image.Height = image.Height.ToString();
+						}
 					    modelDatum.Image.Source = m_ModelImageFile;
 					}
 					catch (OutOfMemoryException ex)
 					{
 						ex.LogAsError();
 						IoC.Get<IWindowManagerEx>().ShowMessageBox(m_Root.FindParents<PowersoftSDK.UI.ViewModels.Shell.Shell>().FirstOrDefault(), "The selected image is too large to be processed.\nPlease upload a smaller image and try again.", ex.Message, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK, null, null);
+						return;
 					}
 					catch (Exception ex)
 					{
 						ex.LogAsError();
 						IoC.Get<IWindowManagerEx>().ShowMessageBox(m_Root.FindParents<PowersoftSDK.UI.ViewModels.Shell.Shell>().FirstOrDefault(), "The selected image cannot be processed.\nPlease upload a different image and try again.", ex.Message, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK, null, null);
+						return;
 					}
 				}
 				modelDatum.Image.IsRackable = IsRackable.ToString();
@@ -527,17 +531,19 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 				try
 				{
 					if (File.Exists(m_ModelImageFilePath))
-						File.Copy(m_ModelImageFilePath, Path.Combine(SettingsManager.Istance.GetImagePath(false, modelDatum.UniqueId, SelectedDspType), m_ModelImageFile));
+						File.Copy(m_ModelImageFilePath, Path.Combine(SettingsManager.Istance.GetImagePath(false, modelDatum.UniqueId, SelectedDspType), m_ModelImageFile), true);
 
 					if ((!String.IsNullOrEmpty(modelDatum.DefaultPam)) && (File.Exists(m_ModelPAMFilePath)))
 					{
-						File.Copy(m_ModelPAMFilePath, Path.Combine(uniquePamPath, m_ModelPAMFile));
+						File.Copy(m_ModelPAMFilePath, Path.Combine(uniquePamPath, m_ModelPAMFile), true);
 						changePamFamilyAndModel(Path.Combine(uniquePamPath, m_ModelPAMFile), modelDatum.UniqueId, modelDatum.Category, modelDatum.Family, SelectedDspType);
 
 					}
 				}
-				catch
+				catch (Exception ex)
 				{
+					ex.LogAsError();
+					IoC.Get<IWindowManagerEx>().ShowMessageBox(m_Root.FindParents<PowersoftSDK.UI.ViewModels.Shell.Shell>().FirstOrDefault(), "The model image or default preset could not be copied into the model.\nPlease edit the model and select them again.", ex.Message, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK, null, null);
 				}
 
 				((RootShellPaneViewModel)m_Root).MoveBack();
