@@ -35,6 +35,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
                 if (m_SelectedImage == value)
                     return;
 
+                m_SelectedImage?.Dispose();
                 m_SelectedImage = value;
                 NotifyOfPropertyChange(() => SelectedImage);
             }

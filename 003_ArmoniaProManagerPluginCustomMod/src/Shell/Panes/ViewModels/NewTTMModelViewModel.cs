@@ -173,6 +173,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
                 // Compared by reference, so assigning a newly loaded Image with the same pixels
                 // still raises a notification.
                 if (ReferenceEquals(m_SelectedImage,value)) return;
+                m_SelectedImage?.Dispose();
                 m_SelectedImage = value;
                 NotifyOfPropertyChange(() => SelectedImage);
             }
