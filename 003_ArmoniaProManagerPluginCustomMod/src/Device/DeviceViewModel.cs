@@ -112,14 +112,17 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Device
 
             this.IdentifyResult = false;
 
-            Entity.OperationInvoked += (s, e) =>
+            System.EventHandler<OperationInvokedEventArgs> onInvoked = null;
+            onInvoked = (s, e) =>
             {
                 if (e.Operation.Command is SetCmdLedBlinkCommand)
                 {
                     //Confirm that board attached at the device supports Identify Command
                     this.IdentifyResult = true;
+                    Entity.OperationInvoked -= onInvoked;
                 }
             };
+            Entity.OperationInvoked += onInvoked;
         }
         #endregion
 
