@@ -8,6 +8,7 @@ public enum MezzoCommandIds
     Reboot,
     ManufacturerID,
     ManufacturerModel,
+    EnableWriteReadOnlyArea,
 }
 
 public enum MezzoApplicationCodes

@@ -190,5 +190,40 @@ namespace ArmoniaProManager.Tests.DspInit
             support.Select(amplifier);
             return amplifier;
         }
+
+        // Steps that do not apply to the amplifier they are given: failed without an error, or passed over.
+        [Fact]
+        public void AFlexaFirmwareUpdateWithoutTheAmplifiersModelFailsWithoutAnError()
+        {
+            using var support = new DspInitSupport();
+            using var log = new Program.ProgramSupport.Log();
+            var device = support.Select(support.Amplifier(DspType.FLEXA, "FLEXA"));
+            var macro = new Macro(device.Entity);
+            macro.Import(new MacroAction[] { new UpdateFlexaFirmwareMacroAction(device, support.AudioSystem, new FirmwareInfo(), "flexa.fw") });
+
+            macro.Play();
+            DspInitSupport.WaitFor(() => macro.OverallState != MacroState.Running);
+
+            Assert.Equal(MacroState.Failed, macro.OverallState);
+            Assert.DoesNotContain(log.Lines, line => line.StartsWith("Error"));
+        }
+
+        [Theory]
+        [InlineData(DspType.ADAU, "SetPresetLoadProtection")]
+        [InlineData(DspType.DSPL, "")]
+        public void PresetLoadProtectionIsNotSentToADsp4Amplifier(DspType type, string received)
+        {
+            using var support = new DspInitSupport();
+            var amplifier = support.Amplifier(type, "classic");
+            var device = support.Select(amplifier);
+            var macro = new Macro(device.Entity);
+            macro.Import(new MacroAction[] { new SetPresetLoadProtectionMacroAction(device, 0, "2", "2", 123456, 123456) });
+
+            macro.Play();
+            DspInitSupport.WaitFor(() => macro.OverallState != MacroState.Running);
+
+            Assert.Equal(MacroState.Completed, macro.OverallState);
+            Assert.Equal(received, DspInitSupport.Received(amplifier));
+        }
     }
 }

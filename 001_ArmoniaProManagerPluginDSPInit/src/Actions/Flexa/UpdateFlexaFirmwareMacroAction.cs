@@ -117,9 +117,14 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Flexa
             protected override void OnAborted()
             {
                 LogManager.WriteInformation("[Flexa FW Update] OnAborted called");
-                m_updateHandler.Completed -= device_FirmwareUpdateCompleted;
-                m_updateHandler.Error -= device_FirmwareUpdateError;
-                m_updateHandler.Dispose();
+                m_remoteEntity.Connected -= m_remoteEntity_Connected;
+                m_checkIfInstallationIsSuccessfulTimer?.Dispose();
+                if (m_updateHandler != null)
+                {
+                    m_updateHandler.Completed -= device_FirmwareUpdateCompleted;
+                    m_updateHandler.Error -= device_FirmwareUpdateError;
+                    m_updateHandler.Dispose();
+                }
             }
 
             private bool createEntity()
@@ -194,9 +199,14 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Flexa
             protected override void SignalFailure()
             {
                 base.SignalFailure();
-                m_updateHandler.Completed -= device_FirmwareUpdateCompleted;
-                m_updateHandler.Error -= device_FirmwareUpdateError;
-                m_updateHandler.Dispose();
+                m_remoteEntity.Connected -= m_remoteEntity_Connected;
+                m_checkIfInstallationIsSuccessfulTimer?.Dispose();
+                if (m_updateHandler != null)
+                {
+                    m_updateHandler.Completed -= device_FirmwareUpdateCompleted;
+                    m_updateHandler.Error -= device_FirmwareUpdateError;
+                    m_updateHandler.Dispose();
+                }
             }
 
             protected override void SignalSuccess(object result = null)

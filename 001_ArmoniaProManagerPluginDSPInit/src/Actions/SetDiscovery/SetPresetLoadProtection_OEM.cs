@@ -55,6 +55,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
             SetPresetLoadProtectionMacroAction presetLoadProtectionMacroAction = action as SetPresetLoadProtectionMacroAction;
             ModuleId = presetLoadProtectionMacroAction.ModuleId;
             PresetLoadProtection = presetLoadProtectionMacroAction.PresetLoadProtection;
+            m_dspType = action.Device.DspType;
         }
 
         protected override void ExecuteCommand(MacroActionArgs actionArgs)
@@ -66,6 +67,10 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery
             {
                 m_command = new SetPresetLoadProtection(ModuleId, PresetLoadProtection);
                 remoteEntity.Execute(m_command);
+            }
+            else
+            {
+                SignalSuccess();
             }
         }
     }

@@ -4,7 +4,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Mezzo.Command
 {
     public class EnableWriteReadOnlyAreaCommand : BaseCommand
     {
-        public EnableWriteReadOnlyAreaCommand() : base(16, MezzoCommandIds.Reboot,
+        public EnableWriteReadOnlyAreaCommand() : base(16, MezzoCommandIds.EnableWriteReadOnlyArea,
             MezzoApplicationCodes.Configuration,CommandTypes.Set)
         {
 
