@@ -65,6 +65,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.DSP4
             if (Timer != null)
             {
                 Timer.Dispose();
+                Timer = null;
             }                                                  
         }
     }

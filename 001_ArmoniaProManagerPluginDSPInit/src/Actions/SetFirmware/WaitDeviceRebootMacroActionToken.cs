@@ -68,7 +68,13 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetFirmware
                     }
 
                     Task.Factory.StartNew(m_action);
-                    Timer = new Timer(TimerCallback, null, TimeSpan.FromSeconds(10), TimeSpan.FromMilliseconds(-1));
+                    try
+                    {
+                        Timer?.Change(TimeSpan.FromSeconds(10), TimeSpan.FromMilliseconds(-1));
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
                 }
                 else
                 {
@@ -94,6 +100,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetFirmware
             if (Timer != null)
             {
                 Timer.Dispose();
+                Timer = null;
             }
         }
     }

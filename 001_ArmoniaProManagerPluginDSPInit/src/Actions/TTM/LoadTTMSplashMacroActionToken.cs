@@ -24,6 +24,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.TTM
         private DeviceViewModel m_device;
         private Boolean m_sshCommandSuccess = false;
         private string m_firmwareVersion;
+        private string m_decryptedTemplatePath;
 
         public LoadTTMSplashMacroActionToken(MacroAction action, Macro macro, TTMModelData settingsData) : base(action, macro, null)
         {
@@ -47,13 +48,15 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.TTM
             m_connection.ScpUploadCompleted -=m_connection_ScpUploadCompleted;
             m_connection.ScpUploadCompleted += m_connection_ScpUploadCompleted;
             String buf = Path.Combine(SettingsManager.Istance.GetFirmwareDisplayPath(m_device.DspType), "TEMPLATE.pkg.crypt");
-            String decryptedTemplatePath = PowersoftSDK.IO.Path.GetUniqueTempFileName();
-            if (!Cypher.Decrypt(buf, decryptedTemplatePath))
+            m_decryptedTemplatePath = PowersoftSDK.IO.Path.GetUniqueTempFileName();
+            if (!Cypher.Decrypt(buf, m_decryptedTemplatePath))
             {
+                File.Delete(m_decryptedTemplatePath);
+                detachHandlers();
                 SignalFailure();
                 return;
             }
-            m_filesToUpload.Add(new KeyValuePair<String,String>(decryptedTemplatePath, "/tmp/TEMPLATE.pkg"));
+            m_filesToUpload.Add(new KeyValuePair<String,String>(m_decryptedTemplatePath, "/tmp/TEMPLATE.pkg"));
             m_filesToUpload.Add(new KeyValuePair<String, String>(Path.Combine(SettingsManager.Istance.GetFirmwareDisplayPath(m_device.DspType), "ttm_versions.json"), "/tmp/ttm_versions.json"));
             m_filesToUpload.Add(new KeyValuePair<String, String>(Path.Combine(SettingsManager.Istance.GetFirmwareDisplaySplashScreenPath(m_settingsData.UniqueId, m_settingsData.DSPType), "splash.bmp"), "/tmp/splash.bmp"));
             uploadNextFile();
@@ -73,6 +76,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.TTM
         {
             SignalFailure();
             detachHandlers();
+            File.Delete(m_decryptedTemplatePath);
         }
 
         private static String escapeSedValue(Object value)
@@ -85,6 +89,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.TTM
             m_filesToUpload.RemoveAll(f => f.Key == e.SourceFilePath && f.Value == e.DestinationFilePath);
             if (uploadNextFile()) return;
             detachHandlers();
+            File.Delete(m_decryptedTemplatePath);
             String firmwareUpdateFile = "OEM_" + m_firmwareVersion + ".pkg";
             
             String countryCode = Int32.Parse(Caliburn.Micro.IoC.Get<IOemLoginManager>().CurrentWorkspace.OemCompany.ManufacturerCode, System.Globalization.NumberStyles.HexNumber).ToString().PadLeft(6, '0').Substring(0, 6);
