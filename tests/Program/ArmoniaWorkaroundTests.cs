@@ -26,6 +26,20 @@ namespace ArmoniaProManager.Tests.Program
             Assert.Equal((SystemMode.Armonia, ProjectMode.BrandMode, true, SystemMode.Armonia), (services.SystemMode, services.ProjectMode, services.TrySetSystemMode(SystemMode.Armonia).Result, services.WhatIsChangingTo()));
         }
 
+        [Fact]
+        public void RemovingTheSelectedCustomCurveDeselectsIt()
+        {
+            var services = new ArmoniaWorkaroundImplementations();
+            Curve curve = new Curve();
+            services.AddCustomCurve(curve);
+            services.SelectCustomCurve(curve);
+
+            services.RemoveCustomCurve(curve);
+
+            Assert.Empty(services.SelectedCustomCurves);
+            Assert.Null(services.SelectedCustomCurve);
+        }
+
         class Curve : ICustomCurve
         {
             public bool Disposed;

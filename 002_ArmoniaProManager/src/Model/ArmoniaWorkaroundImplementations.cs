@@ -148,6 +148,7 @@ namespace ArmoniaProManager.Model
 
     public void RemoveCustomCurve(ICustomCurve curve)
     {
+      DeselectCustomCurve(curve);
       curve.Dispose();
 
       lock (m_customCurves)
