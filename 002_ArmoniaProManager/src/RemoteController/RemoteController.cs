@@ -78,8 +78,10 @@ namespace ArmoniaProManager.RemoteController
                 m_serverSocket = new Socket(SocketType.Dgram, ProtocolType.Udp);
                 m_serverSocket.Bind(m_ipEndPoint);
             }
-            catch
+            catch (Exception e)
             {
+                LogManager.WriteError(e.Message);
+                m_serverSocket?.Dispose();
                 return;
             }
 
@@ -92,7 +94,12 @@ namespace ArmoniaProManager.RemoteController
 
                 while (Running)
                 {
-                    allDone.Reset();
+                    lock (m_isRunnerlocker)
+                    {
+                        if (!Running)
+                            break;
+                        allDone.Reset();
+                    }
                     LogManager.WriteInformation("Waiting for a connection...");
                     m_serverSocket.BeginReceiveFrom(m_byteData, 0, m_byteData.Length, SocketFlags.None, ref m_clientEndpoint, onDataReceive, m_ipEndPoint);
                     allDone.WaitOne();
@@ -101,7 +108,6 @@ namespace ArmoniaProManager.RemoteController
             catch (Exception e)
             {
                 LogManager.WriteError(e.Message);
-                throw;
             }
 
             m_serverSocket.Close();
@@ -117,8 +123,10 @@ namespace ArmoniaProManager.RemoteController
                 Array.Clear(m_byteData, 0, m_byteData.Length);
                 OnReceived(message);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                if (Running)
+                    LogManager.WriteError(e.Message);
             }
             finally
             {
