@@ -167,7 +167,7 @@ namespace ArmoniaProManager.Model
             
             //Armonia Installation Detection
             IsArmoniaInstalled = ArmoniaPathHelper.TryGetArmoniaInstallationPath(out var armoniaPath);
-            ArmoniaPath = armoniaPath!;
+            ArmoniaPath = armoniaPath ?? string.Empty;
             PresetsDirectory = Path.Combine(ArmoniaPath, "Plugins", "Presets");
             SpeakerPresetsDirectory = Path.Combine(ArmoniaPath, "Plugins", "SpeakersLibrary");
 
@@ -475,14 +475,17 @@ namespace ArmoniaProManager.Model
         {
             if (args.Entity is RemoteableEntity rentity)
             {
-                rentity.Desynchronized -= OnEntityDesynchronized;
+                rentity.DesynchronizationHandler = null;
                 rentity.InitializationStarted -= OnInitializationStarted;
                 rentity.InitializationFailed -= OnInitializationFailed;
+                rentity.InitializationAborted -= OnInitializationAborted;
                 rentity.InitializationSucceeded -= OnInitializationSucceeded;
                 rentity.RealignStarted -= OnRealignStarted;
                 rentity.RealignSucceeded -= OnRealignSucceeded;
                 rentity.RealignFailed -= OnRealignFailed;
                 rentity.RealignAborted -= OnRealignAborted;
+                rentity.LinkUp -= OnLinkUp;
+                rentity.LinkDown -= OnLinkDown;
             }
         }
 
