@@ -86,12 +86,11 @@ namespace ArmoniaProManager.SplashScreen
 
 					Application.Current.Resources.MergedDictionaries.Add(skin);
 
+					var skinOverridden = new ResourceDictionary();
+					string path = $"pack://application:,,,/{Assembly.GetExecutingAssembly().GetName().Name};component/Resources/ArmoniaSkinOverrideStyles.xaml";
+					ResourceDictionaryExtensions.TrySetSource(skinOverridden, path);
+					Application.Current.Resources.MergedDictionaries.Add(skinOverridden);
 				});
-
-				var skinOverridden = new ResourceDictionary();
-				string path = $"pack://application:,,,/{Assembly.GetExecutingAssembly().GetName().Name};component/Resources/ArmoniaSkinOverrideStyles.xaml";
-				ResourceDictionaryExtensions.TrySetSource(skinOverridden, path);
-				Application.Current.Resources.MergedDictionaries.Add(skinOverridden);
 
 				TryClose();
 			});
