@@ -53,5 +53,6 @@ public class BusyOperationManager : IBusyOperationManager
 	public void ClearStack()
 	{
 		m_counter = 0;
+		evaluateRaiseBusyStatus();
 	}
 }

@@ -126,6 +126,7 @@ namespace ArmoniaProManager.Shell
 
             if (result != AdvancedMessageBoxResult.Yes)
             {
+                statusVm.Complete();
                 return;
             }
 
