@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using ArmoniaProManager.Plugin.DSPInit.Actions;
 using ArmoniaProManager.Plugin.DSPInit.Actions.IPAL;
 using ArmoniaProManager.Plugin.DSPInit.Actions.Flexa;
+using ArmoniaProManager.Plugin.DSPInit.Actions.Loto;
 using ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery;
 using ArmoniaProManager.Plugin.DSPInit.Actions.SetFirmware;
 using ArmoniaProManager.Plugin.DSPInit.Context;
@@ -189,6 +191,48 @@ namespace ArmoniaProManager.Tests.DspInit
             }
             support.Select(amplifier);
             return amplifier;
+        }
+
+        [Fact]
+        public void ACustomLotoModelWithNoSpeakerFileIsInitializedWithoutUploadingOne()
+        {
+            using var support = new DspInitSupport();
+            var amplifier = arrange(support, "custom Loto", out var powersoftModel, out var settings);
+            var loto = SettingsManager.Istance.GetKnownModels(loadModels: true).OfType<LotoModelData>().Single(model => model.UniqueId == settings.ModelUniqueID);
+            loto.LotoBanks[0].LotoSlots[0].FileName = string.Empty;
+            DspInitSupport.Save(loto);
+
+            var initialization = support.Initialize(powersoftModel, settings, out _);
+
+            Assert.Equal(InitializationStatus.Success, initialization.Status);
+            Assert.DoesNotContain("aspk", DspInitSupport.Received(amplifier));
+        }
+
+        [Fact]
+        public void TheLotoGainsReachTheAmplifierWithADecimalPointOnACommaCulture()
+        {
+            using var support = new DspInitSupport();
+            var amplifier = arrange(support, "Loto", out _, out var settings);
+            string configuration = null;
+            amplifier.Refuse = item => item is KeyValuePair<string, string> file && (configuration = File.ReadAllText(file.Key)) == null;
+            var device = DSPInitContext.Instance.Session.SelectedDevice;
+            var macro = new Macro(device.Entity);
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("it-IT");
+            try
+            {
+                macro.Import(new MacroAction[] { new ConfigureDeviceMacroAction(device, settings) });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            macro.Play();
+            DspInitSupport.WaitFor(() => macro.OverallState != MacroState.Running);
+
+            Assert.Equal(MacroState.Completed, macro.OverallState);
+            Assert.Contains("out_gain_module_0=1.0000000\nout_gain_module_1=1.0000000\ngain_compensation_0=1.0000000\ngain_compensation_1=1.0000000\n", configuration);
         }
     }
 }

@@ -7,6 +7,7 @@ using PowersoftSDK.ArmoniaProMan.Common.Converters;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.Macroing;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 
@@ -44,11 +45,11 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
             m_enumConfModule0 = settings.LotoModules[0];
             m_enumConfModule1  = settings.LotoModules[1];
 
-            m_gainModule0      = string.Format("{0:N7}",settings.Gains[0]);
-            m_gainModule1      = string.Format("{0:N7}",settings.Gains[1]);
+            m_gainModule0      = string.Format(CultureInfo.InvariantCulture, "{0:N7}",settings.Gains[0]);
+            m_gainModule1      = string.Format(CultureInfo.InvariantCulture, "{0:N7}",settings.Gains[1]);
 
-            m_gainCompensation0 = string.Format("{0:N7}", settings.Compensations[0]);
-            m_gainCompensation1 = string.Format("{0:N7}", settings.Compensations[1]);
+            m_gainCompensation0 = string.Format(CultureInfo.InvariantCulture, "{0:N7}", settings.Compensations[0]);
+            m_gainCompensation1 = string.Format(CultureInfo.InvariantCulture, "{0:N7}", settings.Compensations[1]);
 
             m_uniqueId         = settings.ModelUniqueID;
             m_hasAES3 = settings.HasAES3;

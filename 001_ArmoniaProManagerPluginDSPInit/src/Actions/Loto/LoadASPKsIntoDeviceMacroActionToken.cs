@@ -134,6 +134,11 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
                 SignalFailure();
                 return;
             }
+            if (m_howManyASPKHaveToSend.Count == 0)
+            {
+                SignalSuccess();
+                return;
+            }
 
             m_connection.ScpErrorOccurred -= m_connection_ScpErrorOccurred;
             m_connection.ScpErrorOccurred += m_connection_ScpErrorOccurred;
