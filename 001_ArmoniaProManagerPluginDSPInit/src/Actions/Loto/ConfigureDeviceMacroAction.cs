@@ -187,11 +187,13 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
         private void m_connection_ScpUploadCompleted(PowersoftSDK.ArmoniaProMan.Security.SecureConnection obj, PowersoftSDK.ArmoniaProMan.Security.ScpUploadCompletedEventArgs e)
         {
             detachHandlers();
+            File.Delete(m_configurationFilePath);
             base.SignalSuccess();
         }
 
         private void m_connection_ScpErrorOccurred(PowersoftSDK.ArmoniaProMan.Security.SecureConnection obj, Renci.SshNet.Common.ExceptionEventArgs e)
         {
+            File.Delete(m_configurationFilePath);
             SignalFailure();
             detachHandlers();
         }

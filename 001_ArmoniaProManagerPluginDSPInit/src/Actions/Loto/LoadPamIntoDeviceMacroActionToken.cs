@@ -19,6 +19,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
 
         private IAudioPluginHost m_host;
         private bool m_sshCommandSuccess;
+        private string m_snapshotPath;
 
         public LoadPamIntoDeviceMacroActionToken(MacroAction action, Macro macro)
             : base(action, macro, MOUNT_WRITE_PAM_PATH)
@@ -48,10 +49,12 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
             m_connection.ScpUploadCompleted -= m_connection_ScpUploadCompleted;
             m_connection.ScpUploadCompleted += m_connection_ScpUploadCompleted;
 
-            var path = Path.GetTempFileName();
+            var path = m_snapshotPath = Path.GetTempFileName();
             //generate snapshot and send it
             if (!SnapshotHelper.CreateSnapshot(flexa, path, SNAPSHOT_NAME, false))
             {
+                detachHandlers();
+                File.Delete(path);
                 SignalFailure();
                 return;
             }
@@ -66,12 +69,14 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
 
         private void m_connection_ScpUploadCompleted(SecureConnection obj, ScpUploadCompletedEventArgs e)
         {
+            File.Delete(m_snapshotPath);
             SignalSuccess();
             detachHandlers();
         }
 
         private void m_connection_ScpErrorOccurred(SecureConnection obj, ExceptionEventArgs e)
         {
+            File.Delete(m_snapshotPath);
             SignalFailure();
             detachHandlers();
         }

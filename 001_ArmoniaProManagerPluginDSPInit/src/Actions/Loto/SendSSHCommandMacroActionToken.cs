@@ -66,7 +66,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
             }
             else
             {
-                if (!string.IsNullOrWhiteSpace(m_command) && string.IsNullOrWhiteSpace(message))
+                if (!string.IsNullOrWhiteSpace(m_command) && !string.IsNullOrWhiteSpace(message))
                 {
                     PowersoftSDK.Diagnostics.Logging.LogManager.Write(PowersoftSDK.Diagnostics.Logging.LogMessageType.Information,
                         string.Format("Successfully sent command {0}, result is {1}", m_command, message));

@@ -62,7 +62,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
             }
             if (!isPamOpened)
             {
-                SignalFailure();
+                failure(entity);
                 return;
             }
             int tentativesLeft = 20;
@@ -75,13 +75,13 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
                     Thread.Sleep(TimeSpan.FromSeconds(6));
                     continue;
                 }
-                SignalFailure();
+                failure(entity);
                 return;
             }
    
             if (!entity.IsSuccesfullyInizialized)
             {
-                SignalFailure();
+                failure(entity);
                 return;
             }
             Boolean mustInjectFamilyId = SettingsManager.Istance.GetCustomModels().FirstOrDefault(p => p.UniqueId.Equals(status.ModelId) && p.BasedOn.Equals(entity.Model.UniqueId)) != null;
@@ -90,7 +90,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
             {
                 if (!isUpgradableModel || modelEntry.DeviceFamily.ID != entity.Model.DeviceFamily.ID)
                 {
-                    SignalFailure();
+                    failure(entity);
                     return;
                 }
             }
@@ -121,7 +121,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
             if (!entity.SetStatusTree(status, false, true, PowersoftSDK.Entities.StatusOperation.SetActive))
             {
                 log("SetStatusTree returns false. Action failed");
-                SignalFailure();
+                failure(entity);
                 return;
             }
             if (ilockable !=null)
@@ -149,7 +149,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
                 // macro fails by now (and more actions will be executed on the device anyway).
                 log("Device initialization failed");
              
-                SignalFailure();
+                failure(entity);
                 return;
             }
               Thread.Sleep(5000);
@@ -176,6 +176,11 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
         {
             SynchronizableEntity entity = sender as SynchronizableEntity;
             if (entity == null) return;
+            entity.InitializationSucceeded -= entity_InitializationSucceeded;
+            entity.InitializationAborted -= entity_InitializationAborted;
+            entity.RealignSucceeded -= entity_RealignSucceeded;
+            entity.RealignAborted -= entity_RealignAborted;
+            entity.DesynchronizationHandler = null;
             StackTrace strace = new StackTrace();
             log($"Realign Aborted on device '{entity.CommunicationId}'");
             log($"Trace:\n{strace}");
@@ -197,6 +202,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
             entity.InitializationSucceeded -= entity_InitializationSucceeded;
             entity.InitializationAborted -= entity_InitializationAborted;
             entity.RealignSucceeded -= entity_RealignSucceeded;
+            entity.RealignAborted -= entity_RealignAborted;
+            entity.DesynchronizationHandler = null;
             String id = entity.CommunicationId;
             log($"InitializationAborted on device '{id}', Initialization failed");
    
@@ -220,6 +227,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
             entity.InitializationSucceeded -= entity_InitializationSucceeded;
             entity.InitializationAborted -= entity_InitializationAborted;
             entity.RealignSucceeded -= entity_RealignSucceeded;
+            entity.RealignAborted -= entity_RealignAborted;
+            entity.DesynchronizationHandler = null;
             String id = entity.CommunicationId;
             log($"InitializationSucceeded on device '{id}', Initialization succeded");
             log($"Removing device '{id}' from audiosystem");
