@@ -63,6 +63,24 @@ namespace ArmoniaProManager.Tests.DspInit
             Assert.Contains(entries, n => n.Type == NICType.UDP && n.Status == NICState.Active);
         }
 
+        // The list is refreshed (a new list in place of the emptied one) while the played adapter's links are being applied.
+        [Fact]
+        public void AnAdapterPlayedJustBeforeARefreshGetsItsLinks()
+        {
+            using var program = new DspInitProgram();
+            var network = program.RemoteEntities.NetworkManagerControl;
+            var links = program.Host.AudioSystem.CommunicationManager;
+            var adapter = network.NetworkInterfaces.First(n => n.Type == NICType.UDP);
+            network.Remove(network.NetworkInterfaces[0]);
+            WaitFor(() => links.LinkManagers.Count == 0);
+
+            network.Play(adapter);
+            network.RefreshAvailableNetworks();
+
+            WaitFor(() => links.LinkManagers.Count == 2);
+            Assert.IsType<UdpLinkManager>(links.LinkManagers[adapter.IP + ":8001"]);
+        }
+
         [Fact]
         public void AllPlayedOrRemovedTakesEveryEntryWithIt()
         {

@@ -4,8 +4,9 @@
  * from the IPv4 addresses of active Ethernet and Wi-Fi adapters, then adds every serial port name.
  * Each entry is marked active when a matching link manager is already registered. Play and Remove
  * change the status of one entry, or of every entry when the chosen one has an undefined type, and
- * then call ApplyOption. On a background task, ApplyOption drops link managers that no active
- * entry covers and creates new ones for each active entry, reading the same shared entry list.
+ * then call ApplyOption. On a background task, one after another, ApplyOption drops link managers
+ * that no active entry covers and creates new ones for each active entry, reading the entries
+ * listed when it was called.
  */
 using System;
 using System.Collections.Generic;
@@ -47,6 +48,10 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
         /// </summary>
         private List<string> m_LinkManagers;
         private bool m_IsActive;
+        /// <summary>
+        /// The last apply queued by ApplyOption; the next one starts when it ends.
+        /// </summary>
+        private Task m_applying = Task.FromResult(0);
 
         /// <summary>
         /// Local port bound by each UDP link manager, and the port suffix used when matching
@@ -72,7 +77,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                 {
                     m_NICDetails = value;
 
-                    NotifyOfPropertyChange(() => m_NICDetails);
+                    NotifyOfPropertyChange(() => NetworkInterfaces);
                 }
             }
         }
@@ -86,7 +91,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                 {
                     m_LinkManagers = value;
 
-                    NotifyOfPropertyChange(() => m_LinkManagers);
+                    NotifyOfPropertyChange(() => ActiveLinkManagers);
                 }
             }
         }
@@ -176,14 +181,14 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
             IThreadSafeReadOnlyDictionary<string, LinkManager> linkManagers =
                 m_host.AudioSystem.CommunicationManager.LinkManagers;
-            m_LinkManagers = new List<string>();
+            var activeLinkManagers = new List<string>();
 
             foreach (var lm in linkManagers)
             {
-                m_LinkManagers.Add(lm.Key);
+                activeLinkManagers.Add(lm.Key);
             }
 
-            ActiveLinkManagers = m_LinkManagers;
+            ActiveLinkManagers = activeLinkManagers;
         }
 
         #endregion
@@ -237,9 +242,10 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
         }
 
         /// <summary>
-        /// Returns as soon as the task is queued, so links are not yet updated on return. The task
-        /// first removes stale link managers and then adds managers for active entries; both passes
-        /// read entry statuses as they are when the task runs.
+        /// Returns as soon as the task is queued after the previous one, so links are not yet updated
+        /// on return. The task first removes stale link managers and then adds managers for active
+        /// entries; both passes read the statuses of the entries listed at the call as they are when
+        /// the task runs, so a refresh meanwhile does not empty them.
         /// </summary>
         public void ApplyOption()
         {
@@ -248,7 +254,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
             {
                 return;
             }
-            Task.Factory.StartNew(() =>
+            var nicDetails = m_NICDetails.ToArray();
+            m_applying = m_applying.ContinueWith(previous =>
             {
                 // ToArray takes a snapshot, so removing managers inside the loop does not alter
                 // the collection being iterated.
@@ -262,13 +269,13 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
                     // A manager survives only if some active entry has the same IP, so marking an
                     // entry inactive removes its manager on the next apply.
-                    if (m_NICDetails.Exists(n => n.IP == address && n.Status == NICState.Active) == false)
+                    if (nicDetails.Any(n => n.IP == address && n.Status == NICState.Active) == false)
                     {
                         audioSystem.CommunicationManager.RemoveLinkManager(linkManager);
                     }
                 }
 
-                foreach (NICDetails col in m_NICDetails)
+                foreach (NICDetails col in nicDetails)
                 {
                     // The undefined-type entry never gets a link of its own; it only stands for
                     // all entries in Play and Remove.
