@@ -6,11 +6,14 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using ArmoniaProManager.DataManager;
 using ArmoniaProManager.Plugin.DSPInit.Context;
+using ArmoniaProManager.Plugin.DSPInit.Device;
 using ArmoniaProManager.Plugin.DSPInit.Model;
 using ArmoniaProManager.Plugin.DSPInit.RootShell;
 using ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels;
+using Caliburn.Micro;
 using Newtonsoft.Json;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.ArmoniaProMan.Common.Remote;
@@ -91,6 +94,45 @@ namespace ArmoniaProManager.Tests.DspInit
             Assert.Equal((RequestResponseID.INIT_DSP_RESPONSE, "bad", 1, "Settings are invalid"), (replies.Single().ID, replies.Single().Tag, replies.Single().Result, replies.Single().Message));
             Assert.False(program.Shell.DisableUserInteraction);
             Assert.False(RemoteControllerContext.Istance.Enable);
+        }
+
+        // The request's amplifier is matched before it connects, and the step is left first: its connection moves the wizard no further.
+        [Fact]
+        public void TheRequestsAmplifierConnectingAfterTheStepIsLeftMovesNothing()
+        {
+            using var program = new DspInitProgram();
+            RemoteControllerContext.Istance.Enable = true;
+            RemoteControllerContext.Istance.Device = new FindableDevice { MacAddress = "0A:1B:2C:3D:4E:5F" };
+            program.Root.ActivateItem(program.RemoteEntities);
+            var device = program.Device(DspType.ADAU);
+            device.Entity.IsConnected = false;
+            device.Visibile = true;
+            device.UpdateMacAddress("0A:1B:2C:3D:4E:5F");
+            program.RemoteEntities.DiscoveryManagerControl.Devices = new BindableCollection<DeviceViewModel> { device };
+            Assert.Same(device, program.RemoteEntities.DiscoveryManagerControl.SelectedDevice);
+
+            program.Choose(device);
+            DspInitProgram.PastWpf(() => device.Entity.IsConnected = true);
+
+            Assert.Same(program.InitializationType, program.Root.ActiveItem);
+        }
+
+        // While the step waits for the request's amplifier, a discovery round (which resets the audio system) follows every three
+        // seconds; once the step is left, none.
+        [Fact]
+        public void NoDiscoveryRoundForTheRequestsAmplifierFollowsOnceTheStepIsLeft()
+        {
+            using var program = new DspInitProgram();
+            RemoteControllerContext.Istance.Enable = true;
+            RemoteControllerContext.Istance.Device = new FindableDevice { CommunicationID = "absent" };
+            program.Root.ActivateItem(program.RemoteEntities);
+            DspInitProgram.PastWpf(() => program.Root.ActivateItem(program.InitializationType));
+            var entity = new BaseEntity();
+            program.Host.AudioSystem.AddEntity(entity);
+
+            Thread.Sleep(4000);
+
+            Assert.Contains(entity, program.Host.AudioSystem.Entities);
         }
 
         [Theory]

@@ -60,6 +60,10 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
         private readonly IAudioPluginHost m_Host;
         private IAudioPluginHost AudioHost => m_Host;
+        /// <summary>
+        /// Stands for the discovery polling of the current activation; cleared when the step is left.
+        /// </summary>
+        private object m_discoveryPolling;
         #endregion
 
         #region ctor
@@ -194,13 +198,16 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
             if (RemoteControllerContext.Istance.Device != null)
             {
                 // With a preset device, discovery repeats every three seconds on a background task
-                // until some device is selected, either by the property handler or by the user.
+                // until some device is selected, either by the property handler or by the user, or
+                // until this activation ends.
+                var polling = m_discoveryPolling = new object();
                 Task t = Task.Factory.StartNew(async () =>
                 {
-                    while (m_DiscoveryManager.SelectedDevice == null)
+                    while (m_DiscoveryManager.SelectedDevice == null && polling == m_discoveryPolling)
                     {
                         await Task.Delay(3000);
-                        await m_DiscoveryManager.Discovery();
+                        if (polling == m_discoveryPolling)
+                            await m_DiscoveryManager.Discovery();
                     }
                 });
             }
@@ -260,12 +267,16 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
         }
 
         /// <summary>
-        /// Detaching here stops discovery updates that arrive after leaving the step from selecting
-        /// a device or advancing the wizard.
+        /// Detaching here stops discovery updates that arrive after leaving the step, and a later
+        /// connection of the matched device, from selecting a device or advancing the wizard; the
+        /// discovery polling ends too. OnActivate starts them again.
         /// </summary>
         protected override void OnDeactivate(bool close)
         {
             m_DiscoveryManager.PropertyChanged -= m_DiscoveryManager_PropertyChanged;
+            if (m_DiscoveryManager.SelectedDevice != null)
+                m_DiscoveryManager.SelectedDevice.Entity.Connected -= Entity_Connected;
+            m_discoveryPolling = null;
             base.OnDeactivate(close);
         }
 
