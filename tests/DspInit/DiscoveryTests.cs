@@ -1,7 +1,12 @@
 using System.Linq;
 using ArmoniaProManager.Plugin.DSPInit.Context;
+using ArmoniaProManager.Plugin.DSPInit.Device;
 using ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels;
+using Caliburn.Micro;
 using PowersoftSDK.Entities;
+using PowersoftSDK.Network;
+using PowersoftSDK.Network.EventArguments;
+using PowersoftSDK.Network.Messages;
 using Xunit;
 
 namespace ArmoniaProManager.Tests.DspInit
@@ -26,6 +31,27 @@ namespace ArmoniaProManager.Tests.DspInit
             Assert.Equal(kept.UniqueId, device.UniqueId);
             Assert.Equal("LOTO", device.ModelName);
             Assert.DoesNotContain(support.AudioSystem.RemoteEntities, entity => entity.UniqueId == dropped.UniqueId);
+        }
+
+        // Besides the discovery answer, which alone tells of a Dante board, a TTM sends other messages that name its model.
+        [Fact]
+        public void AModelAwareMessageOtherThanTheDiscoveryAnswerLeavesTheDanteFlag()
+        {
+            using var support = new DspInitSupport();
+            var discovery = new DiscoveryManager(null, support);
+            var device = new DeviceViewModel(new RemoteEntity { CommunicationId = "PS_0A1B2C" }) { IsDante = true };
+            discovery.Devices = new BindableCollection<DeviceViewModel> { device };
+
+            Program.ProgramSupport.Call(discovery, "CommunicationManager_MessageReceived", null, new IncomingMessageReceivedEventArgs(null, device.Entity, new ModelMessage { DspModel = DspType.TTM }));
+
+            Assert.Equal((DspType.TTM, true), (device.DspType, device.IsDante));
+            Assert.Same(device, discovery.VisibleDevices.Single());
+        }
+
+        private sealed class ModelMessage : PowersoftSDK.Network.Message, IDSPModelAwareMessage
+        {
+            public DspType DspModel { get; set; }
+            public string VendorString { get; set; }
         }
 
         [Fact]

@@ -237,8 +237,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
             }
 
             string uniqueIdFromMSG = "";
-            if (viewModel.DspType == DspType.LOTO || viewModel.DspType == DspType.TTM)
-                viewModel.IsDante = ((GetDiscoveryInfoResponse)e.Message).DanteBoardAvailability;
+            if ((viewModel.DspType == DspType.LOTO || viewModel.DspType == DspType.TTM) && messageDiscoveryInfo != null)
+                viewModel.IsDante = messageDiscoveryInfo.DanteBoardAvailability;
 
 
             if (message is IPowersoftSerialAwareMessage serialMsg)
