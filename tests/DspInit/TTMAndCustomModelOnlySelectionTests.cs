@@ -44,6 +44,35 @@ namespace ArmoniaProManager.Tests.DspInit
             Assert.True(ttm.AvailableFirmwares.Single(firmware => firmware.FileName == imported).Offline);
         }
 
+        // Settings saved before a firmware or a model is chosen (ImportSettings and SaveSettings open WPF dialogs around these steps).
+        [Fact]
+        public void SettingsSavedWithoutAFirmwareAreImportedWithoutOne()
+        {
+            using var program = new DspInitProgram(DspInitProgram.Model<TTMModelData>("T1", DspType.TTM, true));
+            DspInitProgram.Write(Path.Combine(SettingsManager.Istance.GetFirmwarePath(DspType.TTM), "ttm-1.bin"));
+            var ttm = program.Select<InitializationSelectionTTM>(program.Device(DspType.TTM), powersoftModel: false);
+            ttm.SelectedCustomModel = ttm.AvailableCustomModels.Single();
+            var file = Path.Combine(program.SettingsPath, "ttm.zip");
+            Assert.True(DSPInitContext.Instance.SaveSettings(false, (DSPInitSettings)Program.ProgramSupport.Call(ttm, "getInitSettings"), DspType.TTM, file));
+            Assert.True(DSPInitContext.Instance.LoadSettings(false, DspType.TTM, file, out var settings));
+
+            Program.ProgramSupport.Call(ttm, "setDspSettings", settings);
+
+            Assert.Equal(("T1", false, null), (ttm.SelectedCustomModel.UniqueId, ttm.SkipFirmwareUpdate, ttm.SelectedFirmware));
+        }
+
+        // SaveSettings takes them before its dialog opens.
+        [Fact]
+        public void SettingsOfNoCustomModelYetHoldNoModel()
+        {
+            using var program = new DspInitProgram(DspInitProgram.Model<MezzoModelData>("M1", DspType.Mezzo, true));
+            var pane = program.Select<InitializationSelectionCustomModelOnly>(program.Device(DspType.Mezzo), powersoftModel: false);
+
+            var settings = (DSPInitSettings)Program.ProgramSupport.Call(pane, "getInitSettings");
+
+            Assert.Null(settings.ModelUniqueID);
+        }
+
         [Fact]
         public void AMezzoCustomModelBasedOnTheDeviceEndsInTheSessionWithoutFirmware()
         {

@@ -63,7 +63,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
             if (!settingsToApply.SkipFirmwareUpdate)
             {
-                SelectedFirmware = AvailableFirmwares.FirstOrDefault(fi => fi.FileName == settingsToApply.FirmwareInfo.FileName);
+                SelectedFirmware = AvailableFirmwares.FirstOrDefault(fi => fi.FileName == settingsToApply.FirmwareInfo?.FileName);
             }
         }
 

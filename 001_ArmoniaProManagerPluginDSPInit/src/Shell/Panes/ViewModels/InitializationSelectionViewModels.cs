@@ -92,7 +92,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
         {
             return new DSPInitSettings
             {
-                ModelUniqueID = SelectedCustomModel.UniqueId,
+                ModelUniqueID = SelectedCustomModel?.UniqueId,
                 OnlyFirmwareUpdate = false,
                 SkipFirmwareUpdate = true
             };
@@ -314,6 +314,19 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
         private void Istance_FirmwareListRetrieved(FirmwareManager obj, FirmwareManager.FirmwareListRetrievedEventArgs e)
         {
 			onFirmwareListRetrieved(e.Model);
+        }
+
+        protected override void OnActivate()
+        {
+            base.OnActivate();
+            FirmwareManager.Istance.FirmwareListRetrieved -= Istance_FirmwareListRetrieved;
+            FirmwareManager.Istance.FirmwareListRetrieved += Istance_FirmwareListRetrieved;
+        }
+
+        protected override void OnDeactivate(bool close)
+        {
+            FirmwareManager.Istance.FirmwareListRetrieved -= Istance_FirmwareListRetrieved;
+            base.OnDeactivate(close);
         }
 
         protected void updateFirmwares(String firmwareId)
