@@ -860,14 +860,13 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
                 if (sourcePath == destinationPath)
                     return;
-                if (File.Exists(destinationPath))
-                    File.Delete(destinationPath);
                 try
                 {
-                    File.Copy(dialog.FileName, destinationPath);
+                    File.Copy(dialog.FileName, destinationPath, true);
                 }
-                catch
+                catch (Exception e)
                 {
+                    IoC.Get<IWindowManagerEx>().ShowMessageBox(this, $"The selected firmware could not be imported: {e.Message}", @"Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 NotifyOfPropertyChange(() => AvailableFirmwares);
             }
@@ -930,10 +929,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                     return;
                 }
 
-                if (File.Exists(destinationPath))
-                    File.Delete(destinationPath);
-
-                File.Copy(dialog.FileName, destinationPath);
+                File.Copy(dialog.FileName, destinationPath, true);
 
                 NotifyOfPropertyChange(() => AvailableDefaultPams);
                 var selectedFileName = Path.GetFileNameWithoutExtension(dialog.FileName);
@@ -987,6 +983,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
 
             string path = Path.Combine(m_sessionPath, SelectedDevice.ModelId);
+            bool restored = false;
             if (File.Exists(path))
             {
                 try
@@ -994,6 +991,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                     DSPInitSettings settings;
                     DSPInitContext.Instance.LoadSettings(PowersoftModels, SelectedDevice.DspType, path, out settings);
                     setDspSettings(settings);
+                    restored = true;
                 }
                 catch
                 {
@@ -1008,9 +1006,12 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                 SettingsModule1Label = "Module CH1-CH2";
             }
 
-            SelectedAvailableModel = null;
-            Module1SelectedItem = null;
-            Module2SelectedItem = null;
+            if (!restored)
+            {
+                SelectedAvailableModel = null;
+                Module1SelectedItem = null;
+                Module2SelectedItem = null;
+            }
 
             if (SelectedDevice.LatestSupportedFirmwareVersion > SelectedDevice.FirmwareVersion && !RemoteControllerContext.Istance.Enable)
             {
