@@ -42,5 +42,18 @@ namespace ArmoniaProManager.Tests.DspInit
             Assert.True(pane.CanMoveNext);
             Assert.Same(device, DSPInitContext.Instance.Session.SelectedDevice);
         }
+
+        [Fact]
+        public void AnAmplifierThatAnswersIdentifyIsShownIdentified()
+        {
+            using var support = new DspInitSupport();
+            var device = support.Select(support.Amplifier(DspType.FlexaUC6Amp, "FLEXA"));
+            var identified = false;
+            device.PropertyChanged += (s, e) => identified |= e.PropertyName == nameof(device.IdentifyResult) && device.IdentifyResult;
+
+            device.Identify();
+
+            DspInitSupport.WaitFor(() => identified);
+        }
     }
 }

@@ -210,6 +210,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Device
                     throw new ArgumentOutOfRangeException();
             }
 
+            m_identiyCommand = identifyCommand;
             Entity.ExecuteAsync(identifyCommand);
         }
 
@@ -452,6 +453,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Device
         public void Dispose()
         {
             Entity.OperationInvoked -= Entity_OperationInvoked;
+            Entity.Connected -= OnConnected;
+            Entity.Disconnected -= OnDisconnected;
         }
     }
 }
