@@ -1,17 +1,21 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using ArmoniaProManager.Plugin.DSPInit.Actions;
 using ArmoniaProManager.Plugin.DSPInit.Actions.IPAL;
 using ArmoniaProManager.Plugin.DSPInit.Actions.Flexa;
 using ArmoniaProManager.Plugin.DSPInit.Actions.SetDiscovery;
 using ArmoniaProManager.Plugin.DSPInit.Actions.SetFirmware;
+using ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset;
 using ArmoniaProManager.Plugin.DSPInit.Context;
 using ArmoniaProManager.Plugin.DSPInit.Model;
 using ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels;
 using IPALProtocol.Commands;
+using PowersoftSDK.ArmoniaProMan.Common.Helpers;
 using PowersoftSDK.ArmoniaProMan.Common.Model;
 using PowersoftSDK.ArmoniaProMan.Common.Settings;
+using PowersoftSDK.Audio.Entities.Status;
 using PowersoftSDK.Entities;
 using PowersoftSDK.Macroing;
 using PowersoftSDK.Network;
@@ -189,6 +193,28 @@ namespace ArmoniaProManager.Tests.DspInit
             }
             support.Select(amplifier);
             return amplifier;
+        }
+
+        // The ADAU steps (built by InitMacros, which cannot be compiled here, so called as it calls them): only the preset
+        // slots the custom model locks are locked on the amplifier.
+        [Fact]
+        public void OnlyTheLockedPresetSlotsOfACustomAdauModelAreLocked()
+        {
+            using var support = new DspInitSupport();
+            support.Select(support.Amplifier(DspType.ADAU, "classic"));
+            var model = DspInitSupport.Save(new ModelData { UniqueId = "ACME_adau", Name = "Adau", DSPType = DspType.ADAU, BasedOn = "classic", EEPromPresetsList = { new EEPromPreset("locked.pam", true), new EEPromPreset("", false), new EEPromPreset("", false), new EEPromPreset("", false) } });
+            DspInitProgram.Store(new ModuleData(), SettingsManager.Istance.GetModulePath(DspType.ADAU, model.Name, "MOD"));
+            var pam = new AudioSystemStatusEntity();
+            pam.Status.Registry["Module_0"] = new byte[200];
+            ArmoniaPamHelper.Export(pam, Path.Combine(SettingsManager.Istance.GetPamPath(false, model.UniqueId, DspType.ADAU), "locked.pam"));
+            DSPInitContext.Instance.Session.PowersoftModel = false;
+            DSPInitContext.Instance.Session.CurrentSettings = new DSPInitSettings { ModelUniqueID = model.UniqueId, Modules = { "MOD" } };
+            SettingsManager.Istance.GetKnownModels(loadModels: true);
+            var arguments = new object[] { 0u, new List<MacroAction>(), null };
+
+            typeof(DoInitialization).GetMethod("initAdauBased", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new DoInitialization(null, support), arguments);
+
+            Assert.Equal(0x1111, ((List<MacroAction>)arguments[1]).OfType<SetSlotLockingMacroAction>().Last().SlotLocking);
         }
     }
 }

@@ -518,7 +518,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                     case DspType.ADAU:
                     case DspType.EleonoraAes50:
                     case DspType.Ipal1DSP2:
-                        initAdauBased(serialNumber, ref actions, ref customMacro);
+                        if (!initAdauBased(serialNumber, ref actions, ref customMacro))
+                            return false;
                         break;
                     case DspType.DSPL:
                         if (!initSharcBased(ref actions, ref customMacro))
@@ -629,7 +630,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
             return true;
         }
 
-        private void initAdauBased(uint serialNumber, ref List<MacroAction> actions, ref Macro customMacro)
+        private bool initAdauBased(uint serialNumber, ref List<MacroAction> actions, ref Macro customMacro)
         {
             //------------------------------------------
             //for now we configure just channel 0
@@ -685,12 +686,15 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
                 for (int i = 0; i < 4; i++)
                 {
+                    isLocked = false;
                     if (modelData.EEPromPresetsList[i] != null && !string.IsNullOrEmpty(modelData.EEPromPresetsList[i].PresetName))
                     {
-                        ArmoniaPamHelper.Import(Path.Combine(SettingsManager.Istance.GetPamPath(false, modelData.UniqueId, modelData.DSPType), modelData.EEPromPresetsList[i].PresetName), out entity);
+                        if (!ArmoniaPamHelper.Import(Path.Combine(SettingsManager.Istance.GetPamPath(false, modelData.UniqueId, modelData.DSPType), modelData.EEPromPresetsList[i].PresetName), out entity))
+                            return false;
                         isLocked = modelData.EEPromPresetsList[i].IsLocked;
                         object pamModule;
-                        entity.Status.Registry.TryGetValue("Module_" + moduleAddress, out pamModule);
+                        if (!entity.Status.Registry.TryGetValue("Module_" + moduleAddress, out pamModule))
+                            return false;
                         var data = ((byte[])pamModule).GetCopy();
 
                         var updatedName = UpdatePresetNameInBinary(data, Path.GetFileNameWithoutExtension(modelData.EEPromPresetsList[i].PresetName), false);
@@ -719,6 +723,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                 if (toActivateIndex != 0xFF)
                     actions.Add(new ActivatePresetMacroAction(Configuration.SelectedDevice, moduleAddress, toActivateIndex));
             }
+
+            return true;
         }
 
         private string UpdatePresetNameInBinary(byte[] data, string name, bool trimPowersoftInfos = false)
@@ -931,7 +937,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                         if (toActivateIndex == -1) toActivateIndex = i;
 
                         var pamPath = Path.Combine(SettingsManager.Istance.GetPamPath(false, modelData.UniqueId, modelData.DSPType), modelData.EEPromPresetsList[i].PresetName);
-                        ArmoniaPamHelper.Import(pamPath, out entity);
+                        if (!ArmoniaPamHelper.Import(pamPath, out entity))
+                            return false;
                         Preset.Load(Path.GetFileNameWithoutExtension(pamPath), entity);
                         Preset.IsEditable = modelData.EEPromPresetsList[i].IsLocked;
                         Preset.Password = Utilities.ExtractCodeFromPassword(modelData.LockingPassword);
@@ -944,7 +951,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                     presetImport.MaxRetries = 3;
                     actions.Add(presetImport);
                 }
-                string defaultPam = string.IsNullOrWhiteSpace(Configuration.CurrentSettings.DefaultPam) ? Path.Combine(SettingsManager.Istance.GetPamPath(false, modelData.UniqueId, modelData.DSPType), modelData.DefaultPam) : Configuration.CurrentSettings.DefaultPam;
+                string defaultPam = string.IsNullOrWhiteSpace(Configuration.CurrentSettings.DefaultPam) ? Path.Combine(SettingsManager.Istance.GetPamPath(false, modelData.UniqueId, modelData.DSPType), modelData.DefaultPam) : Path.Combine(SettingsManager.Istance.GetPamPath(false, modelData.UniqueId, modelData.DSPType), Configuration.CurrentSettings.DefaultPam + ".pam");
 
                 actions.Add(new LoadPamMacroAction(Configuration.SelectedDevice, m_Host.AudioSystem, defaultPam));
             }
