@@ -50,9 +50,10 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
         /// </summary>
         public bool LoadSettings(bool powersoftModel, DspType dspType, string fileName, out DSPInitSettings settings)
         {
+            String tempDirPath = null;
             try
             {
-                String tempDirPath = Utils.GetTemporaryDirectory();
+                tempDirPath = Utils.GetTemporaryDirectory();
                 Utils.ExtractZipFile(fileName, ZIP_PASSWORD, tempDirPath);
                 XmlSerializer serializer = XmlSerializerCache.Default.GetSerializer(typeof(DSPInitSettings));
 
@@ -103,7 +104,9 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
                     }
                 }
 
-                if (Directory.Exists(Path.Combine(tempDirPath, "Modules")))
+                // Modules belong to a model's folder, so a package accepted without a known model
+                // installs none.
+                if (model != null && Directory.Exists(Path.Combine(tempDirPath, "Modules")))
                 {
                     foreach (string f in Directory.GetFiles(Path.Combine(tempDirPath, "Modules")))
                     {
@@ -150,6 +153,13 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
             {
                 ex.LogAsError();
                 settings = null;
+                // The extracted files are not left behind after a failed load.
+                try
+                {
+                    if (tempDirPath != null)
+                        Directory.Delete(tempDirPath, true);
+                }
+                catch { }
                 return false;
             }
         }
