@@ -25,12 +25,16 @@ namespace ArmoniaProManager.Plugin.DSPInit
 
 
             var outFileName = System.IO.Path.Combine(PowersoftSDK.ArmoniaProMan.Common.Settings.SettingsManager.Istance.GetFirmwarePath(dspType), System.IO.Path.GetFileName(openFileDialog.FileName));
-            if (System.IO.File.Exists(outFileName))
+            // A file picked in the firmware folder itself is already in place: it is neither deleted nor copied.
+            if (!string.Equals(System.IO.Path.GetFullPath(openFileDialog.FileName), System.IO.Path.GetFullPath(outFileName), System.StringComparison.OrdinalIgnoreCase))
             {
-                System.IO.File.Delete(outFileName);
-            }
+                if (System.IO.File.Exists(outFileName))
+                {
+                    System.IO.File.Delete(outFileName);
+                }
 
-            System.IO.File.Copy(openFileDialog.FileName, outFileName);
+                System.IO.File.Copy(openFileDialog.FileName, outFileName);
+            }
 
             firmwarePath = outFileName;
             return true;

@@ -47,7 +47,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Converter
 
             return !string.IsNullOrWhiteSpace(lotoNewText)
                 && lotoNewText.Length <= 8
-                && Regex.IsMatch(lotoNewText, @"[A-Za-z0-9]+");
+                && Regex.IsMatch(lotoNewText, @"^[A-Za-z0-9]+$");
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

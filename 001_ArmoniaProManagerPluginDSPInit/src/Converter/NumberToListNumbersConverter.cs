@@ -49,7 +49,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Converter
                     break;
 
                 case NumberToListMode.REGRESSIVE:
-                    int regrLength = end ?? start - 10;
+                    int regrLength = end ?? start + 10;
                     for (int i = 0; i < regrLength; i++)
                         list.Add(start - i);
                     break;
