@@ -117,6 +117,11 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Flexa
             protected override void OnAborted()
             {
                 LogManager.WriteInformation("[Flexa FW Update] OnAborted called");
+                releaseUpdate();
+            }
+
+            private void releaseUpdate()
+            {
                 m_remoteEntity.Connected -= m_remoteEntity_Connected;
                 m_checkIfInstallationIsSuccessfulTimer?.Dispose();
                 if (m_updateHandler != null)
@@ -199,14 +204,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Flexa
             protected override void SignalFailure()
             {
                 base.SignalFailure();
-                m_remoteEntity.Connected -= m_remoteEntity_Connected;
-                m_checkIfInstallationIsSuccessfulTimer?.Dispose();
-                if (m_updateHandler != null)
-                {
-                    m_updateHandler.Completed -= device_FirmwareUpdateCompleted;
-                    m_updateHandler.Error -= device_FirmwareUpdateError;
-                    m_updateHandler.Dispose();
-                }
+                releaseUpdate();
             }
 
             protected override void SignalSuccess(object result = null)

@@ -176,11 +176,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
         {
             SynchronizableEntity entity = sender as SynchronizableEntity;
             if (entity == null) return;
-            entity.InitializationSucceeded -= entity_InitializationSucceeded;
-            entity.InitializationAborted -= entity_InitializationAborted;
-            entity.RealignSucceeded -= entity_RealignSucceeded;
-            entity.RealignAborted -= entity_RealignAborted;
-            entity.DesynchronizationHandler = null;
+            detachHandlers(entity);
             StackTrace strace = new StackTrace();
             log($"Realign Aborted on device '{entity.CommunicationId}'");
             log($"Trace:\n{strace}");
@@ -199,15 +195,20 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
         {
             RemoteableEntity entity = sender as RemoteableEntity;
             if (entity == null) return;
+            detachHandlers(entity);
+            String id = entity.CommunicationId;
+            log($"InitializationAborted on device '{id}', Initialization failed");
+   
+            failure(entity);
+        }
+
+        private void detachHandlers(RemoteableEntity entity)
+        {
             entity.InitializationSucceeded -= entity_InitializationSucceeded;
             entity.InitializationAborted -= entity_InitializationAborted;
             entity.RealignSucceeded -= entity_RealignSucceeded;
             entity.RealignAborted -= entity_RealignAborted;
             entity.DesynchronizationHandler = null;
-            String id = entity.CommunicationId;
-            log($"InitializationAborted on device '{id}', Initialization failed");
-   
-            failure(entity);
         }
 
         private void failure(RemoteableEntity entity)
@@ -224,11 +225,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
         {
             RemoteableEntity entity = sender as RemoteableEntity;
             if (entity == null || e.WasDesynchronized) return;
-            entity.InitializationSucceeded -= entity_InitializationSucceeded;
-            entity.InitializationAborted -= entity_InitializationAborted;
-            entity.RealignSucceeded -= entity_RealignSucceeded;
-            entity.RealignAborted -= entity_RealignAborted;
-            entity.DesynchronizationHandler = null;
+            detachHandlers(entity);
             String id = entity.CommunicationId;
             log($"InitializationSucceeded on device '{id}', Initialization succeded");
             log($"Removing device '{id}' from audiosystem");
