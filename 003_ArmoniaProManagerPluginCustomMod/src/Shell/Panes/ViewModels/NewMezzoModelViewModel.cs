@@ -161,7 +161,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 
             MezzoModelData mezzoModel = model as MezzoModelData;
             if (mezzoModel == null)
-                throw new System.NullReferenceException();
+                throw new NullReferenceException();
 
             m_Editing = true;
             m_editingTemporanyTempPath = Utils.GetTemporaryDirectory();

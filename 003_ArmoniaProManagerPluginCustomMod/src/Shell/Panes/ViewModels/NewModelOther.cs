@@ -590,7 +590,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 			bool hasDspType = this.SelectedDspType != DspType.Undefined;
 			bool hasDescription = !string.IsNullOrEmpty(this.Description);
 			bool flexaModelValid = !this.FlexaModelsVisible || (this.SelectedFlexaModel != null);
-			bool canSave = (((((module1Valid && module2Valid) && flexaModelValid) && hasProductName) && hasDspType) && hasSerie) && hasDescription;
+			bool canSave = module1Valid && module2Valid && flexaModelValid && hasProductName && hasDspType && hasSerie && hasDescription;
 			if (canSave && (this.SelectedDspType != DspType.Network8))
 			{
 				for (int i = 0; i < this.EEPromPresetsCount; i++)
@@ -602,7 +602,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 					}
 				}
 			}
-			if (canSave && (this.EEPromPresets.FirstOrDefault<PresetViewModel.PresetViewModel>(p => p.IsLocked) != null))
+			if (canSave && (this.EEPromPresets.FirstOrDefault(p => p.IsLocked) != null))
 			{
 				canSave = canSave && !string.IsNullOrEmpty(this.LockingPassword);
 			}
@@ -670,7 +670,7 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 			{
 				if (entity.Status.Registry.ContainsKey("DeviceFamilyId"))
 				{
-					if (((((int)entity.Status.Registry["DeviceFamilyId"]) == this.getDeviceFamilyId(dspType, moduleSelected)) || (((int)entity.Status.Registry["DeviceFamilyId"]) == this.getCategoryFamilyId(category, family, dspType))))
+					if ((int)entity.Status.Registry["DeviceFamilyId"] == this.getDeviceFamilyId(dspType, moduleSelected) || (int)entity.Status.Registry["DeviceFamilyId"] == this.getCategoryFamilyId(category, family, dspType))
 					{
 						return true;
 					}
