@@ -297,14 +297,14 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 				if (String.IsNullOrEmpty(SelectedMod1Module))
 					return m_availableModules;
 
-				List<string> val = new List<string>();
+				List<string> compatibleModules = new List<string>();
 				foreach (string original in m_availableModules)
 				{
 					var modData = SettingsManager.Istance.GetModule(SelectedDspType, "", original);
 					if (modData.ModuleType == m_SelectedModuleType)
-					    val.Add(original);
+					    compatibleModules.Add(original);
 				}
-				return val;
+				return compatibleModules;
 			}
 		}
 
@@ -369,29 +369,29 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 
 		private int getDeviceFamilyId(DspType dspType, string module = "")
 		{
-			string str = string.Empty;
+			string familyGuid = string.Empty;
 			switch (dspType)
 			{
 				case DspType.FLEXA:
-					str = "{B3730E5D-097A-444C-8001-873E68A7EE04}";
+					familyGuid = "{B3730E5D-097A-444C-8001-873E68A7EE04}";
 					break;
 				case DspType.Armonia:
-					str = "{63A45A21-0F47-4400-91FE-B3B946EC58F5}";
+					familyGuid = "{63A45A21-0F47-4400-91FE-B3B946EC58F5}";
 					break;
 				case DspType.ArmoniaC:
-					str = "{1BEA4035-DE59-4129-B3D9-387E29957FBD}";
+					familyGuid = "{1BEA4035-DE59-4129-B3D9-387E29957FBD}";
 					break;
 				case DspType.ArmoniaPlus:
-					str = "{670254BB-E2C4-4B19-8610-218380EEABAE}";
+					familyGuid = "{670254BB-E2C4-4B19-8610-218380EEABAE}";
 					break;
 				case DspType.Network8:
-					str = "{5EDA19CB-A5AB-44D4-B596-FF5106FA4327}";
+					familyGuid = "{5EDA19CB-A5AB-44D4-B596-FF5106FA4327}";
 					break;
 				case DspType.Network12:
-					str = "{5F5A24E0-BBDF-4B87-8530-BEFBAB3617E8}";
+					familyGuid = "{5F5A24E0-BBDF-4B87-8530-BEFBAB3617E8}";
 					break;
 				case DspType.ArmoniaBridge:
-					str = "A9B8468C-C2B9-4BEB-8C94-D32DAEBA66B3";
+					familyGuid = "A9B8468C-C2B9-4BEB-8C94-D32DAEBA66B3";
 					break;
 				case DspType.DspModule:
 					{
@@ -401,28 +401,28 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 						}
 						if (module.ToLower().StartsWith("digimod"))
 						{
-							str = "1F99F35B-3D16-459D-8C12-41C7997D6663";
+							familyGuid = "1F99F35B-3D16-459D-8C12-41C7997D6663";
 						}
 						else if (module.ToLower().StartsWith("litemod"))
 						{
-							str = "15EB3038-6092-4C1C-B234-CC22E1B6A7E1";
+							familyGuid = "15EB3038-6092-4C1C-B234-CC22E1B6A7E1";
 						}
 						else if (module.ToLower().StartsWith("minimod"))
 						{
-							str = "7370B232-FF66-49FA-8EA0-1F2331BCDE74";
+							familyGuid = "7370B232-FF66-49FA-8EA0-1F2331BCDE74";
 						}
 						else if (module.ToLower().StartsWith("mdrive"))
 						{
-							str = "46F758CB-4ECC-4A1C-81A9-9BCCA154F453";
+							familyGuid = "46F758CB-4ECC-4A1C-81A9-9BCCA154F453";
 						}
 						else if (module.ToLower().StartsWith("ipal"))
 						{
-							str = "46F758CB-4ECC-4A1C-81A9-9BCCA154F453";
+							familyGuid = "46F758CB-4ECC-4A1C-81A9-9BCCA154F453";
 						}
 						break;
 					}
 			}
-			return str.GetOldHashCode();
+			return familyGuid.GetOldHashCode();
 		}
 
 		private void onSave(object dialog)
