@@ -249,15 +249,15 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
 
                 newModelData.BasedOn = TTMBasedModel;
                 newModelData.Image = new ModelImage();
-                double? oldWidth = EnumToWidthHeightAttributeConverter.GetWidth.Convert(SelectedResizeTo, null, null, null) as double?;
-                double? oldHeight = EnumToWidthHeightAttributeConverter.GetHeight.Convert(SelectedResizeTo, null, null, null) as double?;
+                double? width = EnumToWidthHeightAttributeConverter.GetWidth.Convert(SelectedResizeTo, null, null, null) as double?;
+                double? height = EnumToWidthHeightAttributeConverter.GetHeight.Convert(SelectedResizeTo, null, null, null) as double?;
                 // Width and height come from attributes on the chosen RackAmpliImageSize and are
                 // stored as strings. If either is missing, the save stops with
                 // ArgumentNullException before the XML or any image is written.
-                if (oldWidth != null && oldHeight != null)
+                if (width != null && height != null)
                 {
-                    newModelData.Image.Width = oldWidth.Value.ToString();
-                    newModelData.Image.Height = oldHeight.Value.ToString();
+                    newModelData.Image.Width = width.Value.ToString();
+                    newModelData.Image.Height = height.Value.ToString();
                 }
                 else throw new ArgumentNullException();
 
@@ -412,14 +412,14 @@ namespace ArmoniaProManager.Plugin.CustomModelBuilder.Shell.Panes.ViewModels
         {
             // The colour palette, resize choice and splash screen are optional; every text field
             // listed must be non-blank, and the family must have passed OnFamilyChanged.
-            bool val = !String.IsNullOrWhiteSpace(ProductName) &&
+            bool canSave = !String.IsNullOrWhiteSpace(ProductName) &&
                        !String.IsNullOrWhiteSpace(Family) &&
                        !String.IsNullOrWhiteSpace(ModelImageFilePath) &&
                        !String.IsNullOrWhiteSpace(SelectedSerie) &&
                        !String.IsNullOrWhiteSpace(TTMBasedModel) &&
                        !String.IsNullOrWhiteSpace(Description)&&
                        IsValidPresetManagerID;
-            CanSave = val;
+            CanSave = canSave;
         }
 
         public override void Clear()
