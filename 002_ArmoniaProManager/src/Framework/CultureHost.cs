@@ -27,10 +27,9 @@ public class CultureHost : ICultureHost
 
 	private static CultureInfo GetCultureInfo(string cultureName)
 	{
-		string text = cultureName;
-		if (!string.IsNullOrEmpty(text))
+		if (!string.IsNullOrEmpty(cultureName))
 		{
-			return CultureInfo.GetCultureInfo(text);
+			return CultureInfo.GetCultureInfo(cultureName);
 		}
 		return Thread.CurrentThread.CurrentCulture;
 	}
