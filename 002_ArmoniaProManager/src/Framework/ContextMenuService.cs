@@ -75,7 +75,7 @@ public class ContextMenuService : IContextMenuService
 
 	public static void InitializeWithViewModelBinder()
 	{
-		Caliburn.Micro.ViewModelBinder.Bind = (Action<object, DependencyObject, object>)Delegate.Combine(Caliburn.Micro.ViewModelBinder.Bind, Bind);
+		ViewModelBinder.Bind = (Action<object, DependencyObject, object>)Delegate.Combine(ViewModelBinder.Bind, Bind);
 	}
 
 	public event EventHandler<ContextMenuEventArgs> ContextMenuCreated;

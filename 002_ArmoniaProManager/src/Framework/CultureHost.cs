@@ -70,7 +70,7 @@ public class CultureHost : ICultureHost
 
 	private void SetCulture(CultureInfo value)
 	{
-		if (!(value == null) && !(m_Culture == value))
+		if (value != null && m_Culture != value)
 		{
 			CultureInfo oldValue = m_Culture;
 			m_Culture = value;

@@ -14,11 +14,11 @@ internal class ProManagerAppInfo : BaseApplicationInfo
 	protected override string GetAppDataDirectory()
 	{
 		string appDataDirectory = base.GetAppDataDirectory();
-		switch (PowersoftSDK.Versioning.VersionHandler.Type)
+		switch (VersionHandler.Type)
 		{
 		case VersionType.Ripple:
 		case VersionType.Alpha:
-			appDataDirectory = appDataDirectory + " " + PowersoftSDK.Versioning.VersionHandler.Type;
+			appDataDirectory = appDataDirectory + " " + VersionHandler.Type;
 			break;
 		}
 		return appDataDirectory;

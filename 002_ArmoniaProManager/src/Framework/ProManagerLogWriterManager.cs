@@ -25,14 +25,14 @@ public class ProManagerLogWriterManager : LogWriterManager
 	{
 		string text = string.Empty;
 		LogMessageFilter logMessageFilter = LogMessageFilter.HardwareError | LogMessageFilter.Error | LogMessageFilter.Warning | LogMessageFilter.Informational;
-		string text2 = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), $"Powersoft\\ProManagerPlus{text}"), global::PowersoftSDK.IO.Path.EnsureFileName(Settings.Default.LogDirectory, "Log"));
+		string text2 = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), $"Powersoft\\ProManagerPlus{text}"), PowersoftSDK.IO.Path.EnsureFileName(Settings.Default.LogDirectory, "Log"));
 		if (File.Exists(Path.Combine(text2, "p0w3r")))
 		{
 			logMessageFilter = (LogMessageFilter)(ushort)Settings.Default.GlobalLogFilter;
 		}
 		LogDirectory = text2;
 		PowersoftSDK.IO.Directory.Ensure(LogDirectory);
-		string path = Path.Combine(LogDirectory, global::PowersoftSDK.IO.Path.EnsureFileName(Settings.Default.GeneralLogFilename, "general.log"));
+		string path = Path.Combine(LogDirectory, PowersoftSDK.IO.Path.EnsureFileName(Settings.Default.GeneralLogFilename, "general.log"));
 		LogCompressionThreshold = Settings.Default.LogCompressionThreshold;
 		base.GlobalFilter = logMessageFilter;
 		Add(new TextFileLogWriter(path)
