@@ -130,19 +130,19 @@ public class ContextMenuService : IContextMenuService
 			contextMenu.Parent = provider;
 			EventHandler<ActivationEventArgs> activated = delegate(object s, ActivationEventArgs e)
 			{
-				IContextMenu contextMenu2 = (IContextMenu)s;
-				OnContextMenuActivated(new ContextMenuEventArgs(contextMenu2.Parent, contextMenu2, context));
+				IContextMenu menu = (IContextMenu)s;
+				OnContextMenuActivated(new ContextMenuEventArgs(menu.Parent, menu, context));
 			};
 			contextMenu.Activated += activated;
 			EventHandler<DeactivationEventArgs> deactivated = null;
 			deactivated = delegate(object s, DeactivationEventArgs e)
 			{
-				IContextMenu contextMenu3 = (IContextMenu)s;
-				OnContextMenuDeactivated(new ContextMenuDeactivatedEventArgs(contextMenu3.Parent, contextMenu3, context, e.WasClosed));
+				IContextMenu menu = (IContextMenu)s;
+				OnContextMenuDeactivated(new ContextMenuDeactivatedEventArgs(menu.Parent, menu, context, e.WasClosed));
 				if (e.WasClosed)
 				{
-					contextMenu3.Activated -= activated;
-					contextMenu3.Deactivated -= deactivated;
+					menu.Activated -= activated;
+					menu.Deactivated -= deactivated;
 				}
 			};
 			contextMenu.Deactivated += deactivated;
@@ -153,16 +153,16 @@ public class ContextMenuService : IContextMenuService
 				{
 					foreach (IHaveSharedContextMenuItems item in parent.FindUp<IHaveSharedContextMenuItems>())
 					{
-						IEnumerable<IMenuItem> enumerable = item.CreateSharedContextMenuItems(context);
-						if (enumerable != null && enumerable.Any())
+						IEnumerable<IMenuItem> sharedItems = item.CreateSharedContextMenuItems(context);
+						if (sharedItems != null && sharedItems.Any())
 						{
 							if (contextMenu.Items.Count > 0)
 							{
 								contextMenu.Items.Add(new Separator());
 							}
-							foreach (IMenuItem item2 in enumerable)
+							foreach (IMenuItem sharedItem in sharedItems)
 							{
-								contextMenu.Items.Add(item2);
+								contextMenu.Items.Add(sharedItem);
 							}
 						}
 						if (item.BreaksContextMenuItemsSharing)

@@ -179,8 +179,8 @@ namespace ArmoniaProManager.Framework
 
 					closing = ( s, e ) =>
 					{
-						Window window1 = (Window)s;
-						window1.Closing -= closing;
+						Window closingWindow = (Window)s;
+						closingWindow.Closing -= closing;
 						// Recursion on the remaining tail: for a sequence of three, closing window
 						// 1 shows window 2, and closing window 2 shows window 3, which has no
 						// handler and ends the chain.
@@ -603,8 +603,8 @@ namespace ArmoniaProManager.Framework
 
 						closed = ( s, e ) =>
 						{
-							Window window1 = (Window)s;
-							window1.Closed -= closed;
+							Window wnd = (Window)s;
+							wnd.Closed -= closed;
 							callback( viewModel );
 						};
 						window.Closed += closed;
@@ -632,8 +632,8 @@ namespace ArmoniaProManager.Framework
 
 				closed = ( s, e ) =>
 				{
-					Window window1 = (Window)s;
-					window1.Closed -= closed;
+					Window wnd = (Window)s;
+					wnd.Closed -= closed;
 					callback( viewModel );
 				};
 				window.Closed += closed;

@@ -23,14 +23,14 @@ public class ProManagerLogWriterManager : LogWriterManager
 
 	private ProManagerLogWriterManager()
 	{
-		string text = string.Empty;
+		string devSuffix = string.Empty;
 		LogMessageFilter logMessageFilter = LogMessageFilter.HardwareError | LogMessageFilter.Error | LogMessageFilter.Warning | LogMessageFilter.Informational;
-		string text2 = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), $"Powersoft\\ProManagerPlus{text}"), PowersoftSDK.IO.Path.EnsureFileName(Settings.Default.LogDirectory, "Log"));
-		if (File.Exists(Path.Combine(text2, "p0w3r")))
+		string logPath = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), $"Powersoft\\ProManagerPlus{devSuffix}"), PowersoftSDK.IO.Path.EnsureFileName(Settings.Default.LogDirectory, "Log"));
+		if (File.Exists(Path.Combine(logPath, "p0w3r")))
 		{
 			logMessageFilter = (LogMessageFilter)(ushort)Settings.Default.GlobalLogFilter;
 		}
-		LogDirectory = text2;
+		LogDirectory = logPath;
 		PowersoftSDK.IO.Directory.Ensure(LogDirectory);
 		string path = Path.Combine(LogDirectory, PowersoftSDK.IO.Path.EnsureFileName(Settings.Default.GeneralLogFilename, "general.log"));
 		LogCompressionThreshold = Settings.Default.LogCompressionThreshold;
