@@ -752,11 +752,11 @@ namespace ArmoniaProManager.Model
 
             if (address is null)
             {
-                var address1 = Settings.Default.IPAddress;
+                var addressText = Settings.Default.IPAddress;
 
-                if (!string.IsNullOrEmpty(address1) && !IPAddress.TryParse(address1, out ipAddress))
+                if (!string.IsNullOrEmpty(addressText) && !IPAddress.TryParse(addressText, out ipAddress))
                 {
-                    LogManager.Write(LogMessageType.Warning, "Invalid IP endpoint address ({0})", address1);
+                    LogManager.Write(LogMessageType.Warning, "Invalid IP endpoint address ({0})", addressText);
                 }
             }
             else
@@ -764,22 +764,22 @@ namespace ArmoniaProManager.Model
                 ipAddress = address;
             }
 
-            var port1 = Settings.Default.UDPPort;
+            var portText = Settings.Default.UDPPort;
 
             if (port != null)
             {
-                port1 = port.ToString();
+                portText = port.ToString();
             }
 
-            if (!string.IsNullOrEmpty(port1))
+            if (!string.IsNullOrEmpty(portText))
             {
-                if (int.TryParse(port1, out var num))
+                if (int.TryParse(portText, out var parsedPort))
                 {
-                    ipPort = num;
+                    ipPort = parsedPort;
                 }
                 else
                 {
-                    LogManager.Write(LogMessageType.Warning, "Invalid IP endpoint port ({0})", port1);
+                    LogManager.Write(LogMessageType.Warning, "Invalid IP endpoint port ({0})", portText);
                 }
             }
 
