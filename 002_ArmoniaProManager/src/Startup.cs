@@ -30,7 +30,7 @@ namespace ArmoniaProManager
 					LocalizationManager.GetResource<string>(Localization.Helper.LocalizationSource, Localization.TextKeys.ApplicationCreationError),
 					null);
 
-				return 4;
+				return (int)ApplicationExitCodes.CannotCreateApplication;
 			}
 
 			try
@@ -45,7 +45,7 @@ namespace ArmoniaProManager
 					LocalizationManager.GetResource<string>(Localization.Helper.LocalizationSource, Localization.TextKeys.UnhandledApplicationException),
 					null);
 
-				return 1;
+				return (int)ApplicationExitCodes.UnhandledApplicationException;
 			}
 
 		}

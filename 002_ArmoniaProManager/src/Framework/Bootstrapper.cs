@@ -195,14 +195,14 @@ namespace ArmoniaProManager.Framework
             {
                 m_UnhandledDispatcherExceptionSignaled = true;
                 ReportException(e.Exception, string.Format(LocalizationManager.GetResource<string>(Helper.LocalizationSource, TextKeys.UnhandledDispatcherExceptionFormat), sender));
-                Shutdown(2, true);
+                Shutdown((int)ApplicationExitCodes.UnhandledDispatcherException, true);
             }
         }
 
         static void OnCurrentDomainUnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             ReportException(e.ExceptionObject as Exception ?? new InvalidOperationException("Unable to identify the " + (e.IsTerminating ? "terminating " : string.Empty) + "exception"), string.Format(LocalizationManager.GetResource<string>(Helper.LocalizationSource, TextKeys.UnhandledAppDomainExceptionFormat), sender));
-            Shutdown(6, true);
+            Shutdown((int)ApplicationExitCodes.UnhandledAppDomainException, true);
         }
 
         static void OnDragDropManagerUnhandledException(object sender, UnhandledDragDropExceptionEventArgs e)
@@ -211,7 +211,7 @@ namespace ArmoniaProManager.Framework
             {
                 e.Handled = true;
                 ReportException(e.Exception, string.Format(LocalizationManager.GetResource<string>(Helper.LocalizationSource, TextKeys.UnhandledDragDropExceptionFormat), sender));
-                Shutdown(7, true);
+                Shutdown((int)ApplicationExitCodes.UnhandledDragDropException, true);
             }
         }
 
@@ -221,7 +221,7 @@ namespace ArmoniaProManager.Framework
             {
                 args.Handled = true;
                 ReportException(args.Exception, string.Format(LocalizationManager.GetResource<string>(Helper.LocalizationSource, TextKeys.UnhandledOperationExceptionFormat), sender));
-                Shutdown(5, true);
+                Shutdown((int)ApplicationExitCodes.UnhandledOperationExecuteException, true);
             });
         }
 
