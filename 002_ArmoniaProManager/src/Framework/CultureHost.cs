@@ -27,10 +27,9 @@ public class CultureHost : ICultureHost
 
 	private static CultureInfo GetCultureInfo(string cultureName)
 	{
-		string text = cultureName;
-		if (!string.IsNullOrEmpty(text))
+		if (!string.IsNullOrEmpty(cultureName))
 		{
-			return CultureInfo.GetCultureInfo(text);
+			return CultureInfo.GetCultureInfo(cultureName);
 		}
 		return Thread.CurrentThread.CurrentCulture;
 	}
@@ -71,7 +70,7 @@ public class CultureHost : ICultureHost
 
 	private void SetCulture(CultureInfo value)
 	{
-		if (!(value == null) && !(m_Culture == value))
+		if (value != null && m_Culture != value)
 		{
 			CultureInfo oldValue = m_Culture;
 			m_Culture = value;
