@@ -18,27 +18,27 @@ namespace ArmoniaProManager.Plugin.DSPInit
         {
             switch(this.m_DspType)
             {
-                case PowersoftSDK.Entities.DspType.V2:
+                case DspType.V2:
                     return new DeviceFamilyMemorySlot[]
                     {
-                        new DeviceFamilyMemorySlot(){ Description="ListFile",MemoryAccess= PowersoftSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= PowersoftSDK.Entities.MemoryTypeEnum.ListFile, NumberOfPresets= 10},
-                        new DeviceFamilyMemorySlot(){ Description="EEPROM",MemoryAccess= PowersoftSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= PowersoftSDK.Entities.MemoryTypeEnum.EEProm, NumberOfPresets= 10},
+                        new DeviceFamilyMemorySlot(){ Description="ListFile",MemoryAccess= MemoryAccessEnum.ReadWrite, MemoryType= MemoryTypeEnum.ListFile, NumberOfPresets= 10},
+                        new DeviceFamilyMemorySlot(){ Description="EEPROM",MemoryAccess= MemoryAccessEnum.ReadWrite, MemoryType= MemoryTypeEnum.EEProm, NumberOfPresets= 10},
                     };
 
-                case PowersoftSDK.Entities.DspType.Evo:
-                case PowersoftSDK.Entities.DspType.EvoSE:
+                case DspType.Evo:
+                case DspType.EvoSE:
                     return new DeviceFamilyMemorySlot[]
                     {
-                        new DeviceFamilyMemorySlot(){ Description="ListFile",MemoryAccess= PowersoftSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= PowersoftSDK.Entities.MemoryTypeEnum.ListFile, NumberOfPresets= 0},
-                        new DeviceFamilyMemorySlot(){ Description="EEPROM",MemoryAccess= PowersoftSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= PowersoftSDK.Entities.MemoryTypeEnum.EEProm, NumberOfPresets= 0},
+                        new DeviceFamilyMemorySlot(){ Description="ListFile",MemoryAccess= MemoryAccessEnum.ReadWrite, MemoryType= MemoryTypeEnum.ListFile, NumberOfPresets= 0},
+                        new DeviceFamilyMemorySlot(){ Description="EEPROM",MemoryAccess= MemoryAccessEnum.ReadWrite, MemoryType= MemoryTypeEnum.EEProm, NumberOfPresets= 0},
                     };
 
                 default:
-                case PowersoftSDK.Entities.DspType.DCellV1:
+                case DspType.DCellV1:
                     return new DeviceFamilyMemorySlot[]
                     {
-                        new DeviceFamilyMemorySlot(){ Description="ListFile",MemoryAccess= PowersoftSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= PowersoftSDK.Entities.MemoryTypeEnum.ListFile, NumberOfPresets= 4},
-                        new DeviceFamilyMemorySlot(){ Description="EEPROM",MemoryAccess= PowersoftSDK.Entities.MemoryAccessEnum.ReadWrite, MemoryType= PowersoftSDK.Entities.MemoryTypeEnum.EEProm, NumberOfPresets= 4},
+                        new DeviceFamilyMemorySlot(){ Description="ListFile",MemoryAccess= MemoryAccessEnum.ReadWrite, MemoryType= MemoryTypeEnum.ListFile, NumberOfPresets= 4},
+                        new DeviceFamilyMemorySlot(){ Description="EEPROM",MemoryAccess= MemoryAccessEnum.ReadWrite, MemoryType= MemoryTypeEnum.EEProm, NumberOfPresets= 4},
                     };
             }
         }
@@ -47,11 +47,11 @@ namespace ArmoniaProManager.Plugin.DSPInit
         {
             get
             {
-                if (this.m_DspType == PowersoftSDK.Entities.DspType.V3 || this.m_DspType == PowersoftSDK.Entities.DspType.V3SE)
+                if (this.m_DspType == DspType.V3 || this.m_DspType == DspType.V3SE)
                 {
                     return "DIGIMOD-SERIES";
                 }
-                else if (m_DspType == PowersoftSDK.Entities.DspType.DCellV1)
+                else if (m_DspType == DspType.DCellV1)
                 {
                     return "D-Cell-Series";
                 }

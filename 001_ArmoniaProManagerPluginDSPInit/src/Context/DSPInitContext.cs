@@ -240,12 +240,12 @@ namespace ArmoniaProManager.Plugin.DSPInit.Context
 
             if (!string.IsNullOrEmpty(settings.DefaultPam))
             {
-                var origin = Path.Combine(PowersoftSDK.ArmoniaProMan.Common.Settings.SettingsManager.Istance.GetPamPath(powersoftModels, model.UniqueId, model.DSPType), settings.DefaultPam + ".pam2");
+                var origin = Path.Combine(SettingsManager.Istance.GetPamPath(powersoftModels, model.UniqueId, model.DSPType), settings.DefaultPam + ".pam2");
                 var dest = Path.Combine(tempDirPath, "Pam", settings.DefaultPam + ".pam2");
                 // When no .pam2 file exists for the default PAM, the .pam file is used instead.
                 if (!File.Exists(origin))
                 {
-                    origin = Path.Combine(PowersoftSDK.ArmoniaProMan.Common.Settings.SettingsManager.Istance.GetPamPath(powersoftModels, model.UniqueId, model.DSPType), settings.DefaultPam + ".pam");
+                    origin = Path.Combine(SettingsManager.Istance.GetPamPath(powersoftModels, model.UniqueId, model.DSPType), settings.DefaultPam + ".pam");
                     dest = Path.Combine(tempDirPath, "Pam", settings.DefaultPam + ".pam");
                 }
                 File.Copy(origin, dest);

@@ -76,7 +76,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.RootShell
 
         [ImportingConstructor]
         public RootShellPaneViewModel(IAudioPluginHost host, DSPInitPlugin plugin)
-                    : base(new System.Nullable<System.Guid>(Guid.Parse("75352BBB-6EB2-4E43-BA8A-F22D761B74D0")))
+                    : base(Guid.Parse("75352BBB-6EB2-4E43-BA8A-F22D761B74D0"))
         {
 
             if (host == null)
@@ -191,7 +191,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.RootShell
         {
             m_CurrentPanel = 0;
 
-            var p = this.FindParents<PowersoftSDK.UI.ViewModels.Shell.LocalizableConductor<PowersoftSDK.UI.WizardShell.IWizardShellPane>.Collection.TwoWaySequential>().FirstOrDefault();
+            var p = this.FindParents<PowersoftSDK.UI.ViewModels.Shell.LocalizableConductor<IWizardShellPane>.Collection.TwoWaySequential>().FirstOrDefault();
             if (p != null)
             {
                 p.MoveToPreviousItem();

@@ -23,7 +23,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetParameter
             ParameterInfo = parameterInfo;
         }
 
-        public PowersoftSDK.ArmoniaProMan.Common.Model.ParameterInfo ParameterInfo { get; private set; }
+        public ParameterInfo ParameterInfo { get; private set; }
 
         public override MacroActionToken CreateToken(Macro macro)
         {

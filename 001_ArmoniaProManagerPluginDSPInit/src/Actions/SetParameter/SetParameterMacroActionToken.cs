@@ -27,14 +27,14 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetParameter
 
         public uint ModuleId { get; private set; }
 
-        public PowersoftSDK.ArmoniaProMan.Common.Model.ParameterInfo ParameterInfo { get; private set; }
+        public ParameterInfo ParameterInfo { get; private set; }
 
         protected override void ExecuteCommand(MacroActionArgs actionArgs)
         {
             base.ExecuteCommand(actionArgs);
 
             var remote = (RemoteEntity)actionArgs.Target;
-            if (m_dspType != PowersoftSDK.Entities.DspType.DSPL)
+            if (m_dspType != DspType.DSPL)
             {
                 m_command = new SetCustomParameter(ModuleId,
                     ParameterInfo.getOffset(), ParameterInfo.getSize(),(int)ParameterInfo.Value);

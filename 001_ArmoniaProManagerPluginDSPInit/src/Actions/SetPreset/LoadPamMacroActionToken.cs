@@ -118,7 +118,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
                 }
             }
 
-            if (!entity.SetStatusTree(status, false, true, PowersoftSDK.Entities.StatusOperation.SetActive))
+            if (!entity.SetStatusTree(status, false, true, StatusOperation.SetActive))
             {
                 log("SetStatusTree returns false. Action failed");
                 failure(entity);

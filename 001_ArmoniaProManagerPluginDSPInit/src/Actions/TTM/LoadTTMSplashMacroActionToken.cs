@@ -92,7 +92,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.TTM
             File.Delete(m_decryptedTemplatePath);
             String firmwareUpdateFile = "OEM_" + m_firmwareVersion + ".pkg";
             
-            String countryCode = Int32.Parse(Caliburn.Micro.IoC.Get<IOemLoginManager>().CurrentWorkspace.OemCompany.ManufacturerCode, System.Globalization.NumberStyles.HexNumber).ToString().PadLeft(6, '0').Substring(0, 6);
+            String countryCode = Int32.Parse(IoC.Get<IOemLoginManager>().CurrentWorkspace.OemCompany.ManufacturerCode, System.Globalization.NumberStyles.HexNumber).ToString().PadLeft(6, '0').Substring(0, 6);
             List<List<String>> commandsToSend = new List<List<string>>();
             commandsToSend.Add(new List<String>()
             {
@@ -104,8 +104,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.TTM
                 $"sed -i -e 's/\"version\": \".*\"/\"version\": \"{m_firmwareVersion}\"/g' manifest.json",
                 $"sed -i -e 's/systemPassword=.*/systemPassword={countryCode}/g' powersoft-hmi-configuration.ini",
                 $"sed -i -e 's/theme=.*/theme={m_settingsData.SelectedColorPalette.ToString().ToLowerInvariant()}/g' powersoft-hmi-configuration.ini",
-                $"sed -i -e 's/manufacturer=.*/manufacturer={Caliburn.Micro.IoC.Get<IOemLoginManager>().CurrentWorkspace.OemCompany.ManufacturerCode.ToLower()}/g' powersoft-hmi-configuration.ini",
-                $"sed -i -e 's/manufacturerName=.*/manufacturerName={escapeSedValue(Caliburn.Micro.IoC.Get<IOemLoginManager>().CurrentWorkspace.CompanyUserRole.BusinessCompany.CompanyName)}/g' powersoft-hmi-configuration.ini",
+                $"sed -i -e 's/manufacturer=.*/manufacturer={IoC.Get<IOemLoginManager>().CurrentWorkspace.OemCompany.ManufacturerCode.ToLower()}/g' powersoft-hmi-configuration.ini",
+                $"sed -i -e 's/manufacturerName=.*/manufacturerName={escapeSedValue(IoC.Get<IOemLoginManager>().CurrentWorkspace.CompanyUserRole.BusinessCompany.CompanyName)}/g' powersoft-hmi-configuration.ini",
                 $"sed -i -e 's/oemModel=.*/oemModel={escapeSedValue(m_settingsData.UniqueId)}/g' powersoft-hmi-configuration.ini",
                 $"sed -i -e 's/oemModelName=.*/oemModelName={escapeSedValue(m_settingsData.Name)}/g' powersoft-hmi-configuration.ini",
                 $"sed -i -e 's/oemSerial=.*/oemSerial={escapeSedValue(m_device.Serial)}/g' powersoft-hmi-configuration.ini",

@@ -491,7 +491,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                 try
                 {
                     //We have to find first mac address
-                    var wiznet = PowersoftSDK.Network.Helpers.WIZnet.WIZnetManager.WiznetDevices.Values.FirstOrDefault(item =>
+                    var wiznet = WIZnetManager.WiznetDevices.Values.FirstOrDefault(item =>
                                                                item.IpAddress != null &&
                                                                e.Entity.CommunicationId.Contains(item.IpAddress.ToString() + ":"));
 

@@ -201,7 +201,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
             var macro = new Macro(Configuration.SelectedDevice.Entity);
             List<MacroAction> actions = new List<MacroAction>();
-            actions.Add(new ArmoniaProManager.Plugin.DSPInit.Actions.Loto.ConnectToDeviceMacroAction(Configuration.SelectedDevice));
+            actions.Add(new Actions.Loto.ConnectToDeviceMacroAction(Configuration.SelectedDevice));
 
             if (Configuration.CurrentSettings.OnlyFirmwareUpdate || !Configuration.CurrentSettings.SkipFirmwareUpdate)
             {
@@ -222,7 +222,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
             if (!Configuration.CurrentSettings.OnlyFirmwareUpdate)
             {
-                var modelData = SettingsManager.Istance.GetKnownModels().FirstOrDefault(p => p.UniqueId == Configuration.CurrentSettings.ModelUniqueID) as PowersoftSDK.ArmoniaProMan.Common.Model.TTMModelData;
+                var modelData = SettingsManager.Istance.GetKnownModels().FirstOrDefault(p => p.UniqueId == Configuration.CurrentSettings.ModelUniqueID) as TTMModelData;
                 if (modelData == null)
                     return false;
 
@@ -601,7 +601,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
             actions.Add(new LoadPamMacroAction(Configuration.SelectedDevice, m_Host.AudioSystem, fileName));
 
             actions.Add(new GenericCommandMacroAction<SetIpalMute>(Configuration.SelectedDevice, new SetIpalMute(PowersoftSDK.Audio.ChannelIdentifier.Channel_01, false, MutePriority.User), "Unmute device"));
-            actions.Add(new GenericCommandMacroAction<PowersoftSDK.Entities.FixSerialCommand>(Configuration.SelectedDevice, new PowersoftSDK.Entities.FixSerialCommand(serialNumber.ToString("D6")), "Set serial number"));
+            actions.Add(new GenericCommandMacroAction<FixSerialCommand>(Configuration.SelectedDevice, new FixSerialCommand(serialNumber.ToString("D6")), "Set serial number"));
             actions.Add(new GenericCommandMacroAction<SetPresetModifiedCommand>(Configuration.SelectedDevice, new SetPresetModifiedCommand(false), "Reset modified status"));
             string presetName = "";
             var presetNameParam = "CurrentPresetName".ToLowerInvariant();
@@ -753,15 +753,15 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                     {
                         DeviceViewModel device = Configuration.SelectedDevice;
                         IEntityModel model = m_Host.AudioSystem.ModelManager.GetModel(device.ModelId);
-                        PowersoftSDK.Entities.Firmware.FirmwareVersion fwVersion;
+                        FirmwareVersion fwVersion;
                         if (model == null)
                         {
-                            var microFwVersion = PowersoftSDK.Entities.Firmware.FirmwareVersion.Parse(DSP4Helper.DecodeMicroFirmwareString(device.Entity.FirmwareVersionString));
-                            var sharcFwVersion = PowersoftSDK.Entities.Firmware.FirmwareVersion.Parse(DSP4Helper.DecodeSharcFirmwareString(device.Entity.FirmwareVersionString));
+                            var microFwVersion = FirmwareVersion.Parse(DSP4Helper.DecodeMicroFirmwareString(device.Entity.FirmwareVersionString));
+                            var sharcFwVersion = FirmwareVersion.Parse(DSP4Helper.DecodeSharcFirmwareString(device.Entity.FirmwareVersionString));
                             fwVersion = microFwVersion;
                             if (microFwVersion.Version > sharcFwVersion.Version) fwVersion = sharcFwVersion;
                         }
-                        else fwVersion = PowersoftSDK.Entities.Firmware.FirmwareVersionHelper.GetFirmwareVersion(device.Entity.FirmwareVersionString, model);
+                        else fwVersion = FirmwareVersionHelper.GetFirmwareVersion(device.Entity.FirmwareVersionString, model);
                         return fwVersion.Version >= minimumVersion;
                     }
                     else
@@ -820,14 +820,14 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                     {
                         if (!isFwVersionSupportingSOA)
                         {
-                            System.Windows.MessageBox.Show("Can't set SOA parameters on a firmware < 1.6.20.0", "Error!");
+                            MessageBox.Show("Can't set SOA parameters on a firmware < 1.6.20.0", "Error!");
                             actions.Clear();
                             return false;
                         }
                         if (i == 0)
                         {
                             toSet = true;
-                            if (parameter.Type == PowersoftSDK.ArmoniaProMan.Common.Model.enParameterType.dSOA_Num_Chans)
+                            if (parameter.Type == enParameterType.dSOA_Num_Chans)
                                 enableMute = true;
                         }
                     }
@@ -854,7 +854,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
             //load Soa if necessary
             if (!enableMute & isFwVersionSupportingSOA)
             {
-                actions.Add(new SetParameterMacroAction(Configuration.SelectedDevice, 0, new ParameterInfo(PowersoftSDK.ArmoniaProMan.Common.Model.enParameterType.dSOA_Num_Chans, 0)));
+                actions.Add(new SetParameterMacroAction(Configuration.SelectedDevice, 0, new ParameterInfo(enParameterType.dSOA_Num_Chans, 0)));
             }
 
 

@@ -67,7 +67,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
             }
         }
 
-        protected override System.Collections.Generic.IEnumerable<ModelData> getCustomModels()
+        protected override IEnumerable<ModelData> getCustomModels()
         {
             return ((RootShell.RootShellPaneViewModel)m_Root).KnownModels.OfType<TTMModelData>().Where(p => p.DSPType == DSPInitContext.Instance.Session.SelectedDevice.DspType && p.BasedOn == DSPInitContext.Instance.Session.SelectedDevice.ModelId);
         }

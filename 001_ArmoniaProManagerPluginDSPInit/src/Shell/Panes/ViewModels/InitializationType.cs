@@ -144,12 +144,12 @@ p.IsCustom && p.BasedOn == DSPInitContext.Instance.Session.SelectedDevice.ModelI
                 return;
             }
 
-            if (!Context.RemoteControllerContext.Istance.Enable)
+            if (!RemoteControllerContext.Istance.Enable)
             {
                 return;
             }
 
-            if (Context.RemoteControllerContext.Istance.OEM && IsCustomModelEnabled
+            if (RemoteControllerContext.Istance.OEM && IsCustomModelEnabled
                 && this.CanLoadCustomModel)
             {
                 CustomModel();
