@@ -41,7 +41,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.IPAL
             }
             else if (!m_emptyExecuted)
             {
-                ((RemoteEntity)(object)actionArgs.Target).Execute(new EmptySpareAreaCommand());
+                ((RemoteEntity)actionArgs.Target).Execute(new EmptySpareAreaCommand());
                 m_emptyExecuted = true;
             }
             else

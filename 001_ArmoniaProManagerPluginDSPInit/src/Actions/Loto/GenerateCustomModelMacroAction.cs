@@ -22,7 +22,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
 
         #region Constructors
 
-        public GenerateCustomModelMacroAction(DeviceViewModel device, string uniqueId, string basedOn, string category = "LotoPx Series") : base(device, default (uint), null, null)
+        public GenerateCustomModelMacroAction(DeviceViewModel device, string uniqueId, string basedOn, string category = "LotoPx Series") : base(device, 0, null, null)
         {
             m_Description = m_Name = "Generate Armonia+ Model";
             m_basedOn = basedOn;

@@ -12,7 +12,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
 
         #region Constructors
 
-        public LoadASPKsIntoDeviceMacroAction(DeviceViewModel device, LotoModelData settingsData) : base(device, default (uint), null, null)
+        public LoadASPKsIntoDeviceMacroAction(DeviceViewModel device, LotoModelData settingsData) : base(device, 0, null, null)
         {
             m_Description = m_Name = "Load PSPKs into device";
             m_settingsData = settingsData;

@@ -49,12 +49,11 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
                 return;
             }
             AudioSystemStatusEntity status = null;
-            var pamPath = PamPath;
 
             var isPamOpened = false;
             try
             {
-                isPamOpened = ArmoniaPamHelper.Import(pamPath, out status);
+                isPamOpened = ArmoniaPamHelper.Import(PamPath, out status);
             }
             catch (Exception)
             {
@@ -85,7 +84,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
                 return;
             }
             Boolean mustInjectFamilyId = SettingsManager.Istance.GetCustomModels().FirstOrDefault(p => p.UniqueId.Equals(status.ModelId) && p.BasedOn.Equals(entity.Model.UniqueId)) != null;
-            Boolean isUpgradableModel = CurrentAudioSystem.ModelManager.TryGetModel(status.ModelId, out IEntityModel modelEntry) && modelEntry.DeviceFamily.ID == ((BaseEntity)entity).Model.DeviceFamily.ID; 
+            Boolean isUpgradableModel = CurrentAudioSystem.ModelManager.TryGetModel(status.ModelId, out IEntityModel modelEntry) && modelEntry.DeviceFamily.ID == entity.Model.DeviceFamily.ID; 
             if(!mustInjectFamilyId)
             {
                 if (!isUpgradableModel || modelEntry.DeviceFamily.ID != entity.Model.DeviceFamily.ID)

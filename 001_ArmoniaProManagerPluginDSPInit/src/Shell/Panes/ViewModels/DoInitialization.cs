@@ -460,7 +460,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                 }
 
                 //Configure Device load the selected pam ...
-                string modelName, modelUniqueId, moduleUniqueId, baseOnIdentifier;
+                string modelName, moduleUniqueId, baseOnIdentifier;
 
                 if (Configuration.CurrentSettings.Modules.Any())
                 {
@@ -494,15 +494,13 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
                 if (!Configuration.PowersoftModel)
                 {
-                    var model2 = modelData.UniqueId;
-
                     // remove all module that should not be there
                     actions.Add(new RemoveRemoteEntityMacroAction(Configuration.SelectedDevice, m_Host.AudioSystem));
 
                     // Configuration.Addresses[0] typically is 50, just discover it again...
                     actions.Add(new RetargetRemoteEntityMacroAction(Configuration.SelectedDevice, m_Host.AudioSystem));
 
-                    actions.Add(new SetVendorStringMacroAction(Configuration.SelectedDevice, 0, IoC.Get<IOemLoginManager>().CurrentWorkspace.CompanyUserRole.BusinessCompany.CompanyName, targetDspType.ToString(), model2, serialNumber.ToString()));
+                    actions.Add(new SetVendorStringMacroAction(Configuration.SelectedDevice, 0, IoC.Get<IOemLoginManager>().CurrentWorkspace.CompanyUserRole.BusinessCompany.CompanyName, targetDspType.ToString(), modelData.UniqueId, serialNumber.ToString()));
                 }
                 else
                 {

@@ -262,7 +262,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
         /// </summary>
         private void Entity_Connected(object sender, RemoteEntityConnectedEventArgs e)
         {
-            ((RemoteEntityEventArgs)e).Entity.Connected -= Entity_Connected;
+            e.Entity.Connected -= Entity_Connected;
             Execute.OnUIThread(((RootShellPaneViewModel)Root).MoveNext);
         }
 
