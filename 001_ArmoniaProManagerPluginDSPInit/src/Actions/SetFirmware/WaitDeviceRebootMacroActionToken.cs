@@ -47,11 +47,11 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetFirmware
             m_startingDate = DateTime.Now;
             if (m_action is not null)
             {
-                Timer = new Timer(TimerCallback, null, TimeSpan.FromSeconds(30), TimeSpan.FromMilliseconds(-1));
+                Timer = new Timer(TimerCallback, null, TimeSpan.FromSeconds(30), Timeout.InfiniteTimeSpan);
                 return;
             }
 
-            Timer = new Timer(TimerCallback, null, TimeOut, -1);
+            Timer = new Timer(TimerCallback, null, TimeOut, Timeout.Infinite);
         }
 
         private void TimerCallback(object state)
@@ -70,7 +70,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetFirmware
                     Task.Factory.StartNew(m_action);
                     try
                     {
-                        Timer?.Change(TimeSpan.FromSeconds(10), TimeSpan.FromMilliseconds(-1));
+                        Timer?.Change(TimeSpan.FromSeconds(10), Timeout.InfiniteTimeSpan);
                     }
                     catch (ObjectDisposedException)
                     {
