@@ -72,33 +72,33 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
                 SignalFailure();
                 return;
             }
-            PowersoftSDK.Audio.Models.Flexa.Flexa rative = entityModel.CreateEntity(Guid.NewGuid()) as PowersoftSDK.Audio.Models.Flexa.Flexa;
-            if (rative == null)
+            PowersoftSDK.Audio.Models.Flexa.Flexa flexa = entityModel.CreateEntity(Guid.NewGuid()) as PowersoftSDK.Audio.Models.Flexa.Flexa;
+            if (flexa == null)
             {
                 SignalFailure();
                 return;
             }
 
-            rative.Name = "LOTO";
-            rative.GlobalSensitivity.EditableState = m_globalSensitivity;
+            flexa.Name = "LOTO";
+            flexa.GlobalSensitivity.EditableState = m_globalSensitivity;
 
             if (!m_device.IsDante)
             {
-                foreach (var priorities in rative.InputSource.ProcessingLines.OfType<SourceSelectorSignalProcessingLine>())
+                foreach (var priorities in flexa.InputSource.ProcessingLines.OfType<SourceSelectorSignalProcessingLine>())
                 {
                     priorities.SourceSelector.BackupStrategyEnable.EditableState = false;
                     priorities.SourceSelector.DefaultPriority.EditableState = 0;
-                    int temp = 0;
+                    int sourceIndex = 0;
                     foreach (var priority in priorities.SourceSelector.Priorities)
                     {
-                        priority.SourceIndex.EditableState = temp;
-                        temp++;
+                        priority.SourceIndex.EditableState = sourceIndex;
+                        sourceIndex++;
                     }
                     foreach (var source in priorities.SourceSelector.Sources)
                     {
                         if(source == priorities.SourceSelector.FirstSource)
                         {
-                            source.Source.EditableState = rative.InputSource.GetSourceFromIndex(0, priorities.GlobalIndex);
+                            source.Source.EditableState = flexa.InputSource.GetSourceFromIndex(0, priorities.GlobalIndex);
                         } else
                         {
                             source.Source.EditableState = null;
@@ -106,9 +106,9 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
                     }
                 }
             }
-            foreach (ISignalLink ingMatrixLink in rative.InputMatrix.Inputs.SelectMany(i => i.Links))
+            foreach (ISignalLink inputMatrixLink in flexa.InputMatrix.Inputs.SelectMany(i => i.Links))
             {
-                ingMatrixLink.Weight.EditableState = 0.0;
+                inputMatrixLink.Weight.EditableState = 0.0;
             }
             bool ignoreCycle = false;
             foreach (var value in m_outConfigurationsDetaileds)
@@ -120,59 +120,59 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
                         switch (armoniaValue.Key)
                         {
                             case ArmoniaOverrideLotoEnum.MaxV:
-                                rative.Ways[value.Index].OverrideMaxVrms.EditableState = (double)(long)armoniaValue.Value;
+                                flexa.Ways[value.Index].OverrideMaxVrms.EditableState = (double)(long)armoniaValue.Value;
                                 break;
                             case ArmoniaOverrideLotoEnum.Vpeak:
-                                rative.Ways[value.Index].OverrideMaxVpeak.EditableState = (double)(long)armoniaValue.Value;
+                                flexa.Ways[value.Index].OverrideMaxVpeak.EditableState = (double)(long)armoniaValue.Value;
                                 break;
                             case ArmoniaOverrideLotoEnum.ClipLimiter:
-                                rative.Ways[value.Index].OverrideMaxClipLimiter.EditableState = (double)(long)armoniaValue.Value;
+                                flexa.Ways[value.Index].OverrideMaxClipLimiter.EditableState = (double)(long)armoniaValue.Value;
                                 break;
                             case ArmoniaOverrideLotoEnum.MaxArms:
-                                rative.Ways[value.Index].OverrideMaxArms.EditableState = (double)(long)armoniaValue.Value;
+                                flexa.Ways[value.Index].OverrideMaxArms.EditableState = (double)(long)armoniaValue.Value;
                                 break;
                             case ArmoniaOverrideLotoEnum.MaxWavg:
-                                rative.Ways[value.Index].OverrideMaxWavg.EditableState = (double)(long)armoniaValue.Value;
+                                flexa.Ways[value.Index].OverrideMaxWavg.EditableState = (double)(long)armoniaValue.Value;
                                 break;
                             case ArmoniaOverrideLotoEnum.PowerMeter:
-                                rative.Ways[value.Index].SupportsPowerMeter.EditableState = (bool)armoniaValue.Value;
+                                flexa.Ways[value.Index].SupportsPowerMeter.EditableState = (bool)armoniaValue.Value;
                                 break;
                             case ArmoniaOverrideLotoEnum.CurrentMeter:
-                                rative.Ways[value.Index].SupportsCurrentMeter.EditableState = (bool)armoniaValue.Value;
+                                flexa.Ways[value.Index].SupportsCurrentMeter.EditableState = (bool)armoniaValue.Value;
                                 break;
                             case ArmoniaOverrideLotoEnum.TruePowerLimiter:
-                                rative.Ways[value.Index].SupportsTruePowerLimiter.EditableState = (bool)armoniaValue.Value;
+                                flexa.Ways[value.Index].SupportsTruePowerLimiter.EditableState = (bool)armoniaValue.Value;
                                 break;
                             case ArmoniaOverrideLotoEnum.CurrentLimiter:
-                                rative.Ways[value.Index].SupportsCurrentLimiter.EditableState = (bool)armoniaValue.Value;
+                                flexa.Ways[value.Index].SupportsCurrentLimiter.EditableState = (bool)armoniaValue.Value;
                                 break;
                             case ArmoniaOverrideLotoEnum.Damping:
-                                rative.Ways[value.Index].SupportsDamping.EditableState = (bool)armoniaValue.Value;
+                                flexa.Ways[value.Index].SupportsDamping.EditableState = (bool)armoniaValue.Value;
                                 break;
                             case ArmoniaOverrideLotoEnum.LiveImpedance:
-                                rative.Ways[value.Index].SupportsLiveImpedance.EditableState = (bool)armoniaValue.Value;
+                                flexa.Ways[value.Index].SupportsLiveImpedance.EditableState = (bool)armoniaValue.Value;
                                 break;
                             case ArmoniaOverrideLotoEnum.Diagnostic:
-                                rative.Ways[value.Index].SupportsDiagnostic.EditableState = (bool)armoniaValue.Value;
+                                flexa.Ways[value.Index].SupportsDiagnostic.EditableState = (bool)armoniaValue.Value;
                                 break;
                             case ArmoniaOverrideLotoEnum.LoadMonitor:
-                                rative.Ways[value.Index].SupportsLoadMonitor.EditableState = (bool)armoniaValue.Value;
+                                flexa.Ways[value.Index].SupportsLoadMonitor.EditableState = (bool)armoniaValue.Value;
                                 break;
                             case ArmoniaOverrideLotoEnum.NominalImpedanceDetection:
-                                rative.Ways[value.Index].SupportsNominalImpedanceDetection.EditableState = (bool)armoniaValue.Value;
+                                flexa.Ways[value.Index].SupportsNominalImpedanceDetection.EditableState = (bool)armoniaValue.Value;
                                 break;
                             default:
                                 throw new ArgumentOutOfRangeException(string.Format("Field {0} not found.", armoniaValue.Key));
                         }
                     }
                 }
-                rative.Ways[value.Index].HardwareGain.EditableState = value.Gain;
+                flexa.Ways[value.Index].HardwareGain.EditableState = value.Gain;
                 if (value.OutputMode.HasValue && value.OutputMode.Value.Key == WayMode.VMeterIncluded)
                 {
-                    rative.Ways[value.Index].OverrideMaxVrms.EditableState = ConversionHelper.DbuVToLinear(26.0);
-                    rative.Ways[value.Index].OverrideMaxVpeak.EditableState = ConversionHelper.DbuVToLinear(26.0);
-                    rative.Ways[value.Index].ShowDbuLimitersAndVmeters.EditableState = true;
-                    rative.Ways[value.Index].SupportsVpeakMeter.EditableState = false;
+                    flexa.Ways[value.Index].OverrideMaxVrms.EditableState = ConversionHelper.DbuVToLinear(26.0);
+                    flexa.Ways[value.Index].OverrideMaxVpeak.EditableState = ConversionHelper.DbuVToLinear(26.0);
+                    flexa.Ways[value.Index].ShowDbuLimitersAndVmeters.EditableState = true;
+                    flexa.Ways[value.Index].SupportsVpeakMeter.EditableState = false;
                 }
                 if (ignoreCycle)
                 {
@@ -182,18 +182,18 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
                 if (value.Configuration.HasValue 
                     && (value.Configuration.Value == WayConfiguration.NVersusNPlusOneBridged || value.Configuration.Value == WayConfiguration.NVersusNBridged))
                 {
-                    if (!SpeakersConfigurationHelper.Bridge(rative, value.Index, value.Index + 1))
+                    if (!SpeakersConfigurationHelper.Bridge(flexa, value.Index, value.Index + 1))
                     {
                         SignalFailure();
                         return;
                     }
-                    rative.Ways[value.Index].Mute.Mute.EditableState = false;
+                    flexa.Ways[value.Index].Mute.Mute.EditableState = false;
                     ignoreCycle = true;
                 }
                 else if (!value.OutputMode.HasValue 
                     || value.OutputMode.Value.Key == WayMode.Bypass)
                 {
-                    rative.Ways[value.Index].State.EditableState = WayState.Normal;
+                    flexa.Ways[value.Index].State.EditableState = WayState.Normal;
                 }
             }
 
@@ -216,8 +216,8 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
                     speakerMode = ((EnumToCustomAttributeConverter)EnumToDescriptionConverter.Default).Convert(configuration.OutputMode.Value.Key, null, null, null).ToString();
                 }
 
-                rative.Ways[configuration.Index].OutputConfiguration.EditableState = speakerMode;
-                rative.Ways[configuration.Index].ConnectedAmplifier.EditableState = model;
+                flexa.Ways[configuration.Index].OutputConfiguration.EditableState = speakerMode;
+                flexa.Ways[configuration.Index].ConnectedAmplifier.EditableState = model;
             }
 
             string outputPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), POWERSOFT_CUSTOM_MODELS_PRESET_PATH, m_device.ModelId + m_uniqueId);
@@ -230,9 +230,9 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
             {
                 File.Delete(pamPath);
             }
-            ArmoniaPamHelper.Export(rative.GetStatusTree(entityModel.Name, StatusOperation.New), pamPath);
+            ArmoniaPamHelper.Export(flexa.GetStatusTree(entityModel.Name, StatusOperation.New), pamPath);
 
-            m_device.RawIEntity = rative;
+            m_device.RawIEntity = flexa;
             SignalSuccess();
         }
 

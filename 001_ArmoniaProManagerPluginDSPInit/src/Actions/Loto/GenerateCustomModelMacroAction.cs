@@ -28,9 +28,9 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
             m_basedOn = basedOn;
             m_category = category;
             m_uniqueId = uniqueId;
-            var tmp = Utils.ParseLotoConfiguration(uniqueId);
-            m_analogSources = (int)tmp["AnalogSourceCount"];
-            m_hasAES3 = (bool) tmp["HasAES3"];
+            var configuration = Utils.ParseLotoConfiguration(uniqueId);
+            m_analogSources = (int)configuration["AnalogSourceCount"];
+            m_hasAES3 = (bool) configuration["HasAES3"];
         }
 
         #endregion

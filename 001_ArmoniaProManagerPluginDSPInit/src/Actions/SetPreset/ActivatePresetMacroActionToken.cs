@@ -12,9 +12,9 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
         public ActivatePresetMacroActionToken(DeviceMacroAction action, Macro macro)
             : base(action, macro)
         {
-            ActivatePresetMacroAction setPresetLoadAction = action as ActivatePresetMacroAction;
-            ModuleId = setPresetLoadAction.ModuleId;
-            PresetNo = setPresetLoadAction.PresetNo;
+            ActivatePresetMacroAction activatePresetAction = action as ActivatePresetMacroAction;
+            ModuleId = activatePresetAction.ModuleId;
+            PresetNo = activatePresetAction.PresetNo;
             
         }
 

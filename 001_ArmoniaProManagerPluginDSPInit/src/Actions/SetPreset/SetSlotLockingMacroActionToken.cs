@@ -13,10 +13,10 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.SetPreset
         public SetSlotLockingMacroActionToken(DeviceMacroAction action, Macro macro)
             : base(action, macro)
         {
-            SetSlotLockingMacroAction setPresetLoadAction = action as SetSlotLockingMacroAction;
-            ModuleId = setPresetLoadAction.ModuleId;
-            SlotLocking = setPresetLoadAction.SlotLocking;
-            LockingPassword = setPresetLoadAction.LockingPassword;
+            SetSlotLockingMacroAction setSlotLockingAction = action as SetSlotLockingMacroAction;
+            ModuleId = setSlotLockingAction.ModuleId;
+            SlotLocking = setSlotLockingAction.SlotLocking;
+            LockingPassword = setSlotLockingAction.LockingPassword;
 
         }
 

@@ -47,9 +47,9 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.TTM
             m_connection.ScpErrorOccurred += m_connection_ScpErrorOccurred;
             m_connection.ScpUploadCompleted -=m_connection_ScpUploadCompleted;
             m_connection.ScpUploadCompleted += m_connection_ScpUploadCompleted;
-            String buf = Path.Combine(SettingsManager.Istance.GetFirmwareDisplayPath(m_device.DspType), "TEMPLATE.pkg.crypt");
+            String encryptedTemplatePath = Path.Combine(SettingsManager.Istance.GetFirmwareDisplayPath(m_device.DspType), "TEMPLATE.pkg.crypt");
             m_decryptedTemplatePath = PowersoftSDK.IO.Path.GetUniqueTempFileName();
-            if (!Cypher.Decrypt(buf, m_decryptedTemplatePath))
+            if (!Cypher.Decrypt(encryptedTemplatePath, m_decryptedTemplatePath))
             {
                 File.Delete(m_decryptedTemplatePath);
                 detachHandlers();

@@ -982,30 +982,30 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
 
             clearMacros();
 
-            bool res = true;
+            bool failed = true;
 
             switch (Configuration.SelectedDevice.DspType)
             {
                 case DspType.LOTO:
-                    res = !InitLotoMacros();
+                    failed = !InitLotoMacros();
                     break;
                 case DspType.TTM:
-                    res = !InitTTMMacros();
+                    failed = !InitTTMMacros();
                     break;
                 case DspType.Mezzo:
                     //Mezzo Lite
-                    res = !InitMezzoMacros();
+                    failed = !InitMezzoMacros();
                     break;
                 case DspType.FLEXA:
                     //Flexa USB
-                    res = !InitFlexaMacros();
+                    failed = !InitFlexaMacros();
                     break;
                 default:
-                    res = !InitMacros();
+                    failed = !InitMacros();
                     break;
             }
 
-            if (res)
+            if (failed)
             {
                 OperationEnded = true;
                 Status = InitializationStatus.Failed;

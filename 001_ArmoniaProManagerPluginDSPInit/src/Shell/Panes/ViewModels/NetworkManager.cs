@@ -136,7 +136,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
             RefreshActiveLinkManagers();
             m_NICDetails.Clear();
 
-            var NICDetailss = new List<NICDetails> { NICDetails.All };
+            var nicDetails = new List<NICDetails> { NICDetails.All };
 
             foreach (var localifNic in NetworkInterface.GetAllNetworkInterfaces()
                 .Where(current => current.OperationalStatus == OperationalStatus.Up
@@ -149,7 +149,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
                             a != null && a.Address != null &&
                             a.Address.AddressFamily == AddressFamily.InterNetwork))
                 {
-                    NICDetailss.Add(new NICDetails(localifNic.Id, localifNic.Name, ipInformation.Address.ToString(),
+                    nicDetails.Add(new NICDetails(localifNic.Id, localifNic.Name, ipInformation.Address.ToString(),
                         ActiveLinkManagers.Contains(ipInformation.Address?.ToString() + ":" + DEFAULT_PORT.ToString())
                             ? NICState.Active
                             : NICState.Inactive, NICType.UDP));
@@ -160,14 +160,14 @@ namespace ArmoniaProManager.Plugin.DSPInit.Shell.Panes.ViewModels
             {
                 // Serial entries use the port name as ID, name and IP. One is active when a
                 // SerialLinkManager is registered under exactly that name, such as COM3.
-                NICDetailss.Add(new NICDetails(serialPort, serialPort, serialPort,
+                nicDetails.Add(new NICDetails(serialPort, serialPort, serialPort,
                     m_host.AudioSystem.CommunicationManager.LinkManagers.Any(l => l.Value is SerialLinkManager && l.Key == serialPort) ? NICState.Active : NICState.Inactive,
                     NICType.Serial));
             }
 
             // The whole list is replaced and a change is raised for NetworkInterfaces so bound
             // views reload it.
-            m_NICDetails = NICDetailss;
+            m_NICDetails = nicDetails;
             NotifyOfPropertyChange(() => NetworkInterfaces);
         }
 
