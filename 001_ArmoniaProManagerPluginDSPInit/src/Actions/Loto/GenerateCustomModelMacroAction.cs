@@ -22,15 +22,15 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.Loto
 
         #region Constructors
 
-        public GenerateCustomModelMacroAction(DeviceViewModel device, string uniqueId, string basedOn, string category = "LotoPx Series") : base(device, default (uint), null, null)
+        public GenerateCustomModelMacroAction(DeviceViewModel device, string uniqueId, string basedOn, string category = "LotoPx Series") : base(device, 0, null, null)
         {
             m_Description = m_Name = "Generate Armonia+ Model";
             m_basedOn = basedOn;
             m_category = category;
             m_uniqueId = uniqueId;
-            var tmp = Utils.ParseLotoConfiguration(uniqueId);
-            m_analogSources = (int)tmp["AnalogSourceCount"];
-            m_hasAES3 = (bool) tmp["HasAES3"];
+            var configuration = Utils.ParseLotoConfiguration(uniqueId);
+            m_analogSources = (int)configuration["AnalogSourceCount"];
+            m_hasAES3 = (bool) configuration["HasAES3"];
         }
 
         #endregion
