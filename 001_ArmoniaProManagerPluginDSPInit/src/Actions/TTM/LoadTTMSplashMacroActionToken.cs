@@ -92,7 +92,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.TTM
             File.Delete(m_decryptedTemplatePath);
             String firmwareUpdateFile = "OEM_" + m_firmwareVersion + ".pkg";
             
-            String countryCode = Int32.Parse(IoC.Get<IOemLoginManager>().CurrentWorkspace.OemCompany.ManufacturerCode, System.Globalization.NumberStyles.HexNumber).ToString().PadLeft(6, '0').Substring(0, 6);
+            String systemPassword = Int32.Parse(IoC.Get<IOemLoginManager>().CurrentWorkspace.OemCompany.ManufacturerCode, System.Globalization.NumberStyles.HexNumber).ToString().PadLeft(6, '0').Substring(0, 6);
             List<List<String>> commandsToSend = new List<List<string>>();
             commandsToSend.Add(new List<String>()
             {
@@ -102,7 +102,7 @@ namespace ArmoniaProManager.Plugin.DSPInit.Actions.TTM
                 $"mv splash.bmp new_ttm_fw/splash.bmp",
                 $"cd new_ttm_fw",
                 $"sed -i -e 's/\"version\": \".*\"/\"version\": \"{m_firmwareVersion}\"/g' manifest.json",
-                $"sed -i -e 's/systemPassword=.*/systemPassword={countryCode}/g' powersoft-hmi-configuration.ini",
+                $"sed -i -e 's/systemPassword=.*/systemPassword={systemPassword}/g' powersoft-hmi-configuration.ini",
                 $"sed -i -e 's/theme=.*/theme={m_settingsData.SelectedColorPalette.ToString().ToLowerInvariant()}/g' powersoft-hmi-configuration.ini",
                 $"sed -i -e 's/manufacturer=.*/manufacturer={IoC.Get<IOemLoginManager>().CurrentWorkspace.OemCompany.ManufacturerCode.ToLower()}/g' powersoft-hmi-configuration.ini",
                 $"sed -i -e 's/manufacturerName=.*/manufacturerName={escapeSedValue(IoC.Get<IOemLoginManager>().CurrentWorkspace.CompanyUserRole.BusinessCompany.CompanyName)}/g' powersoft-hmi-configuration.ini",
